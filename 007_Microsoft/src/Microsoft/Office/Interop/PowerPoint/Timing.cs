@@ -1,0 +1,21 @@
+using Microsoft.Office.Core;
+using System;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.PowerPoint
+{
+    [ComImport]
+    [Guid("914934E0-5A91-11CF-8700-00AA0060263B")]
+    [TypeIdentifier]
+    public interface Timing
+    {
+        MsoAnimTriggerType TriggerType
+        {
+            [DispId(2004)]
+            get;
+            [DispId(2004)]
+            [param: In]
+            set;
+        }
+    }
+}

@@ -1,0 +1,76 @@
+namespace WhiteBoard.Model.Service.Office
+{
+    public enum PPTError
+    {
+        Success = 0x0,
+        NotInterface,
+        StartSlideShow,
+        CannotOpen,
+        AlreadyOpened,
+        CannotResume,
+        AlreadyExist,
+        AlreadyStarted,
+        CannotWritableOpen,
+        NoVisibleSlide,
+        DifferentSlide,
+        HasSoundOnWin8Ppt13,
+
+        Unknown = -1
+    }
+
+    public enum PPTStatus
+    {
+        None = 0x0,
+        Idle,
+        Running,
+        Suspended,
+    }
+
+    public enum SlideShowStartMode
+    {
+        Default = 0x0,
+        Start,
+        StartNew,
+    }
+
+    public enum PPTShapeType
+    {
+        None = 0,
+        Triangle,
+        OvalCallout,
+        RectangularCallout,
+        RightTriangle,
+        Hexagon,
+        RoundedRectangle,
+        Diamond,
+        Octagon,
+        Parallelogram,
+        Trapezoid,
+        UpArrow,
+        UpDownArrow,
+        Star5point,
+        Can,
+        Cube,
+        Star16point,
+        DoubleBracket,
+        DoubleBrace,
+    }
+
+    public enum PPtPenStyle
+    {
+        Solid = 0x0,
+        Dot,
+        Dash,
+        DashDot,
+        DashDotDot,
+    }
+
+    public enum PPtTipStyle
+    {
+        None = 0x0,
+        Circle,
+        Diamond,
+        Triangle,
+        SharpTriangle,
+    }
+}

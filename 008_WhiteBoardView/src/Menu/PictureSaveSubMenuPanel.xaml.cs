@@ -1,0 +1,78 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media;
+
+using WhiteBoard.Model.Service.Input;
+using WhiteBoard.ViewModel.Menu;
+using WpfApplicationFramework;
+using WpfApplicationFramework.Dpi;
+using Pen = System.Windows.Ink.Pen;
+
+namespace WhiteBoard.View.Menu
+{
+    /// <summary>
+    /// PictureSaveSubMenuPanel.xaml の相互作用ロジック
+    /// </summary>
+    partial class PictureSaveSubMenuPanel : UserControl
+    {
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        public PictureSaveSubMenuPanel()
+        {
+            InitializeComponent();
+        }
+
+
+        /// <summary>
+        /// サブメニューパネル上にあるメニューボタン群を返す。
+        /// </summary>
+        /// <returns>メニューボタン群</returns>
+        public MenuButtonBase[] GetMenuButtons()
+        {
+            return new MenuButtonBase[]{
+                JpegSaveButton,
+                PngSaveButton,
+                BmpSaveButton
+            };
+        }
+        /// <summary>
+        /// サブメニューパネル上にある当たり判定のあるボタンを返す。
+        /// </summary>
+        /// <returns>該当するボタン</returns>
+        public System.Windows.Controls.Button GetHitButton(PenTouchEventArgs e)
+        {
+            System.Windows.Controls.Button hitButton = null;
+            try
+            {
+                Point pressPoint = PointFromScreen(
+                    new Point(e.Location.X, e.Location.Y));
+                
+                foreach (UIElement item in stackPanel.Children)
+                {
+                    if (item.GetType() == typeof(System.Windows.Controls.Button))
+                    {
+                        System.Windows.Controls.Button button
+                            = item as System.Windows.Controls.Button;
+                        Point buttonLocationPoint = button.TranslatePoint(new Point(0, 0), this);
+                        var buttonRect = new Rect(buttonLocationPoint.X,
+                                                    buttonLocationPoint.Y,
+                                                    button.ActualWidth,
+                                                    button.ActualHeight);
+                        if (buttonRect.Contains(pressPoint))
+                        {
+                            hitButton = button;
+                            break;
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {}
+            return hitButton;
+        }
+    }
+}
