@@ -4,7 +4,6 @@
  */
 using System;
 using WhiteBoard.Model.DrawingObject;
-using WpfApplicationFramework.ViewModel;
 using WpfApplicationFramework.View;
 using System.Windows.Data;
 using System.Windows;

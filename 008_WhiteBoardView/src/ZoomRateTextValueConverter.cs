@@ -4,7 +4,6 @@
  */
 using System;
 using System.Windows.Data;
-using WpfApplicationFramework.ViewModel;
 using WpfApplicationFramework.View;
 
 namespace WhiteBoard.View

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using WhiteBoard.Model.Utility;
-using WhiteBoard.View.Helper;
 using WpfApplicationFramework.Helper;
 using WpfApplicationFramework.View;
 using WpfApplicationFramework.View.Helper;

@@ -7,8 +7,6 @@ using System.Reflection;
 using WhiteBoard.Model.Utility;
 using WhiteBoard.Model.Settings;
 using WhiteBoard.View.Utility;
-using WhiteBoard.View.Util;
-using WhiteBoard.View.Window;
 using WpfApplicationFramework.View;
 using WpfApplicationFramework.View.Helper;
 using WIN = System.Windows;

@@ -21,7 +21,6 @@ using WhiteBoard.Model.Utility;
 using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Properties;
 using WhiteBoard.View.Dialog;
-using WhiteBoard.View.Helper;
 using Point = System.Windows.Point;
 using Size = System.Drawing.Size;
 using Color = System.Drawing.Color;

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 
 using WpfApplicationFramework.View;
-using WpfApplicationFramework.View.Dialog.DataConverter;
-using WpfApplicationFramework.View.DataBinding.DataConverter;
 using WhiteBoard.Model.Settings;
 using WIN = System.Windows;
 

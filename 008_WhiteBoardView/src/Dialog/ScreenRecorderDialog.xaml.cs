@@ -12,7 +12,6 @@ using Microsoft.Win32;
 using WhiteBoard.Model.Service;
 using WhiteBoard.Model.Service.Input;
 using WpfApplicationFramework;
-using WpfApplicationFramework.Component;
 using WpfApplicationFramework.Helper;
 using WpfApplicationFramework.Service;
 using WpfApplicationFramework.View;
@@ -22,7 +21,6 @@ using WhiteBoard.View.Resource.String;
 using WhiteBoard.View.Utility;
 using WhiteBoard.Model.Utility;
 using WhiteBoard.Model.Settings;
-using WhiteBoard.Model.UndoRedo;
 
 namespace WhiteBoard.View.Dialog
 {

@@ -7,7 +7,6 @@ using System.IO;
 using System.Windows;
 using WpfApplicationFramework.Helper;
 using System.Threading;
-using WhiteBoard.View.Component;
 using WpfApplicationFramework.Messaging;
 
 namespace WhiteBoard.View.Dialog

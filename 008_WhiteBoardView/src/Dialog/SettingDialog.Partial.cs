@@ -10,16 +10,11 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using WhiteBoard.Model.Extensibility.Plugin;
-using WhiteBoard.Model.Extensibility.Plugin.Draw;
 using WhiteBoard.Model.Settings;
 using WhiteBoard.Model.Utility;
-using WhiteBoard.ViewModel.Menu;
 using WpfApplicationFramework;
 using WpfApplicationFramework.View;
 using WpfApplicationFramework.View.Helper;
-using WpfApplicationFramework.Contracts.ViewModel;
-using WpfApplicationFramework.WpfClipboard;
 using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Service;
 

@@ -6,7 +6,6 @@ using WhiteBoard.View.DrawingObject;
 using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Utility;
 using WhiteBoard.Model.Application;
-using WhiteBoard.Model.Configuration;
 using WhiteBoard.Model.DrawingObject;
 using WpfApplicationFramework;
 using WpfApplicationFramework.Service;

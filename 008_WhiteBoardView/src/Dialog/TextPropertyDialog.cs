@@ -18,7 +18,6 @@ using WpfApplicationFramework.View;
 using WpfApplicationFramework.View.Helper;
 using WpfApplicationFramework.View.Utility;
 using WpfApplicationFramework;
-using WhiteBoard.Model.Log;
 using System.Windows.Threading;
 using System.Threading;
 using WhiteBoard.View;

@@ -1,14 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
-using WhiteBoard.Manager;
 using WhiteBoard.Model.Utility;
 using WhiteBoard.View.Dialog;
-using WhiteBoard.View.Menu.SubMenu;
 using WpfApplicationFramework.Helper;
 using WpfApplicationFramework.Messaging;
 using WpfApplicationFramework.View.Utility;
-using WpfApplicationFramework.View.Utility.Behaviors;
-using WpfApplicationFramework.View.Controls;
 
 namespace WhiteBoard.View.Menu
 {

@@ -2,19 +2,10 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Media;
 
-using WhiteBoard.Common;
-using WhiteBoard.Common.UnmanagedAPI;
-using WhiteBoard.HotKey;
 using WhiteBoard.Model.Service;
-using WhiteBoard.Model.Service.DrawablePad;
-using WhiteBoard.Model.Service.FileFormat;
 using WhiteBoard.Model.Service.Input;
-using WhiteBoard.Model.Service.Input.RawInput;
-using WhiteBoard.Model.Service.MouseDrag;
 using WhiteBoard.Model.Service.Office;
-using WhiteBoard.Model.Service.Printing;
 using WhiteBoard.Model.Settings;
-using WhiteBoard.Service;
 using WpfApplicationFramework.View;
 
 namespace WhiteBoard.View.Menu

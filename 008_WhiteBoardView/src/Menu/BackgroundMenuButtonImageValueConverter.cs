@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
 
-using WhiteBoard.Common;
 using WhiteBoard.View.Resource;
 
 using WpfApplicationFramework.View;

@@ -5,7 +5,6 @@ namespace WhiteBoard.View.Menu
     using System.Windows.Controls;
     using System.Windows.Media;
     using View = WpfApplicationFramework.View;
-    using ViewModel = WpfApplicationFramework.ViewModel;
     using WhiteBoard.Model.Settings;
     using WhiteBoard.View.Resource.Image.Menu;
     using WhiteBoard.Model.Service.Input;

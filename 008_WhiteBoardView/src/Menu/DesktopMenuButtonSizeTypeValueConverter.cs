@@ -19,7 +19,7 @@ namespace WhiteBoard.View.Menu
 			{
 				DrawingMenuType type = (DrawingMenuType)value;
 				var b = (type == DrawingMenuType.Legacy);
-				return b ? MenuButtonSizeType.Large : MenuButtonSizeType.XLarge;
+				return b ? MenuButtonSizeType.Large : MenuButtonSizeType.ExtraLarge;
 			}
 			catch (Exception)
 			{

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using WhiteBoard.Model.Logging;
 using WhiteBoard.Model.Service;
 using WhiteBoard.Model.Service.Input;
 using System.Threading;

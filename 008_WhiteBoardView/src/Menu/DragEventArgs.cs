@@ -34,4 +34,10 @@ namespace WhiteBoard.View.Menu
       
         public double Position { get; set; }
     }
+
+    delegate void DragStartedEventHandler(object sender, DragStartedEventArgs e);
+
+    delegate void DragCompletedEventHandler(object sender, DragCompletedEventArgs e);
+
+    delegate void DraggingEventHandler(object sender, DraggingEventArgs e);
 }

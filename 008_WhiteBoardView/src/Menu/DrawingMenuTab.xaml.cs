@@ -8,7 +8,6 @@ using WhiteBoard.Model.DrawingObject;
 using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Settings;
 using WpfApplicationFramework;
-using WpfApplicationFramework.Input;
 
 namespace WhiteBoard.View.Menu
 {

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using WhiteBoard.Model.DrawingObject;
 using WhiteBoard.Model.Service;
 using WhiteBoard.Model.Service.Input;
-using WhiteBoard.Model.Service.State.Board;
 using WhiteBoard.Model.Utility;
 using WhiteBoard.View.Messaging;
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Data;
 using System.Windows;
 using WpfApplicationFramework.View;
-using WhiteBoard.Model.DrawingObject.Figure;
 
 namespace WhiteBoard.View.Menu
 {

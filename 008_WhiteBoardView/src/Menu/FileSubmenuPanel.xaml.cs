@@ -8,7 +8,6 @@ using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Settings;
 using WhiteBoard.Model.Utility;
 using WpfApplicationFramework.View;
-using WhiteBoard.Model.Service.Debugging;
 
 namespace WhiteBoard.View.Menu
 {

@@ -8,14 +8,11 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using WhiteBoard.Model;
-using WhiteBoard.Model.BaseViewModel;
 using WhiteBoard.Model.DrawingObject;
 using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Settings;
-using WhiteBoard.View.Graphics;
 using WhiteBoard.View.Utility;
 using WpfApplicationFramework;
-using WpfApplicationFramework.Bindings;
 using WpfApplicationFramework.View;
 
 namespace WhiteBoard.View.Menu

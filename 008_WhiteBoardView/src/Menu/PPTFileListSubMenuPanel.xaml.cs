@@ -7,7 +7,6 @@ using System.Windows.Controls;
 
 using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Utility;
-using WpfApplicationFramework.Input;
 using WpfApplicationFramework.View;
 
 namespace WhiteBoard.View.Menu

@@ -3,7 +3,6 @@ namespace WhiteBoard.View.Menu
     using System.Windows;
     using System.Windows.Controls;
     using View = WpfApplicationFramework.View;
-    using ViewModel = WpfApplicationFramework.ViewModel;
     using WhiteBoard.Model.Settings;
     using WhiteBoard.Model.Service.Input;
 

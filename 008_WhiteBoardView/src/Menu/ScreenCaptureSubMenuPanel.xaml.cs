@@ -6,10 +6,7 @@ using System.Windows.Ink;
 using System.Windows.Media;
 
 using WhiteBoard.Model.Service.Input;
-using WhiteBoard.ViewModel.Menu;
 using WpfApplicationFramework;
-using WpfApplicationFramework.Dpi;
-using Pen = System.Windows.Ink.Pen;
 
 namespace WhiteBoard.View.Menu
 {

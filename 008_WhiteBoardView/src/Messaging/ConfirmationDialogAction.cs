@@ -6,9 +6,7 @@
 using System;
 using System.Windows;
 using System.Windows.Interactivity;
-using WhiteBoard.Framework;
 using WpfApplicationFramework;
-using WpfApplicationFramework.Base;
 using WpfApplicationFramework.Helper;
 using WpfApplicationFramework.Messaging;
 using WpfApplicationFramework.Messaging.Message;

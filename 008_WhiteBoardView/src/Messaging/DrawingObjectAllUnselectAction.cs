@@ -1,12 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interactivity;
-using WpfApplicationFramework.Mvc;
-using WhiteBoard.ViewModel.Settings;
 using WpfApplicationFramework;
 using WpfApplicationFramework.Messaging;
-using WhiteBoard.ViewModel.Messages;
-using WhiteBoard.ViewModel.Animation;
 
 namespace WhiteBoard.View.Messaging
 {

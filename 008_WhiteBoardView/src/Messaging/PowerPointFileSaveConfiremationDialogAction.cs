@@ -7,7 +7,6 @@ using WpfApplicationFramework.View.Utility;
 using WpfApplicationFramework.Helper;
 using WhiteBoard.View.Dialog;
 
-using WpfApplicationFramework.Dialogs;
 using Microsoft.Win32;
 using System.Windows.Interactivity;
 using WpfApplicationFramework.Messaging;

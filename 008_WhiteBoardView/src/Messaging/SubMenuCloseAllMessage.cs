@@ -1,6 +1,5 @@
 using System.Windows;
 using WpfApplicationFramework.Messaging;
-using WpfApplicationFramework.Message;
 
 namespace WhiteBoard.View.Messaging
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using WhiteBoard.Model.Utility;
 using WpfApplicationFramework.Helper;
 using WpfApplicationFramework.View.Utility;
-using WpfApplicationFramework.View.Utility.Behaviors;
 using WhiteBoard.View.Dialog;
 
 using System.Windows.Interactivity;

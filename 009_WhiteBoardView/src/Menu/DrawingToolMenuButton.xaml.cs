@@ -3,9 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using WhiteBoard.Model.DrawingObject;
 using WhiteBoard.Model.Service.Input;
-using WhiteBoard.View.ToolTips;
-using WhiteBoard.ViewModel;
-using WhiteBoard.ViewModel.ObservationVariable;
 using WpfApplicationFramework.View;
 
 namespace WhiteBoard.View.Menu

@@ -1,0 +1,13 @@
+namespace WhiteBoard.View.Menu
+{
+    /// <summary>
+    /// モード切替ボタンの切替先
+    /// </summary>
+    internal enum ModeChangeType
+    {
+        None,
+        WhiteBoard,
+        PowerPoint,
+        Desktop,
+    }
+}
