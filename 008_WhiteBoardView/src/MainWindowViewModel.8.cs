@@ -254,7 +254,7 @@ namespace WhiteBoard.View
 
                     int absIndex = pptControl.ToAbsoluteSlideIndex(pageIndex);
 
-                    pptControl.AddShape(absIndex, obj.Bounds, PPTShapeType.Triangle, attribute, obj.RotaionAngle, _canvasBounds, out name);
+                    pptControl.AddShape(absIndex, obj.Bounds, PPTShapeType.OvalCallout, attribute, obj.RotaionAngle, _canvasBounds, out name);
                 }
                 else if (obj.ShapeType == ShapeType.RightTriangle)
                 {
@@ -277,7 +277,7 @@ namespace WhiteBoard.View
             {
                 ITextDrawingObject obj = drawObj.DrawingObject as ITextDrawingObject;
 
-                TextDrawingAttribute att = new TextDrawingAttribute()
+                WhiteBoard.Model.Service.Office.TextDrawingAttribute att = new WhiteBoard.Model.Service.Office.TextDrawingAttribute()
                                                {
                                                    Text = obj.Text,
                                                    Color = obj.Color.ToDrawingColor(),

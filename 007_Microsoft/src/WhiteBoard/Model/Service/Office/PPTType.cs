@@ -24,13 +24,21 @@ namespace WhiteBoard.Model.Service.Office
         Idle,
         Running,
         Suspended,
+        STATUS_LAST_BLACK_DISPLAYED,
     }
 
     public enum SlideShowStartMode
     {
-        Default = 0x0,
-        Start,
-        StartNew,
+        Normal = 0x0,
+        ConnectOtherSlides,
+        OnlyMe,
+    }
+
+    public enum SlideShowStartResult
+    {
+        Cancel = -2,
+        AlreadyStarted = PPTError.AlreadyStarted,
+        NotFoundVisibleSlide = PPTError.NoVisibleSlide,
     }
 
     public enum PPTShapeType

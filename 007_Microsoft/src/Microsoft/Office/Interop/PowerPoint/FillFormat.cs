@@ -1,0 +1,14 @@
+using Microsoft.Office.Core;
+using System;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.PowerPoint
+{
+    [ComImport]
+    [Guid("9149347E-5A91-11CF-8700-00AA0060263B")]
+    [TypeIdentifier]
+    public interface FillFormat
+    {
+        MsoTriState Visible { [DispId(120)] get; [DispId(120)] [param: In] set; }
+    }
+}

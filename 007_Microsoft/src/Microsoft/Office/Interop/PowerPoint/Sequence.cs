@@ -1,0 +1,13 @@
+using Microsoft.Office.Core;
+using System;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.PowerPoint
+{
+    [ComImport]
+    [Guid("914934DE-5A91-11CF-8700-00AA0060263B")]
+    [TypeIdentifier]
+    public interface Sequence : Collection, System.Collections.IEnumerable
+    {
+    }
+}
