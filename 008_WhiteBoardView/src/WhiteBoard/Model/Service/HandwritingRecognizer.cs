@@ -98,7 +98,7 @@ namespace WhiteBoard.Model.Service
 		    };
         }
 
-        public static Guid? GetCustomRecognizerGuid(InkAnalyzer analyzer, IDictionary<int, Guid> dict, int lcid, Guid? defaultGuid)
+        public static Guid? GetCustomRecognizerGuid(InkAnalyzer analyzer, IDictionary<int, Guid> dict, int lcid, Guid? defaultGuid = null)
         {
             Guid guid;
             if (!dict.TryGetValue(lcid, out guid))

@@ -14,7 +14,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Threading;
-using WhiteBoard.Model.Service.Winmail;
 using WpfApplicationFramework;
 using WpfApplicationFramework.Helper;
 

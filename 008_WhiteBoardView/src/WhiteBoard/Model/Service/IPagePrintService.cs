@@ -1,0 +1,11 @@
+using WpfApplicationFramework.Service;
+
+namespace WhiteBoard.Model.Service
+{
+    /// <summary>
+    /// ページ印刷サービスのインターフェース
+    /// </summary>
+    public interface IPagePrintService : IService
+    {
+    }
+}
