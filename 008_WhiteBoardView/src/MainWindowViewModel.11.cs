@@ -273,7 +273,7 @@ namespace WhiteBoard.View
 					var result = this.Messenger.Raise<string[]>(
                         new OpenFileSelectionMessage
                         {
-                            Title = Menu.File.LoadProject,
+                            Title = Resource.String.Menu.File.LoadProject,
                             Filter = string.Format("{0}(*{1},*{2})|*{1};*{2}", Word.ProjectFile, ".wbp", ".wbpx"),
                             AddExtension = true,
                             CheckFileExists = false,	// →falseにしないと自動拡張子補完がされない

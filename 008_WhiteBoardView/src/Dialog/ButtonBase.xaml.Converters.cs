@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
 using System.Windows.Media;
-using WhiteBoard.View.Resource;
+using Image = WhiteBoard.View.Resource.Image;
 using WpfApplicationFramework.View;
 
 namespace WhiteBoard.View.Dialog

@@ -6,7 +6,7 @@ namespace WhiteBoard.View.Menu
     using System.Windows.Data;
     using System.Windows.Media;
     using View = WpfApplicationFramework.View;
-    using WhiteBoard.View.Resource.Image.Menu;
+    using static WhiteBoard.View.Resource.Image.Menu;
 
     /// <summary>
     /// 背景色と背景テンプレート番号から、背景切り替えボタンに表示するブラシを作成するコンバータです。
@@ -28,15 +28,15 @@ namespace WhiteBoard.View.Menu
                     switch (templateNo)
                     {
                         case 0:     // 背景テンプレート：グリッド透明           
-                            return new ImageBrush(BgdTransparent_M.Image);
+                            return new ImageBrush(BgdTransparent_M);
                         case 1:     // 背景テンプレート：英罫線         
-                            return new ImageBrush(BgdTemplate1_M.Image);
+                            return new ImageBrush(BgdTemplate1_M);
                         case 2:     // 背景テンプレート：方眼罫線        
-                            return new ImageBrush(BgdTemplate2_M.Image);
+                            return new ImageBrush(BgdTemplate2_M);
                         case 3:     // 背景テンプレート：原稿用紙        
-                            return new ImageBrush(BgdTemplate3_M.Image);
+                            return new ImageBrush(BgdTemplate3_M);
                        case 100:     // 背景テンプレート：ブラックボードスクリーン初期化画像   
-                            return new ImageBrush(Desktop_M.Image);
+                            return new ImageBrush(Desktop_M);
                         default:
                             return null;
                     }

@@ -6,7 +6,7 @@ using WhiteBoard.Model.Service;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
-using WhiteBoard.View.Resource;
+using Image = WhiteBoard.View.Resource.Image;
 using WpfApplicationFramework.View;
 
 namespace WhiteBoard.View.Menu

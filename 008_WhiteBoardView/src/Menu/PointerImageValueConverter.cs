@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Media;
 using WpfApplicationFramework.View;
-using WhiteBoard.View.Resource.Image.Menu;
+using static WhiteBoard.View.Resource.Image.Menu;
 
 namespace	WhiteBoard.View.Menu
 {

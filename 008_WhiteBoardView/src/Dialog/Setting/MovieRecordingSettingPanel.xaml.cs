@@ -18,7 +18,6 @@ using WhiteBoard.Model.Settings;
 using WhiteBoard.View.Resource.String;
 using WhiteBoard.View.Resource.String.Menu;
 using WhiteBoard.View.Resource.String.Setting;
-using WhiteBoard.View.Resource.String.Window;
 using WpfApplicationFramework;
 using WpfApplicationFramework.View;
 using WhiteBoard.View.Utility;
