@@ -512,7 +512,7 @@ namespace WhiteBoard.View {
 
 				var project = new WhiteBoardProject2 {
 					DisplayResolution = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size,
-					Style = IsCudEnabled ? ProjectStyle.LightNovel : ProjectStyle.Writing,
+					Style = IsCudEnabled ? ProjectStyle.CUD : ProjectStyle.Standard,
 					DrawingBoards = { board },
 				};
 

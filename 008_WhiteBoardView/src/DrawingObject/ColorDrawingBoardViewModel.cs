@@ -87,7 +87,7 @@ namespace WhiteBoard.View.DrawingObject
                         {
                             WhiteBoardProject2 project = new WhiteBoardProject2();
                             project.DisplayResolution = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size;
-                            project.Style = (SettingModel.UserProperties.Current.IsCudEnabled != false) ? ProjectStyle.CudMode : ProjectStyle.StandardMode;
+                            project.Style = (SettingModel.UserProperties.Current.IsCudEnabled != false) ? ProjectStyle.CUD : ProjectStyle.Standard;
                             project.DrawingBoards.Add(this.DrawingBoard);
                             project.Save(ApplicationModel.AutoSaveProjectFilePath);
                         }

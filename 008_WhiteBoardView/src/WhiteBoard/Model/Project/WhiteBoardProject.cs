@@ -48,7 +48,7 @@ namespace WhiteBoard.Model.Project
 
 		#endregion
 
-		public void Load(string fileName)
+		public virtual void Load(string fileName)
 		{
 			try
 			{
@@ -1488,7 +1488,7 @@ namespace WhiteBoard.Model.Project
 
 		#region Serialize
 
-		public void Save(string fileName)
+		public virtual void Save(string fileName)
 		{
 			bool isSucceed = false;
 			try
@@ -1641,7 +1641,7 @@ namespace WhiteBoard.Model.Project
 
 			if (page.Thumbnail != null)
 			{
-				SerializeThumbnail(document, parentElement, page.Thumbnail);
+				SerializeThumbnail(document, pageElm, page.Thumbnail);
 			}
 		}
 

@@ -1,0 +1,16 @@
+namespace WhiteBoard.Model.DrawingObject
+{
+    /// <summary>
+    /// デスクトップボードクラス
+    /// </summary>
+    internal class DesktopDrawingBoard : DrawingBoard
+    {
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        public DesktopDrawingBoard()
+            : base(DrawingBoardType.Desktop)
+        {
+        }
+    }
+}

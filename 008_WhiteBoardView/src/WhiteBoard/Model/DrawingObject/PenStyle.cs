@@ -1,0 +1,14 @@
+namespace WhiteBoard.Model.DrawingObject
+{
+    /// <summary>
+    /// 線種
+    /// </summary>
+    public enum PenStyle
+    {
+        Solid,
+        Dot,
+        Dash,
+        DashDot,
+        DashDotDot,
+    }
+}

@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Reflection;
+
+using WhiteBoard.Model.DrawingObject;
+
+namespace WhiteBoard.Model.Project
+{
+	/// <summary>
+	/// Project file that also carries the page background pictures.
+	/// A ".wbpx" file is a zip archive: the project XML of <see cref="WhiteBoardProject"/> as
+	/// <see cref="PROJECT_ENTRY_NAME"/>, and each custom background picture under the name the XML gives it
+	/// ("bgd_" + file name). Any other extension is saved as the plain project XML (".wbp"). Load reads both forms;
+	/// the pictures are extracted into <see cref="TemporaryDirectoryPath"/>.
+	/// </summary>
+	public class WhiteBoardProject2 : WhiteBoardProject
+	{
+		public const string PROJECT_PACKAGE_FILE_EXTENSION = ".wbpx";
+
+		const string PROJECT_ENTRY_NAME = "WhiteBoardProject.xml";
+
+		const string BACKGROUND_FILE_PREFIX = "bgd_";
+
+		/// <summary>
+		/// Directory the background pictures of a loaded project are extracted to
+		/// (the application's project temporary directory when not set).
+		/// </summary>
+		public string TemporaryDirectoryPath { get; set; }
+
+		public override void Load(string fileName)
+		{
+			try
+			{
+				using (FileStream s = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+				{
+					if (!IsPackage(s))
+					{
+						this.Load(s);
+						return;
+					}
+
+					using (ZipArchive archive = new ZipArchive(s, ZipArchiveMode.Read))
+					{
+						ZipArchiveEntry projectEntry = archive.GetEntry(PROJECT_ENTRY_NAME);
+						if (projectEntry == null)
+						{
+							throw new WhiteBoardProjectException(string.Format("'{0}' not found in the project file.", PROJECT_ENTRY_NAME));
+						}
+
+						string tempDir = this.TemporaryDirectoryPath ?? WhiteBoard.Model.Application.ApplicationModel.ProjectTemporaryDirectoryPath;
+						foreach (ZipArchiveEntry entry in archive.Entries)
+						{
+							string name = Path.GetFileName(entry.FullName);
+							if (!name.StartsWith(BACKGROUND_FILE_PREFIX, StringComparison.OrdinalIgnoreCase)) continue;
+
+							Directory.CreateDirectory(tempDir);
+							using (Stream src = entry.Open())
+							using (FileStream dst = new FileStream(Path.Combine(tempDir, name), FileMode.Create, FileAccess.Write))
+							{
+								src.CopyTo(dst);
+							}
+						}
+
+						using (Stream projectStream = projectEntry.Open())
+						{
+							this.Load(projectStream);
+						}
+					}
+				}
+			}
+			catch (WhiteBoardProjectException)
+			{
+				throw;
+			}
+			catch (Exception ex)
+			{
+				throw new WhiteBoardProjectException(ex.ToString(), MethodBase.GetCurrentMethod(), ex);
+			}
+		}
+
+		public override void Save(string fileName)
+		{
+			if (!string.Equals(Path.GetExtension(fileName), PROJECT_PACKAGE_FILE_EXTENSION, StringComparison.OrdinalIgnoreCase))
+			{
+				base.Save(fileName);
+				return;
+			}
+
+			bool isSucceed = false;
+			try
+			{
+				using (FileStream s = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
+				using (ZipArchive archive = new ZipArchive(s, ZipArchiveMode.Create))
+				{
+					using (Stream projectStream = archive.CreateEntry(PROJECT_ENTRY_NAME).Open())
+					{
+						this.Save(projectStream);
+					}
+
+					var added = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+					foreach (IDrawingBoard board in this.DrawingBoards)
+					{
+						foreach (IDrawingPage page in board.DrawingPages)
+						{
+							if (page.BackgroundType != BackgroundType.CustomPicture || string.IsNullOrEmpty(page.BackgroundFileName)) continue;
+
+							string name = BACKGROUND_FILE_PREFIX + Path.GetFileName(page.BackgroundFileName);
+							if (!added.Add(name)) continue;
+
+							archive.CreateEntryFromFile(page.BackgroundFileName, name);
+						}
+					}
+				}
+				isSucceed = true;
+			}
+			catch (WhiteBoardProjectException)
+			{
+				throw;
+			}
+			catch (Exception ex)
+			{
+				throw new WhiteBoardProjectException(ex.Message, MethodBase.GetCurrentMethod(), ex);
+			}
+			finally
+			{
+				if (!isSucceed)
+				{
+					try
+					{
+						if (File.Exists(fileName))
+						{
+							File.Delete(fileName);
+						}
+					}
+					catch (Exception)
+					{
+						// do nothing
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Whether the stream starts with a zip local file header; the position is left at the start.
+		/// </summary>
+		static bool IsPackage(Stream stream)
+		{
+			byte[] head = new byte[4];
+			int read = stream.Read(head, 0, head.Length);
+			stream.Seek(0, SeekOrigin.Begin);
+			return read == 4 && head[0] == 'P' && head[1] == 'K' && head[2] == 3 && head[3] == 4;
+		}
+	}
+}
