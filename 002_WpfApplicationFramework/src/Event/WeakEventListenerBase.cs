@@ -35,7 +35,7 @@ namespace WpfApplicationFramework.Event
 
 		public bool ReceiveWeakEvent( Type managerType, object sender, EventArgs e )
 		{
-			if( managerType == typeof( WeakEventTriggeredManager< TSource, TEventArgs > ) ||
+			if( managerType == typeof( WeakEventTriggeredManager< TSource, TEventArgs > ) &&
 				_handler != null )
 			{
 				_handler( sender, (TEventArgs)e );

@@ -15,9 +15,9 @@ namespace WpfApplicationFramework.Helper
 		/// <returns>取得した Dispatcher。</returns>
 		public static Dispatcher GetDefaultDispatcher()
 		{
-			if (Application.Current != null)
+			if (System.Windows.Application.Current != null)
 			{
-				return Application.Current.Dispatcher;
+				return System.Windows.Application.Current.Dispatcher;
 			}
 
 			return Dispatcher.CurrentDispatcher;

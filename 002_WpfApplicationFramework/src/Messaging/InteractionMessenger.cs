@@ -74,7 +74,7 @@ namespace WpfApplicationFramework.Messaging {
 				}
 				catch (Exception ex) {
 					System.Diagnostics.Trace.WriteLine(ex.Message, ex.StackTrace);
-					throw ex;
+					throw;
 				}
 			}
 		}
@@ -99,6 +99,41 @@ namespace WpfApplicationFramework.Messaging {
 		public T Raise<T>(ResponsiveInteractionMessage<T> message) {
 			this.Raise((InteractionMessage)message);
 			return message.Response;
+		}
+
+		/// <summary>
+		/// 情報メッセージ (<see cref="Message.InformationMessage"/>) を送ります。
+		/// </summary>
+		public void RaiseInformationMessage(string text) {
+			this.RaiseInformationMessage(text, null, System.Windows.MessageBoxImage.Asterisk);
+		}
+
+		/// <summary>
+		/// 情報メッセージ (<see cref="Message.InformationMessage"/>) を送ります。
+		/// </summary>
+		public void RaiseInformationMessage(string text, string caption, System.Windows.MessageBoxImage image) {
+			this.Raise(new Message.InformationMessage(text, caption, image));
+		}
+
+		/// <summary>
+		/// 確認メッセージ (<see cref="Message.ConfirmationMessage"/>) を送り、選ばれた結果を返します。
+		/// </summary>
+		public System.Windows.MessageBoxResult RaiseConfirmationMessage(string text, string caption, System.Windows.MessageBoxButton button, System.Windows.MessageBoxImage image) {
+			return this.RaiseConfirmationMessage(text, caption, button, image, System.Windows.MessageBoxResult.None);
+		}
+
+		/// <summary>
+		/// 確認メッセージ (<see cref="Message.ConfirmationMessage"/>) を送り、選ばれた結果を返します。
+		/// </summary>
+		public System.Windows.MessageBoxResult RaiseConfirmationMessage(string text, string caption, System.Windows.MessageBoxButton button, System.Windows.MessageBoxImage image, System.Windows.MessageBoxResult defaultResult) {
+			return this.Raise(new Message.ConfirmationMessage(text, caption, button, image, defaultResult));
+		}
+
+		/// <summary>
+		/// ウィンドウを閉じるメッセージ (<see cref="Message.Windows.WindowCloseMessage"/>) を送ります。
+		/// </summary>
+		public void RaiseWindowCloseMessage(bool? dialogResult) {
+			this.Raise(new Message.Windows.WindowCloseMessage(dialogResult));
 		}
 
 		#endregion //メソッド

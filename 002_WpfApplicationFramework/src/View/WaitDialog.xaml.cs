@@ -81,10 +81,10 @@ namespace WpfApplicationFramework.View
             else if (PositionOffset != null && WindowStartupLocation == WindowStartupLocation.CenterOwner && (Owner != null))
             {
                 WindowStartupLocation = WindowStartupLocation.Manual;
-                // Example: an owner 1000 wide, a dialog 400 wide and an offset X of 20 give Left =
-                // 300 + 20 = 320.
-                Left = (Owner.ActualWidth - ActualWidth) / 2 + PositionOffset.Value.X;
-                Top = (Owner.ActualHeight - ActualHeight) / 2 + PositionOffset.Value.Y;
+                // Example: an owner at Left 100, 1000 wide, a dialog 400 wide and an offset X of 20
+                // give Left = 100 + 300 + 20 = 420.
+                Left = Owner.Left + (Owner.ActualWidth - ActualWidth) / 2 + PositionOffset.Value.X;
+                Top = Owner.Top + (Owner.ActualHeight - ActualHeight) / 2 + PositionOffset.Value.Y;
             }
 
             IntPtr windowHandle = new WindowInteropHelper(this).Handle;

@@ -15,7 +15,6 @@ namespace WpfApplicationFramework.Xml
 	using WFS = System.Windows.FontStyle;
 	using WFSS = System.Windows.FontStyles;
 	using WI32R = System.Windows.Int32Rect;
-	using WMF = System.Windows.Media.MatrixTypeFlags;
 	using WPX = System.Windows.Media.PixelFormat;
 	using WP = System.Windows.Point;
 	using WR = System.Windows.Rect;

@@ -208,7 +208,7 @@ namespace WpfApplicationFramework.Application
 			if (e != null)
 			{
 				var message = string.Format("An unhandled exception occurred, and the application is terminating.\n\n{0}", e.Message);
-				MessageBox.Show(message, "Exception", MessageBoxButton.OK, MessageBoxImage.Error);
+				System.Windows.MessageBox.Show(message, "Exception", MessageBoxButton.OK, MessageBoxImage.Error);
 				// Ends the process immediately with exit code 1.
 				Environment.Exit(1);
 			}

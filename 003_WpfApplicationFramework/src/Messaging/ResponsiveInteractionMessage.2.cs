@@ -43,7 +43,8 @@ namespace WpfApplicationFramework.Messaging
         {
             get
             {
-                return (T2)Responses[1];
+                object res = Responses[1];
+                return (res is T2) ? (T2)res : default(T2);
             }
             set
             {

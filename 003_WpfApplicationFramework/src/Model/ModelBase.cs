@@ -5,7 +5,6 @@ using System.Reflection;
 using System.ComponentModel;
 using WpfApplicationFramework.Service;
 using WpfApplicationFramework.Service.Application;
-using WpfApplicationFramework.Service.Media;
 using WpfApplicationFramework.Helper;
 
 namespace WpfApplicationFramework.Model

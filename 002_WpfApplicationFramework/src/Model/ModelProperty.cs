@@ -1,0 +1,75 @@
+/*
+ * A property of a model, read and written through its accessor; kept by ModelPropertyCollection
+ * under Name (the property's own name unless another is given).
+ */
+using System;
+using System.Reflection;
+
+namespace WpfApplicationFramework.Model
+{
+	public class ModelProperty
+	{
+		readonly IPropertyAccessor _accessor;
+
+		internal ModelProperty( IModel owner, PropertyInfo propInfo )
+			: this( owner, propInfo, null )
+		{
+		}
+
+		internal ModelProperty( IModel owner, PropertyInfo propInfo, string name )
+		{
+			Owner = owner;
+			Name = string.IsNullOrEmpty( name ) ? propInfo.Name : name;
+			ActualName = propInfo.Name;
+
+			ComponentType = propInfo.DeclaringType;
+			PropertyType = propInfo.PropertyType;
+
+			_accessor = PropertyAccessorFactory.CreateAccessor( propInfo );
+		}
+
+		public IModel Owner { get; private set; }
+
+		public string Name { get; private set; }
+
+		public string ActualName { get; private set; }
+
+		public object Value
+		{
+			get
+			{
+				lock( _accessor )
+				{
+					if( !_accessor.HasGetAccessor )
+					{
+						throw new NotSupportedException( "Get accessor is null." );
+					}
+
+					return _accessor.GetValue( Owner );
+				}
+			}
+
+			set
+			{
+				lock( _accessor )
+				{
+					if( !_accessor.HasSetAccessor )
+					{
+						throw new NotSupportedException( "Set accessor is null." );
+					}
+
+					_accessor.SetValue( Owner, value );
+				}
+			}
+		}
+
+		public bool IsReadOnly
+		{
+			get { return !_accessor.HasSetAccessor; }
+		}
+
+		public Type ComponentType { get; private set; }
+
+		public Type PropertyType { get; private set; }
+	}
+}
