@@ -1,5 +1,4 @@
 using System;
-using WhiteBoard.Framework.Utility;
 
 namespace WhiteBoard.Model.Service.Input
 {

@@ -29,7 +29,7 @@ namespace WhiteBoard.Model.Service.Input
         {
             // Each X/Y float pair in the native event becomes one PointF. Every other value is
             // copied as it is, except dwTimestamp, which is cast to int.
-            EventType = ev.nEventType;
+            EventType = (ManipulationEventType)ev.nEventType;
             WindowHandle = ev.hWnd;
             Location = new PointF(ev.fX, ev.fY);
             TranslationDelta = new PointF(ev.fTranslationDeltaX, ev.fTranslationDeltaY);

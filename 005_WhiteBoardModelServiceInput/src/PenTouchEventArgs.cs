@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Media;
-using WhiteBoard.Framework.Utility;
 
 namespace WhiteBoard.Model.Service.Input
 {

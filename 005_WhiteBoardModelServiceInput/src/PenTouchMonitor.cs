@@ -303,11 +303,13 @@ namespace WhiteBoard.Model.Service.Input
                     // them are created.
                     InputMonitorWrapper.RawInput_StartMonitoring();
 
-                    // Multi-touch monitoring and its two polling threads exist only on Windows 7
-                    // or later; on earlier systems only the raw input and wheel threads run.
+                    // Multi-touch and gesture monitoring and their three polling threads exist
+                    // only on Windows 7 or later; on earlier systems only the raw input and wheel
+                    // threads run.
                     if (OperatingSystemExtensions.IsWindows7orLater(Environment.OSVersion))
                     {
                         InputMonitorWrapper.MultiTouch_StartMonitoring();
+                        InputMonitorWrapper.Gesture_StartMonitoring();
                     }
 
                     // Resets the shared stop flag, which a previous StopMonitoring left true;
@@ -324,6 +326,7 @@ namespace WhiteBoard.Model.Service.Input
                     {
                         this._monitorThreads.Add(new System.Threading.Thread(this.MultiTouchMonitorThread));
                         this._monitorThreads.Add(new System.Threading.Thread(this.ManipulateMonitorThread));
+                        this._monitorThreads.Add(new System.Threading.Thread(this.GestureMonitorThread));
                     }
 
                     // These are foreground threads because IsBackground is never set, so they keep
@@ -398,6 +401,8 @@ namespace WhiteBoard.Model.Service.Input
                     InputMonitorWrapper.RawInput_StopMonitoring();
 
                     InputMonitorWrapper.MultiTouch_StopMonitoring();
+
+                    InputMonitorWrapper.Gesture_StopMonitoring();
 
                     if (_hook != null)
                     {

@@ -61,7 +61,7 @@ namespace WhiteBoard.View
             foreach (CheckTouchInfo info in _touchLastInfo.Values)
             {
                 if (info.PenID != e.PenID
-                    && info.EventType != PenTouchEventType.Up)
+                    && info.EventType != PenTouchEventType.TouchUp)
                 {
                     otherPenDown = true;
                     break;
@@ -83,15 +83,15 @@ namespace WhiteBoard.View
             lock (lockObj)
             {
                 Dictionary<PenID, CheckTouchInfo> targetDict = null;
-                if (e.EventType == PenTouchEventType.Down)
+                if (e.EventType == PenTouchEventType.TouchDown)
                 {
                     targetDict = _touchDownInfo;
                 }
-                else if (e.EventType == PenTouchEventType.Up)
+                else if (e.EventType == PenTouchEventType.TouchUp)
                 {
                     targetDict = _touchUpInfo;
                 }
-                else if (e.EventType == PenTouchEventType.Move)
+                else if (e.EventType == PenTouchEventType.TouchMove)
                 {
                     targetDict = _touchMoveInfo;
                 }
@@ -149,15 +149,15 @@ namespace WhiteBoard.View
             lock (lockObj)
             {
                 Dictionary<PenID, CheckTouchInfo> targetDict = null;
-                if (e.EventType == PenTouchEventType.Down)
+                if (e.EventType == PenTouchEventType.TouchDown)
                 {
                     targetDict = _touchDownInfo;
                 }
-                else if (e.EventType == PenTouchEventType.Up)
+                else if (e.EventType == PenTouchEventType.TouchUp)
                 {
                     targetDict = _touchUpInfo;
                 }
-                else if (e.EventType == PenTouchEventType.Move)
+                else if (e.EventType == PenTouchEventType.TouchMove)
                 {
                     targetDict = _touchMoveInfo;
                 }
@@ -166,7 +166,7 @@ namespace WhiteBoard.View
                     return true;
                 }
 
-                if (e.PenID.Type == PenIDType.Pen&& e.EventType == PenTouchEventType.Move)
+                if (e.PenID.Type == PenIDType.Pen&& e.EventType == PenTouchEventType.TouchMove)
                 {
                     if (_penMoveList.Count >= 32)
                     {

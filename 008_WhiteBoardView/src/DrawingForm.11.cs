@@ -740,7 +740,7 @@ namespace WhiteBoard.View
 
             private PenInfo CreatePenInfo()
             {
-                return new PenInfo(new PenID(PenIDType.Two, -1));
+                return new PenInfo(new PenID(PenIDType.Touch, -1));
             }
 
             #endregion

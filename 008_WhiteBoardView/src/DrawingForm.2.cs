@@ -600,7 +600,7 @@ namespace WhiteBoard.View
 					WpfApplicationFramework.View.CommandParameterCollection paramaters = new WpfApplicationFramework.View.CommandParameterCollection();
 					foreach (var item in mainWindowVM.Pens)
 					{
-						if (item.PenType == PenType.Pen)
+						if (item.PenType == PenType.Normal)
 						{
 							paramaters.Add(item.Id);
 							break;

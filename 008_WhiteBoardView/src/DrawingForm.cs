@@ -688,6 +688,7 @@ namespace WhiteBoard.View
                     // line, is registered with true.
                     penTouchMonitor.RegsterTouchWindow(new WpfApplicationFramework.View.Helper.Win32Window(_mainWindow), false);
                     penTouchMonitor.RegsterTouchWindow(new WpfApplicationFramework.View.Helper.Win32Window(this.Handle), true);
+                    penTouchMonitor.RegsterGestureWindow(new WpfApplicationFramework.View.Helper.Win32Window(this.Handle), WhiteBoard.Model.Service.Input.GestureType.Zoom | WhiteBoard.Model.Service.Input.GestureType.Pan | WhiteBoard.Model.Service.Input.GestureType.Rotate);
                 }
                 {
                     {
@@ -838,6 +839,7 @@ namespace WhiteBoard.View
             {
                 penTouchMonitor.UnregsterTouchWindow(new WpfApplicationFramework.View.Helper.Win32Window(_mainWindow));
                 penTouchMonitor.UnregsterTouchWindow(new WpfApplicationFramework.View.Helper.Win32Window(this.Handle));
+                penTouchMonitor.UnregsterGestureWindow(new WpfApplicationFramework.View.Helper.Win32Window(this.Handle));
             }
 
             // メインウィンドウViewModelの取得

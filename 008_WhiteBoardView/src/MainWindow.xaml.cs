@@ -1196,11 +1196,11 @@ namespace WhiteBoard.View
 			}
 			if (WhiteBoard.Properties.Settings.Default.EnableUnknownDeviceMouseInput)
 			{
-				flags |= PenTouchMonitorFlags.UnknownDeviceMouseInput;
+				flags |= PenTouchMonitorFlags.EnableUnknownDeviceMouseInput;
 			}
 			else
 			{
-				flags &= ~PenTouchMonitorFlags.UnknownDeviceMouseInput;
+				flags &= ~PenTouchMonitorFlags.EnableUnknownDeviceMouseInput;
 			}
 			monitor.SetFlags(flags);
 
@@ -1396,7 +1396,7 @@ namespace WhiteBoard.View
 			}
 
 			penInfo.CanUsePenSetting = (e.PenType != null);
-			penInfo.CanUsePenPressure = (e.PenGeneration == PenGeneration.Gen2 && e.IsRemotePen == false);
+			penInfo.CanUsePenPressure = (e.PenGeneration == PenGeneration.PB2 && e.IsRemotePen == false);
 
 			var winPos = e.Location.ToWindowsPoint();
 			if (_magnifierDlg != null && _magnifierDlg.InRange(winPos))
@@ -1778,7 +1778,7 @@ namespace WhiteBoard.View
 			PenInfo penInfo = vm.Pens.GetPen(e);
 			penInfo.IsRemote = e.IsRemotePen == true;
 			penInfo.CanUsePenSetting = (e.PenType != null);
-			penInfo.CanUsePenPressure = (e.PenGeneration == PenGeneration.Gen2 && e.IsRemotePen == false);
+			penInfo.CanUsePenPressure = (e.PenGeneration == PenGeneration.PB2 && e.IsRemotePen == false);
 
 			vm.DialogDisplayPosition = new Point(e.Location.X, e.Location.Y);
 			if (this.PageThumbPanel.IsVisible)
@@ -1957,7 +1957,7 @@ namespace WhiteBoard.View
 			}
 
 			penInfo.CanUsePenSetting = (e.PenType != null);
-			penInfo.CanUsePenPressure = (e.PenGeneration == PenGeneration.Gen2 && e.IsRemotePen == false);
+			penInfo.CanUsePenPressure = (e.PenGeneration == PenGeneration.PB2 && e.IsRemotePen == false);
 
 			if (this.PageThumbPanel.IsVisible)
 			{
@@ -2201,7 +2201,7 @@ namespace WhiteBoard.View
 					if (e.IsRemotePen != true)
 					{
 						// 書き込みペン
-						if (e.PenGeneration == null || e.PenGeneration.Value == PenGeneration.Gen1)
+						if (e.PenGeneration == null || e.PenGeneration.Value == PenGeneration.PB1)
 						{
 							vm.PenButton3Extension = PenButtonExtensionType.ColorSetting;
 						}

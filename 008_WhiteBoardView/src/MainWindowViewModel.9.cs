@@ -131,13 +131,13 @@ namespace WhiteBoard.View
 
                 if (SettingModel.UserProperties.Gesture.IsEnabled)
                 {
-                    flags |= PenTouchMonitorFlags.AutoSelectCommandGesture;
-                    flags &= ~PenTouchMonitorFlags.DisableCommandGesture;
+                    flags |= PenTouchMonitorFlags.GestureEnabled;
+                    flags &= ~PenTouchMonitorFlags.GestureDisabled;
                 }
                 else
                 {
-                    flags &= ~PenTouchMonitorFlags.AutoSelectCommandGesture;
-                    flags |= PenTouchMonitorFlags.DisableCommandGesture;
+                    flags &= ~PenTouchMonitorFlags.GestureEnabled;
+                    flags |= PenTouchMonitorFlags.GestureDisabled;
                 }
                 measure.SetFlags(flags);
             }

@@ -432,7 +432,7 @@ namespace WhiteBoard.View
             var inRangeLeftMenu = this.InRangeLeftMenu(pos);
             var inRangeRightMenu = this.InRangeRightMenu(pos);
 
-            if (e.PenID.Type == PenIDType.Tukkomi)
+            if (e.PenID.Type == PenIDType.Mouse)
             {
                 SetMouseOver(ThumbListOpenButtonL, pos, e.PenID, inRangeLeftMenu);
                 SetMouseOver(ThumbListOpenButtonR, pos, e.PenID, inRangeRightMenu);
@@ -462,7 +462,7 @@ namespace WhiteBoard.View
             ReleasePressed(CloseLeftButton, e.PenID);
             ReleasePressed(CloseRightButton, e.PenID);
 
-            if (e.PenID.Type == PenIDType.Tukkomi)
+            if (e.PenID.Type == PenIDType.Mouse)
             {
                 ThumbListOpenButtonL.SetMouseOver(false, e.PenID);
                 ThumbListOpenButtonR.SetMouseOver(false, e.PenID);

@@ -478,7 +478,7 @@ namespace WhiteBoard.View.Dialog
             foreach (var item in buttons)
             {
                 item.RemoveButtonPressedPenId(e.PenID);
-                if (e.PenID.Type == PenIDType.TOUCH)
+                if (e.PenID.Type == PenIDType.Touch)
                 {
                     item.RemoveMouseOverPenId(e.PenID);
                 }
@@ -647,7 +647,7 @@ namespace WhiteBoard.View.Dialog
 
         private void ScreenRecorderButton_Click(object sender, RoutedEventArgs e)
         {
-            if (ScreenRecorderButton.PushPenId.Type == PenIDType.MOUSE) return;
+            if (ScreenRecorderButton.PushPenId.Type == PenIDType.Mouse) return;
             var resolution = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
             var filePath = SetRecorder(new System.Drawing.Size(resolution.Width, resolution.Height));
             _recorder.SetRecordingScreen(1, null);
@@ -662,7 +662,7 @@ namespace WhiteBoard.View.Dialog
 
         private void WindowRecorderButton_Click(object sender, RoutedEventArgs e)
         {
-            if (WindowRecorderButton.PushPenId.Type == PenIDType.MOUSE) return;
+            if (WindowRecorderButton.PushPenId.Type == PenIDType.Mouse) return;
             var window = this.Owner as MainWindow;
             if (window != null && this.Visibility == System.Windows.Visibility.Visible)
             {
@@ -725,7 +725,7 @@ namespace WhiteBoard.View.Dialog
 
         private void RegionRecorderButton_Click(object sender, RoutedEventArgs e)
         {
-            if (RegionRecorderButton.PushPenId.Type == PenIDType.MOUSE) return;
+            if (RegionRecorderButton.PushPenId.Type == PenIDType.Mouse) return;
             var window = this.Owner as MainWindow;
             if (window != null && this.Visibility == System.Windows.Visibility.Visible)
             {

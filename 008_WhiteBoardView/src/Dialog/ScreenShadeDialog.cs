@@ -436,7 +436,7 @@ namespace WhiteBoard.View.Dialog {
         private bool OnTouchUp(PenInfo penInfo, WhiteBoard.Model.Service.Input.PenTouchEventArgs e) {
             foreach (var button in _buttons) {
                 button.RemoveButtonPressedPenId(e.PenID);
-                if (e.PenID.Type == WhiteBoard.Model.Service.Input.PenIDType.Normal)
+                if (e.PenID.Type == WhiteBoard.Model.Service.Input.PenIDType.Mouse)
                     button.RemoveMouseOverPenId(e.PenID);
             }
 

@@ -402,7 +402,7 @@ namespace WhiteBoard.View.Dialog {
 			foreach (var button in buttons) {
 				button.RemoveButtonPressedPenId(e.PenID);
 
-				if (e.PenID.Type == PenIDType.MOUSE) {
+				if (e.PenID.Type == PenIDType.Mouse) {
 					button.RemoveMouseOverPenId(e.PenID);
 				}
 			}

@@ -357,7 +357,7 @@ namespace WhiteBoard.View.Menu
 			// ボタンを押して離した場合は必ず前回の保持値を削除する
 			if( _touchDownButtonDict.ContainsKey(pen.Id) && !e.ObjectSelectSwitch )
 			{
-				if( e.PenGeneration != PenGeneration.G5Pen0 || !e.Switch1 )
+				if( e.PenGeneration != PenGeneration.PB1 || !e.Switch1 )
 				{
 					_touchDownButtonDict.Remove( pen.Id );
 				}
