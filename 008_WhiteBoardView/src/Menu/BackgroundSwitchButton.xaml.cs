@@ -6,7 +6,6 @@ namespace WhiteBoard.View.Menu
     using System.Windows.Media;
     using View = WpfApplicationFramework.View;
     using WhiteBoard.Model.Settings;
-    using WhiteBoard.View.Resource.Image.Menu;
     using WhiteBoard.Model.Service.Input;
 
     /// <summary>
@@ -30,7 +29,7 @@ namespace WhiteBoard.View.Menu
 
         public static readonly DependencyProperty MasterBgColorProperty
             = DependencyProperty.Register("MasterBgColor", typeof(Color), typeof(BackgroundSwitchButton),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(Colors.Transparent));
 
         public static readonly DependencyProperty MasterBgTemplateNumberProperty
             = DependencyProperty.Register("MasterBgTemplateNumber", typeof(Int32), typeof(BackgroundSwitchButton),
