@@ -2,8 +2,8 @@
  * WhiteBoard.Mail.exe, started by MailManager from the program's folder. "-check" logs on to
  * Simple MAPI and off again: exit code 0 when a mail client answers. A file path opens the mail
  * client's compose window with that file attached: the exit code is the MAPI status (0 = success).
- * The MAPI code is MailManager's own, taken from the program's assembly in the same folder, so the
- * compose window belongs to this process and the program does not wait for it.
+ * The MAPI code is MailManager's own, taken from the program's assembly in the same folder. It runs
+ * here, in a 32-bit process of its own, so the compose window does not hold up the program.
  */
 using System;
 using System.IO;
