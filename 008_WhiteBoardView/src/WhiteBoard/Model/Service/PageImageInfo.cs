@@ -96,7 +96,7 @@ namespace WhiteBoard.Model.Service
                 if (bitmap != null)
                 {
                     //ファイルパスを設定
-                    var tmpPath = new StringBuilder();
+                    var tmpPath = new StringBuilder(260);
                     WhiteBoard.Model.Utility.PInvokeUtil.SHGetFolderPath(IntPtr.Zero, Model.Utility.PInvokeUtil.SpecialFolderCSIDL.CSIDL_COMMON_DOCUMENTS, IntPtr.Zero, 0, tmpPath);
                     string appDocument = tmpPath.ToString();
                     string tmpFileName;

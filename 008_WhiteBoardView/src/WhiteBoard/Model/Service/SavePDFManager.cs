@@ -161,7 +161,7 @@ namespace WhiteBoard.Model.Service
                 }
 
 
-                StringBuilder pathBuild = new StringBuilder();
+                StringBuilder pathBuild = new StringBuilder(260);
                 // The temporary file goes in the shared Documents folder, found through
                 // CSIDL_COMMON_DOCUMENTS; the folder is created if it is missing.
                 PInvokeUtil.SHGetFolderPath(IntPtr.Zero, PInvokeUtil.SpecialFolderCSIDL.CSIDL_COMMON_DOCUMENTS, IntPtr.Zero, 0, pathBuild);
