@@ -53,12 +53,17 @@ EXPORT int WINAPI IsRunningScreenSaver(void)
 }
 
 /*
- * Keeps the screen saver from starting by resetting the display idle timer, as user input
- * does (pen and touch input from the device does not). 0 on success, 1 on failure.
+ * Keeps the screen saver from starting: pen and touch input read from the device does not count
+ * as user input, so a mouse move of zero pixels is sent, which restarts the idle time.
+ * 0 on success, 1 on failure.
  */
 EXPORT int WINAPI CancelScreenSaver(void)
 {
-    return SetThreadExecutionState(ES_DISPLAY_REQUIRED) != 0 ? 0 : 1;
+    INPUT input;
+    ZeroMemory(&input, sizeof(input));
+    input.type = INPUT_MOUSE;
+    input.mi.dwFlags = MOUSEEVENTF_MOVE;
+    return SendInput(1, &input, sizeof(input)) == 1 ? 0 : 1;
 }
 
 /*
