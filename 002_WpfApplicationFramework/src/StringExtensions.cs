@@ -10,6 +10,14 @@ namespace WpfApplicationFramework
     public static class StringExtensions
     {
         /// <summary>
+        /// 書式文字列 (<see cref="string.Format(string, object[])"/>) に引数を当てはめます。
+        /// </summary>
+        public static string AsFormat(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
+        /// <summary>
         /// 文字列が null または空白で構成されているかどうかを示す値を返します。
         /// 例：　
         /// string str1 = null;

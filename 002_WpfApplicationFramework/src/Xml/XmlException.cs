@@ -19,6 +19,10 @@ public class XmlException : FrameworkException
     public XmlException(Exception innerException, string msg) : base(msg, innerException)
     {
     }
+    public XmlException(string msg, System.Reflection.MethodBase methodBase, Exception innerException) :
+        base(msg, methodBase, innerException)
+    {
+    }
 
     public XmlException(Exception innerException, string format, params object[] args) :
         base(string.Format(format, args), innerException)

@@ -55,5 +55,79 @@ namespace WpfApplicationFramework.Xml
                 throw new XmlException(e.Message, MethodBase.GetCurrentMethod(), e);
             }
         }
+
+        /// <summary>
+        /// Adds an attribute with the given value to the element.
+        /// </summary>
+        public static XmlAttribute AddAttribute(this XmlElement element, XmlDocument document, string name, string value)
+        {
+            if (document == null)
+                document = element.OwnerDocument;
+            var attribute = document.CreateAttribute(name);
+            attribute.Value = value;
+            element.Attributes.Append(attribute);
+            return attribute;
+        }
+
+        /// <summary>
+        /// Adds a child element to the element and returns it.
+        /// </summary>
+        public static XmlElement AddChildElement(this XmlElement element, XmlDocument document, string name)
+        {
+            return AddChildElement(element, document, name, null);
+        }
+
+        /// <summary>
+        /// Adds a child element holding the given text to the element and returns it.
+        /// </summary>
+        public static XmlElement AddChildElement(this XmlElement element, XmlDocument document, string name, string innerText)
+        {
+            if (document == null)
+                document = element.OwnerDocument;
+            var child = document.CreateElement(name);
+            element.AppendChild(child);
+            if (innerText != null)
+                child.AppendChild(document.CreateTextNode(innerText));
+            return child;
+        }
+
+        /// <summary>
+        /// Gets the first child element with the given name (ignoring case); throws an
+        /// <see cref="XmlException"/> when there is none.
+        /// </summary>
+        public static XmlElement GetChildElement(this XmlElement element, string name)
+        {
+            return GetChildElement(element, name, true);
+        }
+
+        /// <summary>
+        /// Gets the first child element with the given name (ignoring case); when there is none,
+        /// throws an <see cref="XmlException"/> if throwException is set, else returns null.
+        /// </summary>
+        public static XmlElement GetChildElement(this XmlElement element, string name, bool throwException)
+        {
+            foreach (XmlNode item in element.ChildNodes)
+            {
+                if (item.NodeType == XmlNodeType.Element && string.Compare(item.Name, name, true) == 0)
+                    return (XmlElement)item;
+            }
+            if (throwException)
+                throw new XmlException(string.Format("<{0}> node not found.", name));
+            return null;
+        }
+
+        /// <summary>
+        /// Gets the child elements with the given name (ignoring case), in document order.
+        /// </summary>
+        public static List<XmlElement> GetChildElements(this XmlElement element, string name)
+        {
+            var elements = new List<XmlElement>();
+            foreach (XmlNode item in element.ChildNodes)
+            {
+                if (item.NodeType == XmlNodeType.Element && string.Compare(item.Name, name, true) == 0)
+                    elements.Add((XmlElement)item);
+            }
+            return elements;
+        }
     }
 }
