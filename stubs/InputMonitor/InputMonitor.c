@@ -89,7 +89,7 @@ static int32_t screen_orientation;
 static int32_t multitouch_flags;
 static int32_t cursor_x, cursor_y;
 
-/* Cursor position after the last mouse event fed in; read by the user32 stand-in (user32.c). */
+/* Cursor position after the last mouse event fed in; read by GetCursorPos (win32.c). */
 void InputMonitorStub_GetCursor(int32_t *x, int32_t *y)
 {
 	pthread_mutex_lock(&state_lock);

@@ -1,13 +1,17 @@
 /*
- * Stand-in for the few user32.dll calls on the input service's path (005 RawInputUtil.cs and
- * PenTouchMonitor.cs, and the framework's Win32HookHelper that the monitor installs) off Windows;
- * the .dll.config files beside those assemblies map the calls to this library. No raw input
- * device is attached: the device list is empty and a device handle has no name or info. The
- * cursor is where the last mouse event fed to the InputMonitor stand-in put it. There is no
- * Windows message loop, so an installed hook is only a handle that is never called.
+ * Stand-in for the few Windows calls on the input service's path off Windows: user32.dll's raw
+ * input device queries and cursor position (005 RawInputUtil.cs and PenTouchMonitor.cs), and the
+ * call-window hook the monitor installs through the framework's Win32HookHelper (user32 hook
+ * functions, kernel32 GetCurrentThreadId). The .dll.config files beside those two assemblies map
+ * just these calls to this library. No raw input device is attached: the device list is empty and
+ * a device handle has no name or info. The cursor is where the last mouse event fed to the
+ * InputMonitor stand-in put it. There is no Windows message loop, so an installed hook is only a
+ * handle that is never called.
  */
 #include <stdint.h>
 #include <stddef.h>
+#include <unistd.h>
+#include <sys/syscall.h>
 
 #define RIDI_DEVICENAME 0x20000007u
 
@@ -56,4 +60,9 @@ int32_t UnhookWindowsHookEx(void *hhk)
 intptr_t CallNextHookEx(void *hhk, int32_t nCode, intptr_t wParam, intptr_t lParam)
 {
 	return 0;
+}
+
+uint32_t GetCurrentThreadId(void)
+{
+	return (uint32_t)syscall(SYS_gettid);
 }
