@@ -17,6 +17,8 @@ namespace WhiteBoard.View.Dialog
     using WpfApplicationFramework.Service;
     using WpfApplicationFramework.View;
     using WpfApplicationFramework.View.Helper;
+    using VisualTreeHelper = System.Windows.Media.VisualTreeHelper;
+    using MessageBox = WhiteBoard.View.MessageBox;
     using WpfApplicationFramework.View.Utility;
 
     /// <summary>

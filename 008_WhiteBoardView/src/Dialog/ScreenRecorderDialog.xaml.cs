@@ -16,6 +16,7 @@ using WpfApplicationFramework.Helper;
 using WpfApplicationFramework.Service;
 using WpfApplicationFramework.View;
 using WpfApplicationFramework.View.Helper;
+using VisualTreeHelper = System.Windows.Media.VisualTreeHelper;
 using WpfApplicationFramework.View.Utility;
 using WhiteBoard.View.Resource.String;
 using WhiteBoard.View.Utility;

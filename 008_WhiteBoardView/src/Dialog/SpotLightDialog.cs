@@ -11,6 +11,7 @@ using WpfApplicationFramework;
 using WpfApplicationFramework.Service;
 using WpfApplicationFramework.View;
 using WpfApplicationFramework.View.Helper;
+using VisualTreeHelper = System.Windows.Media.VisualTreeHelper;
 using WpfApplicationFramework.View.Utility;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;

@@ -27,6 +27,7 @@ using WpfApplicationFramework.Messaging.Actions.IO;
 using WpfApplicationFramework.Service;
 using WpfApplicationFramework.View;
 using WpfApplicationFramework.View.Helper;
+using VisualTreeHelper = System.Windows.Media.VisualTreeHelper;
 
 namespace WhiteBoard.View.Menu
 {
