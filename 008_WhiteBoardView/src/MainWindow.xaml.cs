@@ -8,6 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Interactivity;
+using TriggerActionCollection = System.Windows.Interactivity.TriggerActionCollection;
 using System.Windows.Media;
 using System.Windows.Interop;
 using System.Windows.Threading;
