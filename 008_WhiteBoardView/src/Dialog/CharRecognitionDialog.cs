@@ -107,6 +107,7 @@ namespace WhiteBoard.View.Dialog
 			{
 				SelectedText = selected.ToString();
 			}
+			DialogResult = true;
 		}
 
 		private void CancelButton_Click(object sender, RoutedEventArgs e)

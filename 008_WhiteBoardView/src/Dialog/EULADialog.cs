@@ -71,6 +71,14 @@ namespace WhiteBoard.View.Dialog
       }
     }
 
+    /// <summary>
+    /// 同意して起動を続ける
+    /// </summary>
+    private void AgreeButton_Click(object sender, RoutedEventArgs e)
+    {
+      this.DialogResult = true;
+    }
+
     bool _isFirstRender = true;
     protected override void OnRender(System.Windows.Media.DrawingContext drawingContext)
     {

@@ -36,7 +36,7 @@ namespace WhiteBoard.View.Menu
 			{
 				if (CheckTouchManager.Instance.IsOtherPenDown(e))
 				{
-					Button btn = null;
+					MenuButtonBase btn = null;
 
 					if (this.SubMenuType == SubMenuType.File)
 					{
@@ -100,7 +100,7 @@ namespace WhiteBoard.View.Menu
 							(this.ParentMenu as DrawingSubMenuPanel).CloseSubMenu();
 						}
 						//コマンドの呼び出し	
-						btn.Command.Execute(null);
+						btn.ExecuteCommand(e.PenID);
 					}
 				}
 			}

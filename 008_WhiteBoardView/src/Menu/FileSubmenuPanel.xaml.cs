@@ -63,16 +63,16 @@ namespace WhiteBoard.View.Menu
             }
         }
 
-        public System.Windows.Controls.Button GetHitButton(PenTouchEventArgs e)
+        public MenuButtonBase GetHitButton(PenTouchEventArgs e)
         {
-            System.Windows.Controls.Button ret = null;
+            MenuButtonBase ret = null;
             try{
                 var loc = this.PointFromScreen(new System.Windows.Point(e.Location.X, e.Location.Y));
                 foreach (var ctrl in this.stackPanel.Children)
                 {
-                    if (ctrl.GetType() == typeof(System.Windows.Controls.Button))
+                    if (ctrl is MenuButtonBase)
                     {
-                        var btn = ctrl as System.Windows.Controls.Button;
+                        var btn = ctrl as MenuButtonBase;
                         var _pos = btn.TranslatePoint(new System.Windows.Point(0, 0), this);
                         var rect = new Rect(_pos.X, _pos.Y, btn.ActualWidth, btn.ActualHeight);
                         if (rect.Contains(loc))

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Utility;
@@ -65,9 +66,9 @@ namespace WhiteBoard.View.Menu
         /// <summary>
         /// ペンタッチの位置からボタンへのヒットテスト
         /// </summary>
-        public Button GetHitButton(PenTouchEventArgs e)
+        public MenuButtonBase GetHitButton(PenTouchEventArgs e)
         {
-            Button hitButton = null;
+            MenuButtonBase hitButton = null;
 
             try
             {
@@ -76,9 +77,11 @@ namespace WhiteBoard.View.Menu
 
                 foreach (UIElement child in itemsHostPanel.Children)
                 {
-                    if (child.GetType() == typeof(Button))
+                    // each item's button sits in the ContentPresenter the ItemsControl made for it
+                    var item = (VisualTreeHelper.GetChildrenCount(child) > 0) ? VisualTreeHelper.GetChild(child, 0) : null;
+                    if (item is MenuButtonBase)
                     {
-                        var button = child as Button;
+                        var button = item as MenuButtonBase;
                         var buttonPos = button.TranslatePoint(new Point(0, 0), this);
                         var rect = new Rect(buttonPos.X,buttonPos.Y,button.ActualWidth,button.ActualHeight);
 

@@ -28,9 +28,9 @@ namespace WhiteBoard.View.Menu
             return new MenuButtonBase[] { JpegSaveButton, PngSaveButton, BmpSaveButton };
         }
 
-        public Button GetHitButton(PenTouchEventArgs e)
+        public MenuButtonBase GetHitButton(PenTouchEventArgs e)
         {
-            Button hitButton = null;
+            MenuButtonBase hitButton = null;
 
             try
             {
@@ -39,11 +39,9 @@ namespace WhiteBoard.View.Menu
                 Point drawingPoint = PointFromScreen(new Point(e.Location.X, e.Location.Y));
                 foreach (UIElement element in stackPanel.Children)
                 {
-                    // The exact type comparison skips any child whose runtime type is a subclass
-                    // of Button rather than Button itself.
-                    if (element.GetType() == typeof(Button))
+                    if (element is MenuButtonBase)
                     {
-                        Button hit = element as Button;
+                        MenuButtonBase hit = element as MenuButtonBase;
                         // The button's top-left corner is translated into panel space so its
                         // rectangle and the input point share one coordinate system.
                         Point btnPos = hit.TranslatePoint(new Point(0, 0), this);

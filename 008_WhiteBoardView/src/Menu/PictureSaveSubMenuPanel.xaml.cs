@@ -40,9 +40,9 @@ namespace WhiteBoard.View.Menu
         /// サブメニューパネル上にある当たり判定のあるボタンを返す。
         /// </summary>
         /// <returns>該当するボタン</returns>
-        public System.Windows.Controls.Button GetHitButton(PenTouchEventArgs e)
+        public MenuButtonBase GetHitButton(PenTouchEventArgs e)
         {
-            System.Windows.Controls.Button hitButton = null;
+            MenuButtonBase hitButton = null;
             try
             {
                 Point pressPoint = PointFromScreen(
@@ -50,10 +50,10 @@ namespace WhiteBoard.View.Menu
                 
                 foreach (UIElement item in stackPanel.Children)
                 {
-                    if (item.GetType() == typeof(System.Windows.Controls.Button))
+                    if (item is MenuButtonBase)
                     {
-                        System.Windows.Controls.Button button
-                            = item as System.Windows.Controls.Button;
+                        MenuButtonBase button
+                            = item as MenuButtonBase;
                         Point buttonLocationPoint = button.TranslatePoint(new Point(0, 0), this);
                         var buttonRect = new Rect(buttonLocationPoint.X,
                                                     buttonLocationPoint.Y,

@@ -38,9 +38,9 @@ namespace WhiteBoard.View.Menu
         /// </summary>
         /// <param name="e">位置情報</param>
         /// <returns>メニューボタンを取得します。見つからない場合は null を返します。</returns>
-        public System.Windows.Controls.Button GetHitButton(PenTouchEventArgs e)
+        public MenuButtonBase GetHitButton(PenTouchEventArgs e)
         {
-            System.Windows.Controls.Button resultButton = null;
+            MenuButtonBase resultButton = null;
 
             try
             {
@@ -48,10 +48,10 @@ namespace WhiteBoard.View.Menu
 
                 foreach (var element in this.stackPanel.Children)
                 {
-                    if (element.GetType() != typeof(System.Windows.Controls.Button))
+                    if (!(element is MenuButtonBase))
                         continue;
 
-                    var button = element as System.Windows.Controls.Button;
+                    var button = element as MenuButtonBase;
                     Point buttonPosition = button.TranslatePoint(new Point(0.0, 0.0), this);
                     Rect rect = new Rect(buttonPosition.X, buttonPosition.Y, button.ActualWidth, button.ActualHeight);
                     if (rect.Contains(mousePoint))

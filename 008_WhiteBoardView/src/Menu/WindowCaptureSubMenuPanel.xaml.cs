@@ -34,9 +34,9 @@ namespace WhiteBoard.View.Menu
 		/// </summary>
 		/// <param name="e">PenTouchEventArgs</param>
 		/// <returns>Button オブジェクト</returns>
-		public Button GetHitButton(Model.Service.Input.PenTouchEventArgs e)
+		public MenuButtonBase GetHitButton(Model.Service.Input.PenTouchEventArgs e)
 		{
-			Button hitButton = null;
+			MenuButtonBase hitButton = null;
 			
 			try
 			{
@@ -46,10 +46,10 @@ namespace WhiteBoard.View.Menu
 				foreach (UIElement child in this.stackPanel.Children)
 				{
 					// ボタン以外の要素を除外
-					if (child.GetType() != typeof(Button))
+					if (!(child is MenuButtonBase))
 						continue;
 					
-					Button btn = child as Button;
+					MenuButtonBase btn = child as MenuButtonBase;
 					Point translate = btn.TranslatePoint(new Point(0,0),this);
 					
 					Rect rect = new Rect(translate.X, translate.Y, btn.ActualWidth, btn.ActualHeight);
