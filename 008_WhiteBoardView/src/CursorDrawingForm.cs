@@ -28,7 +28,6 @@ using WpfApplicationFramework;
 using WpfApplicationFramework.View;
 using WpfApplicationFramework.View.Utility;
 using Point = System.Drawing.Point;
-using WpfApplicationFramework.Common;
 
 namespace WhiteBoard.View
 {

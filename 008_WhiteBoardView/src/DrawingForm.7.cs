@@ -19,7 +19,6 @@ using WhiteBoard.Model.Settings;
 using WhiteBoard.View.Dialog;
 using WhiteBoard.View.DrawingObject;
 using WpfApplicationFramework;
-using WpfApplicationFramework.Windows.Input;
 using WpfApplicationFramework.View;
 using Point = System.Drawing.Point;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 
 using WpfApplicationFramework;
-using WpfApplicationFramework.Command;
 using WpfApplicationFramework.Helper;
 
 namespace WhiteBoard.View

@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using System.IO;
 using System.Threading;
 using System.Windows;
-using WpfApplicationFramework.Model.Component;
 using WpfApplicationFramework.Messaging;
 using WpfApplicationFramework.Messaging.Message;
 using WpfApplicationFramework.View;

@@ -25,7 +25,6 @@ using WpfApplicationFramework;
 using WpfApplicationFramework.Messaging.Message.IO;
 using WpfApplicationFramework.Service;
 using WpfApplicationFramework.View;
-using WpfApplicationFramework.View.Command;
 
 namespace WhiteBoard.View
 {

@@ -21,11 +21,9 @@ namespace WhiteBoard.View
     using WhiteBoard.View.DrawingObject;
     using WhiteBoard.View.Messaging;
     using WpfApplicationFramework;
-    using WpfApplicationFramework.Command;
     using WpfApplicationFramework.Event;
     using WpfApplicationFramework.Messaging;
     using WpfApplicationFramework.Model.Settings;
-    using WpfApplicationFramework.Scripting;
     using WpfApplicationFramework.Service;
     using WpfApplicationFramework.Service.Application;
     using WpfApplicationFramework.View;

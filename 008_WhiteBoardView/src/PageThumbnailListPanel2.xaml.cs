@@ -10,7 +10,6 @@ using WhiteBoard.Model.Settings;
 using WhiteBoard.Model.Utility;
 using WhiteBoard.ViewModel.Command;
 using WhiteBoard.ViewModel.Messaging;
-using WpfApplicationFramework.Collections;
 using WpfApplicationFramework.View;
 
 namespace WhiteBoard.View

@@ -7,7 +7,6 @@ using WIN = System.Windows;
 
 using WpfApplicationFramework;
 using WpfApplicationFramework.View;
-using WpfApplicationFramework.View.ViewModelCommands;
 using WhiteBoard.Model.DrawingObject;
 
 namespace WhiteBoard.View.DrawingObject
