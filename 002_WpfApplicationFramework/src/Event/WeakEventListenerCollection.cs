@@ -37,15 +37,12 @@ namespace WpfApplicationFramework.Event
 
 			result = new List<IWeakEventListener>();
 
+			// Entries whose source was collected are dropped before the search.
+			_listenerInfos.RemoveAll( info => info.Source.Target == null );
+
 			foreach( WeakEventListenerInformation removeTarget in _listenerInfos )
 			{
 				target = removeTarget.Source.Target;
-
-				if( target == null )
-				{
-					_listenerInfos.Remove( removeTarget );
-					return null;
-				}
 
 				if( target == eventSource && handler == removeTarget.Handler )
 				{

@@ -239,7 +239,7 @@ namespace WpfApplicationFramework.Model
                         }
                         if (!collection.Contains(name))
                         {
-                            collection.Add(new ModelProperty(this, property));
+                            collection.Add(new ModelProperty(this, property, name));
                             nAddedProperties++;
                         }
                     }

@@ -501,7 +501,7 @@ public abstract class ViewModelBase :
 
                 if (!collection.Contains(actualPropName))
                 {
-                    collection.Add(new ViewModelProperty(this, prop));
+                    collection.Add(new ViewModelProperty(this, prop, actualPropName));
                     ++num;
                 }
             }
@@ -552,7 +552,7 @@ public abstract class ViewModelBase :
 
                 if (!collection.Contains(actualPropName))
                 {
-                    collection.Add(new ViewModelCommand(this, prop));
+                    collection.Add(new ViewModelCommand(this, prop, actualPropName));
                     ++num;
                 }
             }

@@ -47,15 +47,15 @@ namespace WpfApplicationFramework.Messaging.Actions.IO
         /// </summary>
         protected static void ReleaseHook()
         {
-            if (_hwnd != IntPtr.Zero)
+            // The hook goes whether or not the dialog's window was seen, so no hook outlives its delegate.
+            if (_hook != IntPtr.Zero)
             {
-                _hwnd = IntPtr.Zero;
-
                 Win32API.UnhookWindowsHookEx(_hook);
 
                 _hook = IntPtr.Zero;
                 _hookProc = null;
             }
+            _hwnd = IntPtr.Zero;
         }
 
         /// <summary>
