@@ -234,21 +234,25 @@ namespace System.Windows.Interactivity
 	[ContentProperty("Actions")]
 	public abstract class TriggerBase : AttachableObject
 	{
-		readonly TriggerActionCollection _actions = new TriggerActionCollection();
+		// The actions are the value of a dependency property, so that bindings on them see the
+		// DataContext of the element the trigger sits on.
+		static readonly DependencyPropertyKey ActionsPropertyKey =
+			DependencyProperty.RegisterReadOnly("Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new PropertyMetadata(null));
 
 		internal TriggerBase(Type associatedType)
 			: base(associatedType)
 		{
+			this.SetValue(ActionsPropertyKey, new TriggerActionCollection());
 		}
 
 		public TriggerActionCollection Actions
 		{
-			get { return this._actions; }
+			get { return (TriggerActionCollection)this.GetValue(ActionsPropertyKey.DependencyProperty); }
 		}
 
 		protected void InvokeActions(object parameter)
 		{
-			foreach (TriggerAction action in this._actions)
+			foreach (TriggerAction action in this.Actions)
 			{
 				action.CallInvoke(parameter);
 			}
@@ -256,12 +260,12 @@ namespace System.Windows.Interactivity
 
 		internal override void OnAttachedCore()
 		{
-			this._actions.Attach(this.AssociatedObject);
+			this.Actions.Attach(this.AssociatedObject);
 		}
 
 		internal override void OnDetachingCore()
 		{
-			this._actions.Detach();
+			this.Actions.Detach();
 		}
 	}
 
