@@ -111,7 +111,7 @@ namespace WhiteBoard.View
                         
                         double magnification;
                         var basePoint = (int)(drawingPageVM.Magnification * 100);
-                        var magnStep = (int)(Properties.Settings.Default.MagnificationStep1 * 100);
+                        var magnStep = (int)(WhiteBoard.Properties.Settings.Default.MagnificationStep1 * 100);
                         magnification = ((basePoint / magnStep) + 1) * magnStep / 100d;
 
                         if (parameters != null)
@@ -251,7 +251,7 @@ namespace WhiteBoard.View
                         double magnification;
 
                         var basePoint = (int)(drawingPageVM.Magnification * 100);
-                        var magnStep = (int)(Properties.Settings.Default.MagnificationStep1 * 100);
+                        var magnStep = (int)(WhiteBoard.Properties.Settings.Default.MagnificationStep1 * 100);
                         if (basePoint % magnStep != 0)
                         {
                             magnification = basePoint / magnStep * magnStep / 100d;
