@@ -32,7 +32,7 @@ namespace WhiteBoard.View.Dialog
 
         #region IsMyMouseOver 変更通知プロパティ
         public static readonly DependencyProperty IsMyMouseOverProperty =
-            DependencyProperty.Register("IsMyMouseOver", typeof(bool), typeof(ButtonBase), new UIPropertyMetadata(null));
+            DependencyProperty.Register("IsMyMouseOver", typeof(bool), typeof(ButtonBase), new UIPropertyMetadata(false));
 
         public bool IsMyMouseOver
         {
@@ -43,7 +43,7 @@ namespace WhiteBoard.View.Dialog
 
         #region IsMyButtonPressed 変更通知プロパティ
         public static readonly DependencyProperty IsMyButtonPressedProperty =
-            DependencyProperty.Register("IsMyButtonPressed", typeof(bool), typeof(ButtonBase), new UIPropertyMetadata(null));
+            DependencyProperty.Register("IsMyButtonPressed", typeof(bool), typeof(ButtonBase), new UIPropertyMetadata(false));
 
         public bool IsMyButtonPressed
         {
