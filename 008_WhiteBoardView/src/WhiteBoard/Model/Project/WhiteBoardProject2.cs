@@ -104,7 +104,7 @@ namespace WhiteBoard.Model.Project
 					{
 						foreach (IDrawingPage page in board.DrawingPages)
 						{
-							if (page.BackgroundType != BackgroundType.CustomPicture || string.IsNullOrEmpty(page.BackgroundFileName)) continue;
+							if (page.BackgroundType != BackgroundType.CustomPicture || !File.Exists(page.BackgroundFileName)) continue;
 
 							string name = BACKGROUND_FILE_PREFIX + Path.GetFileName(page.BackgroundFileName);
 							if (!added.Add(name)) continue;
