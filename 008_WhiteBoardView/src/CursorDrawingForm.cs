@@ -17,7 +17,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using WhiteBoard.Common;
 using WhiteBoard.Model.DrawingObject;
 using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Utility;

@@ -12,10 +12,7 @@ using WhiteBoard;
 using WhiteBoard.Model;
 using WhiteBoard.Model.DrawingObject;
 using WhiteBoard.Model.Service.Input;
-using WhiteBoard.Model.Service.Recognition;
-using WhiteBoard.Model.Service.Utility;
 using WhiteBoard.Model.Settings;
-using WhiteBoard.Model.Settings.Entity;
 using WhiteBoard.Properties;
 using WhiteBoard.View.DrawingObject;
 

@@ -11,7 +11,6 @@ using WhiteBoard.Model.Project;
 using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Utility;
 using WhiteBoard.View.DrawingObject;
-using WhiteBoard.View.Input;
 
 namespace WhiteBoard.View
 {

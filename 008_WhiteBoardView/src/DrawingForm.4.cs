@@ -14,7 +14,6 @@ using System.Windows.Media;
 using Model = WhiteBoard.Model;
 using System.Threading;
 using Microsoft.Win32;
-using IA;
 using WhiteBoard;
 using WhiteBoard.View.Utility;
 using WhiteBoard.View.Resource;

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using System.Windows;
 
-using WhiteBoard.Controller;
-using WhiteBoard.Controller.Macro;
 using WhiteBoard.Model;
 using WhiteBoard.Model.DrawingObject;
-using WhiteBoard.Model.Input;
-using WhiteBoard.Model.Plugin;
 using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Settings;
 using WhiteBoard.View.DrawingObject;

@@ -8,8 +8,6 @@ using System.Xml.Serialization;
 using System.Windows.Interop;
 
 using WhiteBoard.Model;
-using WhiteBoard.Model.Adapter;
-using WhiteBoard.Model.Drawing;
 using WhiteBoard.Model.DrawingObject;
 using WhiteBoard.Model.Utility;
 using WhiteBoard.View.DrawingObject;

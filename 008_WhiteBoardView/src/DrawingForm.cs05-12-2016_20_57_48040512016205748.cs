@@ -1,13 +1,10 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using WhiteBoard21;
 using WhiteBoard.View.DrawingObject;
 using WpfApplicationFramework;
-using WhiteBoard.Design.ViewModel;
 using System.Windows;
 using WhiteBoard.Model.DrawingObject;
-using ManipulationViewAdaptor = WhiteBoard.Design.ViewModel.ManipulationViewAdaptor;
 using System.Windows.Interop;
 using DrawingObjectGroupViewModel = WhiteBoard.View.DrawingObject.DrawingObjectGroupViewModel;
 using System.Windows.Media;

@@ -4,14 +4,10 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.IO;
 using WhiteBoard.Model.DrawingObject;
-using WhiteBoard.Model.Page;
-using WhiteBoard.Model.ClipboardObject;
-using WhiteBoard.Model.File.IL;
 
 using WhiteBoard.View;
 using WhiteBoard.View.Dialog;
 using WhiteBoard.View.Utility;
-using WhiteBoard.View.SerialPort;
 using WhiteBoard.View.Resource.String;
 using WhiteBoard.View.DrawingObject;
 

@@ -8,21 +8,15 @@ using WhiteBoard.View.Messaging;
 using WhiteBoard.Model.Settings;
 using WhiteBoard.Model.Application;
 using WhiteBoard.Model.Service;
-using WhiteBoard.Model.Service.User;
 using WhiteBoard.View.DrawingObject;
 using WpfApplicationFramework.Helper;
 using WpfApplicationFramework.Messaging;
 using WpfApplicationFramework.Messaging.Message;
 using WpfApplicationFramework.View;
 using System.Collections.Generic;
-using WhiteBoard.Model.Util.DataProvider;
-using WhiteBoard.View.Manager.DrawingObject;
-using WhiteBoard.View.Manager.Clipboard;
 using WpfApplicationFramework.Messaging.Message.IO;
 using System.IO;
-using WhiteBoard.View.Manager.External;
 using System.Windows.Threading;
-using WhiteBoard.Model.PowerPoint;
 
 namespace WhiteBoard.View
 {

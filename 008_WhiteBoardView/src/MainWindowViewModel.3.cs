@@ -12,13 +12,8 @@ using WpfApplicationFramework.Messaging;
 using WpfApplicationFramework.Messaging.Message;
 using WpfApplicationFramework.View;
 using WhiteBoard.Model.DrawingObject;
-using WhiteBoard.Model.Serialization;
-using WhiteBoard.Model.EventArgs;
 using WhiteBoard.Model.Settings;
-using WhiteBoard.Model.Settings.SettingProperties;
-using WhiteBoard.Model.Recorder;
 using WhiteBoard.Model.Service.Input;
-using WhiteBoard.Model.Service.RemoteDesktop;
 using WhiteBoard.View.Messaging;
 
 namespace WhiteBoard.View

@@ -18,23 +18,16 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Drawing;
 
-using WhiteBoard.Framework;
 using WhiteBoard.Model;
 using WhiteBoard.Model.DrawingObject;
-using WhiteBoard.Model.Graphics;
-using WhiteBoard.Model.Range;
 using WhiteBoard.Model.Service;
 using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Settings;
-using WhiteBoard.Model.TouchVisualization;
 using WhiteBoard.Model.Utility;
 using WhiteBoard.View.DrawingObject;
 using WhiteBoard.View.Messaging;
 using WhiteBoard.View.Resource;
-using WhiteBoard.View.TouchVisualization.Manager;
-using WhiteBoard.Input.DataHub;
 
-using IAWinFX;
 
 using Message = WhiteBoard.View.Resource.String.Message;
 

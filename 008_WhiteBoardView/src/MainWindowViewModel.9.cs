@@ -15,7 +15,6 @@ namespace WhiteBoard.View
     using System.Windows.Threading;
     using WhiteBoard.Model.Application;
     using WhiteBoard.Model.DrawingObject;
-    using WhiteBoard.Model.File;
     using WhiteBoard.Model.Service.Input;
     using WhiteBoard.Model.Settings;
     using WhiteBoard.View.DrawingObject;

@@ -7,7 +7,6 @@ using WhiteBoard.Model;
 using WhiteBoard.Model.DrawingObject;
 using WhiteBoard.Model.Settings;
 using WhiteBoard.Model.Utility;
-using WhiteBoard.ViewModel;
 using WhiteBoard.View.Menu;
 using System.Threading;
 using WpfApplicationFramework.Helper;

@@ -5,11 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
-using WhiteBoard.Model.ImageRepository.HighSpeedCache;
 using WhiteBoard.Model.Settings;
 using WhiteBoard.Model.Utility;
-using WhiteBoard.ViewModel.Command;
-using WhiteBoard.ViewModel.Messaging;
 using WpfApplicationFramework.View;
 
 namespace WhiteBoard.View

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Interactivity;
 using WhiteBoard.Model.DrawingObject;
-using WhiteBoard.Model.Recorder;
 using WpfApplicationFramework.Messaging;
 
 namespace WhiteBoard.View

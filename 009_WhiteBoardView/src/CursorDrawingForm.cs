@@ -21,7 +21,6 @@ using System.Windows.Forms;
 using WhiteBoard.Model.DrawingObject;
 using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Settings;
-using WhiteBoard.Model.Settings.Enumerations;
 using WhiteBoard.Model.Utility;
 using WhiteBoard.View.DrawingObject;
 using WhiteBoard.View.Utility;

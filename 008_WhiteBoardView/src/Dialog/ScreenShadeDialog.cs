@@ -2,6 +2,8 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using WpfApplicationFramework;
+using WpfApplicationFramework.View;
 
 namespace WhiteBoard.View.Dialog {
     

@@ -1,8 +1,5 @@
 using System.Windows;
 using WhiteBoard.Model.DrawingObject;
-using WhiteBoard.Model.Service.StrokeCaptureService;
-using WhiteBoard.Model.Service.Office.Word;
-using WhiteBoard.Model.TouchEvent;
 using Rectangle = System.Drawing.Rectangle;
 using Point = System.Windows.Point;
 using Color = System.Windows.Media.Color;
@@ -89,7 +86,13 @@ namespace WhiteBoard.View.DrawingObject
 		/// <param name="drawBoard">描画ボード</param>
 		public DesktopDrawingBoardViewModel( IViewModel parent, IDrawingBoard drawBoard )
 			: base( parent, drawBoard )
-		{ }
+		{
+			// デスクトップに描くページ (デスクトップボードはページを持たずに作られます)
+			if ( this.Pages.Count == 0 )
+			{
+				this.Pages.Add( new DrawingPageViewModel( this, DrawingObjectFactory.CreateDrawingPage() ) );
+			}
+		}
 		#endregion
 	}
 }

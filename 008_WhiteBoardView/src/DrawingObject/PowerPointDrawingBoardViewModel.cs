@@ -6,7 +6,6 @@ using Windows = System.Windows;
 using WindowsMedia = System.Windows.Media;
 using WindowsMediaImaging = System.Windows.Media.Imaging;
 using WpfApplicationFramework.View;
-using WhiteBoard.Model.Controller;
 using WhiteBoard.Model.DrawingObject;
 using WhiteBoard.Model.Service.Office;
 

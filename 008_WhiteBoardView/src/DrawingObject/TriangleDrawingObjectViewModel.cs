@@ -3,7 +3,6 @@ using System.Drawing.Drawing2D;
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Media;
-using WhiteBoard.Common;
 using WhiteBoard.Model.DrawingObject;
 using WpfApplicationFramework;
 using WpfApplicationFramework.View;

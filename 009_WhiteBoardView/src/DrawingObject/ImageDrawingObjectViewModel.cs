@@ -10,7 +10,6 @@ using System.IO;
 using System.Threading;
 using WhiteBoard.Model.DrawingObject;
 using WhiteBoard.Model.Service;
-using WhiteBoard.View.Command;
 using WhiteBoard.View.Utility;
 using WpfApplicationFramework;
 using WpfApplicationFramework.View;
