@@ -9,6 +9,11 @@ namespace WpfApplicationFramework.View
 {
     public static class VisualExtensions
     {
+        public static System.IntPtr GetWindowHandle(this Visual visual)
+        {
+            return WpfApplicationFramework.View.Helper.Win32Window.GetWindowHandle(visual);
+        }
+
         public static DependencyObject HitTest(this Visual visual, Point point)
         {
             var result = System.Windows.Media.VisualTreeHelper.HitTest(visual, point);

@@ -399,7 +399,7 @@ namespace WhiteBoard.View.Menu
             if (Command != null)
             {
                 var parameter = CreateCommandParameter(penId, position);
-                CommandManager.Execute(Command, parameter);
+                View.CommandManager.Execute(Command, parameter);
             }
         }
 
