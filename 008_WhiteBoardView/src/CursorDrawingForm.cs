@@ -1748,7 +1748,7 @@ namespace WhiteBoard.View
 		/// <summary>
 		/// カーソル描画消去
 		/// </summary>
-		public void EraseCursor( PenID? penId )
+		public void EraseCursor( PenID? penId = null )
 		{
 			// Null removes every cursor. Event entries are kept with null fields so that
 			// DrawThread skips them, and removing the cursor entries lets the repaint started here

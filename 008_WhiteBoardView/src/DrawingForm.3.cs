@@ -321,7 +321,7 @@ namespace WhiteBoard.View
 		/// </summary>
 		/// <param name="penId"></param>
 		/// <returns>1つ以上の選択が解除されたらTrue、0個だったらFalse</returns>
-		public bool UnselectAll(PenID? penId) { return UnselectAll(penId, null); }
+		public bool UnselectAll(PenID? penId = null) { return UnselectAll(penId, null); }
 		/// <summary>
 		/// 選択を解除します.
 		/// </summary>
@@ -428,7 +428,7 @@ namespace WhiteBoard.View
 		/// 指定したPenIDの作成途中の選択範囲を強制完了させます.
 		/// </summary>
 		/// <param name="penId">強制完了させるPenID、未設定の場合は全てのPenID</param>
-		public void ForceCompleteSelection(PenID? penId)
+		public void ForceCompleteSelection(PenID? penId = null)
 		{
 			if (penId != null)
 			{
@@ -525,7 +525,7 @@ namespace WhiteBoard.View
 		{
 			CopyToClipboard();
 
-			_drawPage.RemoveAllSelectedDrawingObject(null);
+			_drawPage.RemoveAllSelectedDrawingObject((PenID?)null);
 		}
 		/// <summary>
 		/// 指定したオブジェクトを切り取ってクリップボードに格納します.
@@ -618,7 +618,7 @@ namespace WhiteBoard.View
 									try
 									{
 										imgObj.LoadImage(null, new System.Windows.Size(imgObj.OriginalBounds.Width, imgObj.OriginalBounds.Height));
-										this.DrawObject(g, drawObj, offset, null);
+										DrawObject(g, drawObj, offset, null);
 									}
 									catch (Exception) { }
 									finally
@@ -631,7 +631,7 @@ namespace WhiteBoard.View
 							{
 								try
 								{
-									if (drawObj.Type != DrawingObjectType.Image) { this.DrawObject(g, drawObj, offset, null); }
+									if (drawObj.Type != DrawingObjectType.Image) { DrawObject(g, drawObj, offset, null); }
 								}
 								catch (Exception) { }
 							}
@@ -646,7 +646,7 @@ namespace WhiteBoard.View
 									try
 									{
 										imgObj.LoadImage(null, new System.Windows.Size(imgObj.OriginalBounds.Width, imgObj.OriginalBounds.Height));
-										this.DrawObject(g, drawObj, offset, null);
+										DrawObject(g, drawObj, offset, null);
 									}
 									catch (Exception) { }
 									finally
@@ -659,7 +659,7 @@ namespace WhiteBoard.View
 							{
 								try
 								{
-									if (drawObj.Type != DrawingObjectType.Image) { this.DrawObject(g, drawObj, offset, null); }
+									if (drawObj.Type != DrawingObjectType.Image) { DrawObject(g, drawObj, offset, null); }
 								}
 								catch (Exception) { }
 							}
@@ -680,7 +680,7 @@ namespace WhiteBoard.View
 		/// <param name="pos">貼り付け位置（nullの場合、オブジェクト矩形の中心）</param>
 		/// <param name="penId">貼り付けを動作させたペンのID</param>
 		/// <param name="checkOnly">確認のみでペースト動作させるかどうか</param>
-		public bool PasteFromClipboard(Point? pos, PenID? penId, bool checkOnly = false)
+		public bool PasteFromClipboard(Point? pos = null, PenID? penId = null, bool checkOnly = false)
 		{
 			// 自動グループ化
 			MainWindowViewModel mainWorldViewModel = (MainWindowViewModel)this._mainWindow.DataContext;

@@ -21,7 +21,6 @@ using WhiteBoard.Model.Application;
 using WhiteBoard.Model.Settings;
 using WhiteBoard.Model.DrawingObject;
 using WhiteBoard.Model.Service.Input;
-using Path = WhiteBoard.Model.Path;
 using Point = System.Drawing.Point;
 using Pen = System.Drawing.Pen;
 using Brush = System.Drawing.Brush;

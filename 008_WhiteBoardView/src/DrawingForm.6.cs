@@ -19,7 +19,6 @@ using WhiteBoard.View.EditHistory;
 using WpfApplicationFramework;
 using WhiteBoard.Model.Application;
 
-using WBResources = WhiteBoard.Resources;
 using Point = System.Windows.Point;
 
 namespace WhiteBoard.View

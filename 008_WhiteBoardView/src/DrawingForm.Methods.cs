@@ -334,7 +334,7 @@ namespace WhiteBoard.View {
                 _mainWindow.EnableCapturePanel(false);
                 _mainWindow.EnableRecorderPanel(false);
                 _mainWindow.EnableEducationToolsPanel(false);
-                ForceCompleteDrawingObjects(editHistory: false);
+                ForceCompleteDrawingObjects();
                 ForceCompleteSelection();
                 _mainWindow.CancelMenuTouchDown();
                 ForceCompleteScroll();

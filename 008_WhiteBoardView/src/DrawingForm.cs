@@ -1121,7 +1121,7 @@ namespace WhiteBoard.View
                 if (e.KeyCode == Keys.Delete)
                 {
                     // 選択したオブジェクトを削除
-                    _drawPage.RemoveAllSelectedDrawingObject(null);
+                    _drawPage.RemoveAllSelectedDrawingObject((PenID?)null);
                     // Each handled command key is remembered; OnKeyUp clears this only for Control
                     // keys.
                     _prevCommandKey = e.KeyCode;

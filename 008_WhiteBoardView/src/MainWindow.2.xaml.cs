@@ -452,7 +452,7 @@ namespace WhiteBoard.View
                             }
                         }
 
-                        CommandManager.InvalidateRequerySuggested();
+                        System.Windows.Input.CommandManager.InvalidateRequerySuggested();
                         _mainForm.SetForeground();
                         Messenger.Raise(new MenuButtonStateUpdateMessage("PageTransition"));
                         Messenger.Raise(new MenuButtonStateUpdateMessage("Zoom"));
@@ -554,7 +554,7 @@ namespace WhiteBoard.View
                             }
                         }
 
-                        CommandManager.InvalidateRequerySuggested();
+                        System.Windows.Input.CommandManager.InvalidateRequerySuggested();
                         _mainForm.SetForeground();
                         Messenger.Raise(new MenuButtonStateUpdateMessage("PageTransition"));
                         Messenger.Raise(new MenuButtonStateUpdateMessage("Zoom"));

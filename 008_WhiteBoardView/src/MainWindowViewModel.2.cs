@@ -215,21 +215,7 @@ namespace WhiteBoard.View
 			{
 				return
 					new DelegateCommand<CommandParameterCollection>(
-						parameters =>
-                        {
-                            // 未確定の描画物を確定する
-                            AutoGroupingObjectDecide();
-
-                            // 数値反映
-                            if (parameters == null) return;
-
-                            var id = (PenID)parameters[0];
-                            var y = (int)parameters[1];
-                            var u = (int)parameters[2];
-
-                            // 描画情報を結びつける
-                            ColorTable.YUVToRGB(y, u, u, y, ((StrokeDrawingAttribute)this.CurrentBoard.MainWindowViewModel.Pens.GetPen(id).DrawingAttribute).Color);
-                        },
+						parameters => this.ChangeColor(parameters),
 						parameters =>
                         {
                             if (parameters != null && parameters.Count < 3)
@@ -256,47 +242,7 @@ namespace WhiteBoard.View
 			{
 				return
 					new DelegateCommand<CommandParameterCollection>(
-						parameters =>
-                        {
-                            // 未確定の描画物を確定する
-                            AutoGroupingObjectDecide();
-
-                            if (parameters == null)
-                            {
-                                return;
-                            }
-
-                            var id = (PenID)parameters[0];
-                            var physicalOriginalDrawingThickness = (double)parameters[1];
-                            var marker = (int)parameters[2];
-                            var eraser = (int)parameters[3];
-                            var isRulerSharp = (int)parameters[4];
-                            var isHighlighter = (int)parameters[5];
-
-                            // 描画情報を結びつける
-                            PenInfo penInfo = this.CurrentBoard.MainWindowViewModel.Pens.GetPen(id);
-
-                            double thickness = PhysicalSizeConverter.PhysicalSizeToLogicalSize(physicalOriginalDrawingThickness, this.CurrentBoard.MainWindowViewModel.Pens.PhysicalConversionCoefficientXAxis);
-
-                            switch (penInfo.Tool)
-                            {
-                                // ぺん、マーカ、蛍光ペン
-                                case DrawingTool.Pen:
-                                case DrawingTool.Marker:
-                                case DrawingTool.HLMarker:
-                                    if ((penInfo.None == null && penInfo.DrawingAttribute == null) || (((StrokeDrawingAttribute) penInfo.DrawingAttribute).Thickness != thickness))
-                                    {
-                                        // 内部変数に記憶
-                                        ((StrokeDrawingAttribute) penInfo.DrawingAttribute).Thickness = thickness;
-
-                                        ((StrokeDrawingAttribute)penInfo.DrawingAttribute).Marker = (marker != 0) ? true : false;
-                                        ((StrokeDrawingAttribute)penInfo.DrawingAttribute).Eraser = (eraser != 0) ? true : false;
-                                        ((StrokeDrawingAttribute)penInfo.DrawingAttribute).IsRulerSharp = (isRulerSharp != 0) ? true : false;
-                                        ((StrokeDrawingAttribute)penInfo.DrawingAttribute).IsHighlighter = (isHighlighter != 0) ? true : false;
-                                    }
-                                    break;
-                            }
-                        },
+						parameters => this.OnThicknessChange(parameters),
                         parameters =>
                         {
                             if (parameters != null && parameters.Count < 6)
@@ -444,7 +390,7 @@ namespace WhiteBoard.View
 							}
 
 							this.CurrentBoard.AddDrawingObject(drawObj);
-							CommandManager.InvalidateRequerySuggested();
+							System.Windows.Input.CommandManager.InvalidateRequerySuggested();
 						},
 						drawObj =>
 						{

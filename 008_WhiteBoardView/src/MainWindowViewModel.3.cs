@@ -63,7 +63,7 @@ namespace WhiteBoard.View
             {
                 return new DelegateCommand(() =>
                 {
-                    this.ProjectCreateAction();
+                    this.OnDrawingToolReset();
                 });
             }
         }
@@ -77,7 +77,7 @@ namespace WhiteBoard.View
             {
                 return new DelegateCommand<CommandParameterCollection>(parameters =>
                 {
-                    this.ProjectLoadAction(parameters);
+                    this.OnProjectLoad(parameters);
                 });
             }
         }

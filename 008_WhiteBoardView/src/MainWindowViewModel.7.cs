@@ -469,7 +469,7 @@ namespace WhiteBoard.View {
 			}
 		}
 
-		private bool ProjectSaveAction( string projFilePath, string saveDefaultFileName ) {
+		private bool ProjectSaveAction( string projFilePath, string saveDefaultFileName = null ) {
 			try {
 				long destSize = 0;
 				foreach ( var x in GetDrawingBoard( WhiteBoard.Model.DrawingObject.DrawingBoardType.Color ).Pages ) {

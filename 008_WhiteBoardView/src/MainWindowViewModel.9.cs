@@ -516,7 +516,7 @@ namespace WhiteBoard.View
                 if (null == this._pageThumbListVM)
                 {
                     this._pageThumbListVM = new PageThumbnailListViewModel(this);
-                    this._pageThumbListVM.PropertyChanged += this.PageThumbnailListViewModel_PropertyChanged;
+                    this._pageThumbListVM.PropertyChanged += this.OnPageThumbnailListViewModelPropertyChanged;
                 }
                 return this._pageThumbListVM;
             }

@@ -484,28 +484,7 @@ namespace WhiteBoard.View
             get
             {
                 return new DelegateCommand<CommandParameterCollection>(
-                    (parameters) =>
-                    {
-                        // おそらくありえないが一応
-                        if (parameters == null || parameters.Count == 0)
-                        {
-                            return;
-                        }
-
-                        var vm = new SettingDialogViewModel();
-                        var ppr = parameters.FirstOrDefault(
-                            p => p is SettingProperty);
-                        if (ppr != null)
-                        {
-                            vm.SelectedTreeItemName = ((SettingProperty)ppr).ToString();
-                        }
-
-                        this.Messenger.Raise(
-                            new ModalDialogMessage(vm, "SettingDialog"));
-
-
-                        SettingModel.LastSettingDialogAccess = DateTime.Now;
-                    },
+                    (parameters) => this.ShowSettingDialog(parameters),
                     (parameters) =>
                     {
                         // おそらくありえないが一応

@@ -6,7 +6,7 @@ namespace WhiteBoard.View.DrawingObject
 	/// <summary>
 	/// ジオメトリ描画オブジェクトビューモデル
 	/// </summary>
-	class GeometryDrawingObjectViewModel : ShapeDrawingObjectViewModel
+	abstract class GeometryDrawingObjectViewModel : ShapeDrawingObjectViewModel
 	{
 		public GeometryDrawingObjectViewModel()
             : base( DrawingObjectFactory.CreateShapeDrawingObject(ShapeType.Geometry) )
