@@ -1,5 +1,6 @@
 /*
- * Runs its actions with each message its Messenger raises. The view binds Messenger to its view
+ * Runs its actions with each message its Messenger raises under its MessageKey (every message when
+ * no key is set). The view binds Messenger to its view
  * model's Messenger (ViewWindowBase does so for its default trigger); the trigger follows the
  * messenger's Raised event weakly, so a messenger does not keep the view alive.
  */
@@ -19,6 +20,12 @@ namespace WpfApplicationFramework.Messaging
 			DependencyProperty.Register("Messenger", typeof(InteractionMessenger), typeof(InteractionMessageTrigger),
 										new PropertyMetadata(null, OnMessengerPropertyChanged));
 
+		/// <summary>
+		/// "MessageKey"の依存関係プロパティを取得します。
+		/// </summary>
+		public static readonly DependencyProperty MessageKeyProperty =
+			DependencyProperty.Register("MessageKey", typeof(string), typeof(InteractionMessageTrigger), new PropertyMetadata(null));
+
 		readonly InteractionMessageRaisedEventListener _listener;
 
 		public InteractionMessageTrigger()
@@ -33,6 +40,15 @@ namespace WpfApplicationFramework.Messaging
 		{
 			get { return (InteractionMessenger)GetValue(MessengerProperty); }
 			set { SetValue(MessengerProperty, value); }
+		}
+
+		/// <summary>
+		/// 受け取るメッセージのキーを取得または設定します。null のときはすべてのメッセージを受け取ります。
+		/// </summary>
+		public string MessageKey
+		{
+			get { return (string)GetValue(MessageKeyProperty); }
+			set { SetValue(MessageKeyProperty, value); }
 		}
 
 		static void OnMessengerPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -52,7 +68,8 @@ namespace WpfApplicationFramework.Messaging
 
 		void Messenger_Raised(object sender, InteractionMessageRaisedEventArgs e)
 		{
-			if (this.AssociatedObject != null && e.Message != null)
+			if (this.AssociatedObject != null && e.Message != null
+				&& (this.MessageKey == null || this.MessageKey == e.Message.MessageKey))
 			{
 				this.InvokeActions(e.Message);
 			}
