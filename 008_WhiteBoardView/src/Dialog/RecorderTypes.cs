@@ -47,17 +47,4 @@ namespace WhiteBoard.View.Dialog
         /// </summary>
         Uniform = 1,
     }
-
-    /// <summary>
-    /// 画面キャプチャの出力先
-    /// </summary>
-    internal enum ScreenCaptureSinkType
-    {
-        None,
-        NewPage,
-        CurrentPage,
-        Clipboard,
-        FileJPEG,
-        FileBMP,
-    }
 }
