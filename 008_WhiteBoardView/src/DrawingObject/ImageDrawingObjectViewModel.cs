@@ -219,6 +219,11 @@ namespace WhiteBoard.View.DrawingObject
 
         public Size OriginalImageSize { get; private set; }
 
+        /// <summary>
+        /// 取り込むときの画像の大きさ (キャンバスに収まる大きさ)
+        /// </summary>
+        public Size PreviewImageSize { get; private set; }
+
         public double DrawScale { get; set; }
 
         public long ImageDataSize
@@ -282,6 +287,32 @@ namespace WhiteBoard.View.DrawingObject
         public void LoadImage(string fileName)
         {
             LoadImage(fileName, null, false);
+        }
+
+        /// <summary>
+        /// 取り込む画像のプレビューから、キャンバスに収まる大きさの画像描画オブジェクトを作成します。
+        /// </summary>
+        /// <param name="parent">取り込みを行うViewModel</param>
+        /// <param name="canvasBounds">キャンバスの位置と大きさ</param>
+        /// <param name="preview">取り込む画像</param>
+        public static ImageDrawingObjectViewModel CreateImagePreview(IViewModel parent, Rect canvasBounds, System.Windows.Media.ImageSource preview)
+        {
+            var bitmap = preview as System.Windows.Media.Imaging.BitmapSource;
+            var imageSize = (bitmap != null) ? new Size(bitmap.PixelWidth, bitmap.PixelHeight) : new Size(preview.Width, preview.Height);
+
+            var vm = new ImageDrawingObjectViewModel();
+            vm.PreviewImageSize = CalculateResizedSize(imageSize, canvasBounds.Size);
+            vm.Bounds = new Rect(canvasBounds.Location, vm.PreviewImageSize);
+            return vm;
+        }
+
+        /// <summary>
+        /// 画像ファイルをプレビューの大きさで読み込みます。
+        /// </summary>
+        /// <param name="file">画像ファイル</param>
+        public void LoadImage(FileInfo file)
+        {
+            LoadImage(file.FullName, this.PreviewImageSize, false);
         }
 
         /// <summary>
