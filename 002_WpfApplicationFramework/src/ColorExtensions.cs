@@ -11,7 +11,7 @@ namespace WpfApplicationFramework
             return System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
         }
 
-        public static int ToWin32Color(this System.Windows.Media.Color color)
+        public static int ToWin32Color(this System.Drawing.Color color)
         {
             return color.R | (color.G << 8) | (color.B << 16);
         }

@@ -264,7 +264,7 @@ namespace WhiteBoard.View {
 
                                     bool isAnyFade = false;
                                     foreach (DrawingObjectViewModel obj in value.SelectedObjects) {
-                                        if (obj.State != ObjectState.None) {
+                                        if (obj.State != DrawingObjectState.None) {
                                             isAnyFade = true;
                                         }
                                     }
@@ -379,7 +379,7 @@ namespace WhiteBoard.View {
                                             // オフセットをnullにする
                                             obj.ContextMenuButtonOffset = null;
                                         }
-                                        if (obj.State != ObjectState.None) {
+                                        if (obj.State != DrawingObjectState.None) {
                                             g.DrawImage(_contextMenuButton2, rect);
                                         }
                                         else {

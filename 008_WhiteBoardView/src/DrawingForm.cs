@@ -18,6 +18,7 @@ using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Settings;
 using WhiteBoard.Model.Utility;
 using WpfApplicationFramework;
+using WpfApplicationFramework.Service.Application;
 using Forms2D = System.Drawing;
 using Direct2D = System.Windows.Point;
 

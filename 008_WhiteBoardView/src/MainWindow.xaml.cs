@@ -1318,7 +1318,7 @@ namespace WhiteBoard.View
 		/// <param name="e"></param>
 		private void OnTouchDown(object sender, PenTouchEventArgs e)
 		{
-			if (this.RegionSelectCanvas.SelectionMode != RegionSelectModeType.Normal)
+			if (this.RegionSelectCanvas.SelectionMode != DesktopSelectionMode.None)
 			{
 				if (((IPenTouchEventListener)this.RegionSelectCanvas).TouchDown(this, e))
 				{
@@ -1762,7 +1762,7 @@ namespace WhiteBoard.View
 		/// <param name="e"></param>
 		private void OnTouchUp(object sender, PenTouchEventArgs e)
 		{
-			if (this.RegionSelectCanvas.SelectionMode != RegionSelectModeType.Normal)
+			if (this.RegionSelectCanvas.SelectionMode != DesktopSelectionMode.None)
 			{
 				if (((IPenTouchEventListener)this.RegionSelectCanvas).TouchUp(this, e))
 				{
@@ -1943,7 +1943,7 @@ namespace WhiteBoard.View
 			{
 				((IPenTouchEventListener)_remoteCursorForm).TouchMove(this, e);
 			}
-			if (this.RegionSelectCanvas.SelectionMode != RegionSelectModeType.Normal)
+			if (this.RegionSelectCanvas.SelectionMode != DesktopSelectionMode.None)
 			{
 				if (((IPenTouchEventListener)this.RegionSelectCanvas).TouchMove(this, e))
 				{
@@ -2232,7 +2232,7 @@ namespace WhiteBoard.View
 				return;
 			}
 
-			if (this.RegionSelectCanvas.SelectionMode != RegionSelectModeType.Normal)
+			if (this.RegionSelectCanvas.SelectionMode != DesktopSelectionMode.None)
 			{
 				return;
 			}

@@ -56,7 +56,7 @@ namespace WhiteBoard.View
 							var force = parameters.Count >= 8 ? (bool)parameters[7] : false;
 
 							// 未確定の描画物を確定する
-							var autoGroupingId = AutoGroupingObjectDecide();
+							AutoGroupingObjectDecide();
 
 							// カラーモード以外ではスクロールツールに変更しない
 							if ((drawingTool == DrawingTool.Scroll) && (this.CurrentBoardType != DrawingBoardType.Color))

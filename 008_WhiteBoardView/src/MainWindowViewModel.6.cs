@@ -312,7 +312,7 @@ namespace WhiteBoard.View
                         throw new ArgumentException("Invalid file type.");
                 }
 
-                string fileName = this.CreateUniqueFilePath(
+                string fileName = CreateUniqueFilePath(
                     directoryPath,
                     extension,
                     DateTime.Now);

@@ -349,7 +349,7 @@ namespace WhiteBoard.View
             {
                 filePath = CreateUniqueFilePath(dirPath, ".txt");
 
-                List<IDrawingObject> objs = vm.DrawingBoard.DrawingPages[pageIndex].DrawingObjects;
+                IList<IDrawingObject> objs = vm.DrawingBoard.DrawingPages[pageIndex].DrawingObjects;
                 List<ITextDrawingObject> texts = new List<ITextDrawingObject>();
                 foreach (IDrawingObject obj in objs)
                 {
@@ -709,7 +709,7 @@ namespace WhiteBoard.View
             return filePath;
         }
 
-        private string SelectOutputFilePath(string dlgTitle, string fileText, string[] fileExts, string latestDir, DateTime? dateTime, string defaultFileName)
+        private string SelectOutputFilePath(string dlgTitle, string fileText, string[] fileExts, string latestDir, DateTime? dateTime = null, string defaultFileName = null)
         {
             string initialDir = latestDir ?? SettingModel.UserProperties.General.DocumentDirectoryPath;
 

@@ -14,6 +14,11 @@ namespace WpfApplicationFramework.View
             return WpfApplicationFramework.View.Helper.Win32Window.GetWindowHandle(visual);
         }
 
+        public static Rect GetDescendantBounds(this Visual visual)
+        {
+            return System.Windows.Media.VisualTreeHelper.GetDescendantBounds(visual);
+        }
+
         public static DependencyObject HitTest(this Visual visual, Point point)
         {
             var result = System.Windows.Media.VisualTreeHelper.HitTest(visual, point);

@@ -180,7 +180,8 @@ namespace WhiteBoard.View.DrawingObject
                 if (ImageDrawingObject.ImageFileName != value)
                 {
                     ImageDrawingObject.ImageFileName = value;
-                    RaisePropertyChanged(() => this.ImageFileName, () => this.Image);
+                    RaisePropertyChanged(() => this.ImageFileName);
+                    RaisePropertyChanged(() => this.Image);
                 }
             }
         }

@@ -190,7 +190,7 @@ namespace WhiteBoard.View.DrawingObject
             get { return (ITriangleDrawingObject)this.DrawingObject; }
         }
 
-        internal void SetTriangleGrapicsPath(GraphicsPath path, Rect? bounds)
+        internal void SetTriangleGrapicsPath(GraphicsPath path, Rect? bounds = null)
         {
             path.Reset();
 
