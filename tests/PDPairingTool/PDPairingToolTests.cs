@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Resources;
 using System.Threading;
 using System.Windows.Forms;
+using Application = System.Windows.Forms.Application;
 using PDPairingTool;
 using Xunit;
 
