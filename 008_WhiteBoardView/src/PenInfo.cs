@@ -34,8 +34,6 @@ namespace WhiteBoard.View
             this.EraserSize = new System.Drawing.Size(20, 20);
             this.RegionCaptureFileType = PictureFileFormatType.PNG;
             this.SetDrawingTool(DrawingTool.Marker, ShapeType.Line);
-            this.PrevTool = DrawingTool.None;
-            this.PrevDrawingAttribute = null;
         }
 
         #endregion
