@@ -55,7 +55,7 @@ namespace WhiteBoard.Tests.PDPairing
                     watch.Interval = 50;
                     watch.Tick += (s, e) =>
                     {
-                        foreach (Form form in new List<Form>(System.Linq.Enumerable.Cast<Form>(Application.OpenForms)))
+                        foreach (Form form in new List<Form>(System.Linq.Enumerable.Cast<Form>(System.Windows.Forms.Application.OpenForms)))
                         {
                             if (form is frm_Pairing && dialog == null)
                             {
@@ -83,7 +83,7 @@ namespace WhiteBoard.Tests.PDPairing
                         outcome.DialogDisposed = dialog != null && dialog.IsDisposed;
                         main.Close();
                     };
-                    Application.Run(main);
+                    System.Windows.Forms.Application.Run(main);
                 }
                 catch (Exception e)
                 {
