@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Resources;
 using System.Threading;
 using System.Windows.Forms;
-using Application = System.Windows.Forms.Application;
 using PDPairingTool;
 using Xunit;
 
