@@ -364,7 +364,7 @@ namespace WhiteBoard.View
 			if (penId != null && penId.Value.IsTouch) {
 				this.Show(pos, penId, null, false);
 			} else {
-				this.Show(pos, penId, null);
+				this.Show(pos, penId, _drawForm);
 			}
 		}
 		public void SetTargetDrawingObject(IEnumerable<DrawingObjectViewModel> drawObjs, System.Drawing.Point pos, PenID? penId)
@@ -373,7 +373,7 @@ namespace WhiteBoard.View
 			if (penId != null && penId.Value.IsTouch) {
 				this.Show(pos, penId, null, false);
 			} else {
-				this.Show(pos, penId, null);
+				this.Show(pos, penId, _drawForm);
 			}
 		}
 		private bool IsSelectedObjectLocked()
