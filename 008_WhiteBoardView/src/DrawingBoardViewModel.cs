@@ -31,6 +31,7 @@ namespace WhiteBoard.View
         private readonly IDrawingBoard _drawBoard;
         private readonly DrawingPageViewModelCollection _pages;
         private int _currentPageIndex;
+        private DrawingPageViewModel _currentPage;
 
         #endregion
 
@@ -52,6 +53,17 @@ namespace WhiteBoard.View
 
             _drawBoard = drawBoard;
             _pages = new DrawingPageViewModelCollection(this, drawBoard.DrawingPages);
+            _currentPage = this.CurrentPage;
+
+            // ページの削除・挿入・移動の後も、表示中のページを指すインデックスにします。
+            _pages.CollectionChanged += (sender, e) =>
+            {
+                int index = _pages.IndexOf(_currentPage);
+                if (index >= 0)
+                {
+                    _currentPageIndex = index;
+                }
+            };
         }
 
         #endregion
@@ -349,6 +361,7 @@ namespace WhiteBoard.View
             }
 
             _currentPageIndex = pageIndex;
+            _currentPage = _pages[pageIndex];
             this.RaisePropertyChanged(() => this.CurrentPageIndex);
             this.RaisePropertyChanged(() => this.CurrentPage);
         }
