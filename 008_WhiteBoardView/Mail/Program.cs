@@ -21,7 +21,7 @@ namespace WhiteBoard.Mail
         [STAThread]
         static int Main(string[] args)
         {
-            if (args.Length != 1)
+            if (args.Length == 0)
             {
                 return MapiFailure;
             }
@@ -38,7 +38,8 @@ namespace WhiteBoard.Mail
                         mailManager.Logoff();
                         return result;
                     }
-                    mailManager.AddAttachment(args[0]);
+                    // MailManager passes the path unquoted, so a path with spaces arrives split.
+                    mailManager.AddAttachment(String.Join(" ", args));
                     return mailManager.SendMailPopup(String.Empty, String.Empty);
                 }
             }
