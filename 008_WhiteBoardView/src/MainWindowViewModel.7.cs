@@ -382,7 +382,7 @@ namespace WhiteBoard.View {
 				}
 
 				// "修正後のプレゼンテーションを上書き保存しますか？
-				var action = new PowerPointFileSaveConfirmationMessage( "PowerPoint" );
+				var action = new PowerPointFileSaveConfirmationMessage( "PowerPointSave" );
 				bool? ret = Messenger.Raise( action );
 				if ( ret != true || ( ret == null ) ) {
 					return;
