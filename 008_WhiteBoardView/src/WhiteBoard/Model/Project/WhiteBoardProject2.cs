@@ -12,8 +12,10 @@ namespace WhiteBoard.Model.Project
 	/// Project file that also carries the page background pictures.
 	/// A ".wbpx" file is a zip archive: the project XML of <see cref="WhiteBoardProject"/> as
 	/// <see cref="PROJECT_ENTRY_NAME"/>, and each custom background picture under the name the XML gives it
-	/// ("bgd_" + file name). Any other extension is saved as the plain project XML (".wbp"). Load reads both forms;
-	/// the pictures are extracted into <see cref="TemporaryDirectoryPath"/>.
+	/// ("bgd_" + file name), and the picture file of each image object ("img_" + file name; the XML names the file the
+	/// object was saved from, which is the image cache of the session). Any other extension is saved as the plain project
+	/// XML (".wbp"). Load reads both forms; the pictures are extracted into <see cref="TemporaryDirectoryPath"/>, and the
+	/// image objects are pointed at theirs.
 	/// </summary>
 	public class WhiteBoardProject2 : WhiteBoardProject
 	{
@@ -22,6 +24,8 @@ namespace WhiteBoard.Model.Project
 		const string PROJECT_ENTRY_NAME = "WhiteBoardProject.xml";
 
 		const string BACKGROUND_FILE_PREFIX = "bgd_";
+
+		const string IMAGE_FILE_PREFIX = "img_";
 
 		/// <summary>
 		/// Directory the background pictures of a loaded project are extracted to
@@ -53,7 +57,8 @@ namespace WhiteBoard.Model.Project
 						foreach (ZipArchiveEntry entry in archive.Entries)
 						{
 							string name = Path.GetFileName(entry.FullName);
-							if (!name.StartsWith(BACKGROUND_FILE_PREFIX, StringComparison.OrdinalIgnoreCase)) continue;
+							if (!name.StartsWith(BACKGROUND_FILE_PREFIX, StringComparison.OrdinalIgnoreCase)
+								&& !name.StartsWith(IMAGE_FILE_PREFIX, StringComparison.OrdinalIgnoreCase)) continue;
 
 							Directory.CreateDirectory(tempDir);
 							using (Stream src = entry.Open())
@@ -66,6 +71,15 @@ namespace WhiteBoard.Model.Project
 						using (Stream projectStream = projectEntry.Open())
 						{
 							this.Load(projectStream);
+						}
+
+						foreach (IImageDrawingObject image in GetImageDrawingObjects())
+						{
+							string extracted = Path.Combine(tempDir, IMAGE_FILE_PREFIX + Path.GetFileName(image.ImageFileName));
+							if (File.Exists(extracted))
+							{
+								image.ImageFileName = extracted;
+							}
 						}
 					}
 				}
@@ -112,6 +126,16 @@ namespace WhiteBoard.Model.Project
 							archive.CreateEntryFromFile(page.BackgroundFileName, name);
 						}
 					}
+
+					foreach (IImageDrawingObject image in GetImageDrawingObjects())
+					{
+						if (image.ImageData != null || !File.Exists(image.ImageFileName)) continue;
+
+						string name = IMAGE_FILE_PREFIX + Path.GetFileName(image.ImageFileName);
+						if (!added.Add(name)) continue;
+
+						archive.CreateEntryFromFile(image.ImageFileName, name);
+					}
 				}
 				isSucceed = true;
 			}
@@ -138,6 +162,41 @@ namespace WhiteBoard.Model.Project
 					{
 						// do nothing
 					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// The image objects of every page, also those inside groups.
+		/// </summary>
+		IEnumerable<IImageDrawingObject> GetImageDrawingObjects()
+		{
+			var objects = new Stack<IDrawingObject>();
+			foreach (IDrawingBoard board in this.DrawingBoards)
+			{
+				foreach (IDrawingPage page in board.DrawingPages)
+				{
+					foreach (IDrawingObject obj in page.DrawingObjects)
+					{
+						objects.Push(obj);
+					}
+				}
+			}
+			while (objects.Count > 0)
+			{
+				IDrawingObject obj = objects.Pop();
+				var group = obj as IDrawingObjectGroup;
+				if (group != null)
+				{
+					foreach (IDrawingObject child in group.DrawingObjects)
+					{
+						objects.Push(child);
+					}
+				}
+				var image = obj as IImageDrawingObject;
+				if (image != null && !string.IsNullOrEmpty(image.ImageFileName))
+				{
+					yield return image;
 				}
 			}
 		}
