@@ -17,11 +17,11 @@ namespace WhiteBoard.View
 
             if (screenOrientation.IsHorizontal())
             {
-                return 190;
+                return 190d;
             }
             else
             {
-                return 260;
+                return 260d;
             }
         }
     }
