@@ -1488,14 +1488,14 @@ namespace WhiteBoard.Model.Project
 
 		#region Serialize
 
-		public virtual void Save(string fileName)
+		public void Save(string fileName)
 		{
 			bool isSucceed = false;
 			try
 			{
 				using (FileStream s = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
 				{
-					this.Save(s);
+					this.SaveFile(s);
 				}
 				isSucceed = true;
 			}
@@ -1524,6 +1524,14 @@ namespace WhiteBoard.Model.Project
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Writes the project into the file that <see cref="Save(string)"/> opened.
+		/// </summary>
+		protected virtual void SaveFile(FileStream stream)
+		{
+			this.Save(stream);
 		}
 
 		public void Save(Stream stream)

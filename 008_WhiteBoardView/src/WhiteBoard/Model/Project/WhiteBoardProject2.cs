@@ -94,74 +94,46 @@ namespace WhiteBoard.Model.Project
 			}
 		}
 
-		public override void Save(string fileName)
+		/// <summary>
+		/// A ".wbpx" file gets the zip archive; any other file the plain project XML.
+		/// </summary>
+		protected override void SaveFile(FileStream stream)
 		{
-			if (!string.Equals(Path.GetExtension(fileName), PROJECT_PACKAGE_FILE_EXTENSION, StringComparison.OrdinalIgnoreCase))
+			if (!string.Equals(Path.GetExtension(stream.Name), PROJECT_PACKAGE_FILE_EXTENSION, StringComparison.OrdinalIgnoreCase))
 			{
-				base.Save(fileName);
+				base.SaveFile(stream);
 				return;
 			}
 
-			bool isSucceed = false;
-			try
+			using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
 			{
-				using (FileStream s = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
-				using (ZipArchive archive = new ZipArchive(s, ZipArchiveMode.Create))
+				using (Stream projectStream = archive.CreateEntry(PROJECT_ENTRY_NAME).Open())
 				{
-					using (Stream projectStream = archive.CreateEntry(PROJECT_ENTRY_NAME).Open())
+					this.Save(projectStream);
+				}
+
+				var added = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+				foreach (IDrawingBoard board in this.DrawingBoards)
+				{
+					foreach (IDrawingPage page in board.DrawingPages)
 					{
-						this.Save(projectStream);
-					}
+						if (page.BackgroundType != BackgroundType.CustomPicture || !File.Exists(page.BackgroundFileName)) continue;
 
-					var added = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-					foreach (IDrawingBoard board in this.DrawingBoards)
-					{
-						foreach (IDrawingPage page in board.DrawingPages)
-						{
-							if (page.BackgroundType != BackgroundType.CustomPicture || !File.Exists(page.BackgroundFileName)) continue;
-
-							string name = BACKGROUND_FILE_PREFIX + Path.GetFileName(page.BackgroundFileName);
-							if (!added.Add(name)) continue;
-
-							archive.CreateEntryFromFile(page.BackgroundFileName, name);
-						}
-					}
-
-					foreach (IImageDrawingObject image in GetImageDrawingObjects())
-					{
-						if (image.ImageData != null || !File.Exists(image.ImageFileName)) continue;
-
-						string name = IMAGE_FILE_PREFIX + Path.GetFileName(image.ImageFileName);
+						string name = BACKGROUND_FILE_PREFIX + Path.GetFileName(page.BackgroundFileName);
 						if (!added.Add(name)) continue;
 
-						archive.CreateEntryFromFile(image.ImageFileName, name);
+						archive.CreateEntryFromFile(page.BackgroundFileName, name);
 					}
 				}
-				isSucceed = true;
-			}
-			catch (WhiteBoardProjectException)
-			{
-				throw;
-			}
-			catch (Exception ex)
-			{
-				throw new WhiteBoardProjectException(ex.Message, MethodBase.GetCurrentMethod(), ex);
-			}
-			finally
-			{
-				if (!isSucceed)
+
+				foreach (IImageDrawingObject image in GetImageDrawingObjects())
 				{
-					try
-					{
-						if (File.Exists(fileName))
-						{
-							File.Delete(fileName);
-						}
-					}
-					catch (Exception)
-					{
-						// do nothing
-					}
+					if (image.ImageData != null || !File.Exists(image.ImageFileName)) continue;
+
+					string name = IMAGE_FILE_PREFIX + Path.GetFileName(image.ImageFileName);
+					if (!added.Add(name)) continue;
+
+					archive.CreateEntryFromFile(image.ImageFileName, name);
 				}
 			}
 		}
