@@ -712,6 +712,7 @@ namespace WhiteBoard.View
                                     DrawingMenuPosition.None,
                                     SettingModel.UserProperties.Temporary.ProjectFilePath,
                                 });
+                            mainWndVM.ProjectFilePath = null;
                             // This clean-up runs only after the load command. Any failure is
                             // swallowed so that startup continues and the fade timer below is
                             // still created.

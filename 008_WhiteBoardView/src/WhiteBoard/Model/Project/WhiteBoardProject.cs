@@ -1659,7 +1659,10 @@ namespace WhiteBoard.Model.Project
 
 			objElm.AddAttribute(document, AttributeNames.Type, ConvertToDrawingObjectTypeString(obj.Type));
 			objElm.AddAttribute(document, AttributeNames.State, XmlValueConverter.ToHexString((uint)obj.State));
-			objElm.AddAttribute(document, AttributeNames.OriginalBounds, XmlValueConverter.ToString(obj.OriginalBounds));
+			Rect ob = obj.OriginalBounds;
+			ob.Width = Math.Max(ob.Width, 1.0);
+			ob.Height = Math.Max(ob.Height, 1.0);
+			objElm.AddAttribute(document, AttributeNames.OriginalBounds, XmlValueConverter.ToString(ob));
 			Rect b = obj.Bounds;
 			b.Width = Math.Max(b.Width, 1.0);
 			b.Height = Math.Max(b.Height, 1.0);
@@ -1734,7 +1737,7 @@ namespace WhiteBoard.Model.Project
 			XmlElement objElm = parentElement.AddChildElement(document, ElementNames.StrokeDrawingObject);
 
 			objElm.AddAttribute(document, AttributeNames.Color, XmlValueConverter.ToString(obj.Color));
-			objElm.AddAttribute(document, AttributeNames.Thickness, ((int)obj.Thickness).ToString());
+			objElm.AddAttribute(document, AttributeNames.Thickness, XmlValueConverter.ToString(obj.Thickness));
 			objElm.AddAttribute(document, AttributeNames.PenStyle, ConvertToPenStyleString(obj.Style));
 			objElm.AddAttribute(document, AttributeNames.IsHighlighter, XmlValueConverter.ToString(obj.IsHighlighter));
 			objElm.AddAttribute(document, AttributeNames.StartTipStyle, ConvertToTipStyleString(obj.StartTipStyle));
@@ -1798,7 +1801,7 @@ namespace WhiteBoard.Model.Project
 		static void SerializeShapeAttribute(XmlDocument document, XmlElement objElement, IShapeDrawingObject obj)
 		{
 			objElement.AddAttribute(document, AttributeNames.Color, XmlValueConverter.ToString(obj.Color));
-			objElement.AddAttribute(document, AttributeNames.Thickness, ((int)obj.Thickness).ToString());
+			objElement.AddAttribute(document, AttributeNames.Thickness, XmlValueConverter.ToString(obj.Thickness));
 			objElement.AddAttribute(document, AttributeNames.PenStyle, ConvertToPenStyleString(obj.Style));
 			objElement.AddAttribute(document, AttributeNames.IsHighlighter, XmlValueConverter.ToString(obj.IsHighlighter));
 		}

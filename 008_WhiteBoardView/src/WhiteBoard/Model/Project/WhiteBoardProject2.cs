@@ -12,8 +12,9 @@ namespace WhiteBoard.Model.Project
 	/// Project file that also carries the page background pictures.
 	/// A ".wbpx" file is a zip archive: the project XML of <see cref="WhiteBoardProject"/> as
 	/// <see cref="PROJECT_ENTRY_NAME"/>, and each custom background picture under the name the XML gives it
-	/// ("bgd_" + file name), and the picture file of each image object ("img_" + file name; the XML names the file the
-	/// object was saved from, which is the image cache of the session). Any other extension is saved as the plain project
+	/// ("bgd_" + file name), and the picture file of each image object ("img_" + a hash of its path + "_" + file name, so
+	/// that pictures named alike in other folders keep entries of their own; the XML names the file the object was saved
+	/// from). Any other extension is saved as the plain project
 	/// XML (".wbp"). Load reads both forms; the pictures are extracted into <see cref="TemporaryDirectoryPath"/>, and the
 	/// image objects are pointed at theirs.
 	/// </summary>
@@ -75,7 +76,7 @@ namespace WhiteBoard.Model.Project
 
 						foreach (IImageDrawingObject image in GetImageDrawingObjects())
 						{
-							string extracted = Path.Combine(tempDir, IMAGE_FILE_PREFIX + Path.GetFileName(image.ImageFileName));
+							string extracted = Path.Combine(tempDir, ImageEntryName(image.ImageFileName));
 							if (File.Exists(extracted))
 							{
 								image.ImageFileName = extracted;
@@ -130,12 +131,22 @@ namespace WhiteBoard.Model.Project
 				{
 					if (image.ImageData != null || !File.Exists(image.ImageFileName)) continue;
 
-					string name = IMAGE_FILE_PREFIX + Path.GetFileName(image.ImageFileName);
+					string name = ImageEntryName(image.ImageFileName);
 					if (!added.Add(name)) continue;
 
 					archive.CreateEntryFromFile(image.ImageFileName, name);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The package entry of an image object's picture: one name a path (FNV-1a of the path, as Windows paths ignore case).
+		/// </summary>
+		static string ImageEntryName(string imageFileName)
+		{
+			uint hash = 2166136261;
+			foreach (char c in imageFileName.ToUpperInvariant()) hash = (hash ^ c) * 16777619;
+			return IMAGE_FILE_PREFIX + hash.ToString("x8") + "_" + Path.GetFileName(imageFileName);
 		}
 
 		/// <summary>
