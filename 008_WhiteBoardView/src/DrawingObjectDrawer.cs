@@ -58,6 +58,10 @@ namespace WhiteBoard.View
                     DrawingObject.TriangleDrawingObjectViewModel target = (DrawingObject.TriangleDrawingObjectViewModel)shapeObj;
                     DrawTriangle(g, target);
                 }
+                else
+                {
+                    DrawShape(g, shapeObj);
+                }
             }
             else if (drawObj.Type == DrawingObjectType.Text)
             {
@@ -330,7 +334,7 @@ namespace WhiteBoard.View
                 color = Color.FromArgb(HILIGHT_ALPHA_VALUE, color);
             }
             using (var pen = CreateShapeDrawPen(drawObj))
-            using (var path = drawObj.GetGraphicsPath())
+            using (var path = drawObj.GetGraphicsPath(null, null, 0, null, 1d))   // the caller has rotated g
             {
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                 g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.Default;

@@ -162,6 +162,7 @@ namespace WhiteBoard.View
                 case DrawingTool.HLMarker:
                     attr = GetAttribute(DrawingAttributeType.Stroke);
                     attr.IsHighlighter = isHighlighter || tool == DrawingTool.HLMarker;
+                    attr.IsFade = false;
                     break;
 
                 case DrawingTool.Shape:

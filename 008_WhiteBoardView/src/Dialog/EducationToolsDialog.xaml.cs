@@ -545,12 +545,13 @@ namespace WhiteBoard.View.Dialog
                 }
             }
 
-            CommandParameterCollection args = new CommandParameterCollection { button.PushPenId, DrawingMenuPosition.None, tool, shapeType, isFixedAspectRatio, isManual, true };
+            CommandParameterCollection args = new CommandParameterCollection { button.PushPenId, DrawingMenuPosition.None, tool, shapeType, isFixedAspectRatio, isManual };
             if (!cmd.CanExecute(args))
             {
                 return;
             }
             cmd.Execute(args);
+            penInfo.DrawingAttribute.IsFade = true;
         }
 
         private void EducationToolsDialog_Activated(object sender, EventArgs e)
