@@ -364,6 +364,10 @@ namespace WhiteBoard.View
             _currentPage = _pages[pageIndex];
             this.RaisePropertyChanged(() => this.CurrentPageIndex);
             this.RaisePropertyChanged(() => this.CurrentPage);
+            if (this.MainWindowViewModel != null && this.MainWindowViewModel.CurrentBoard == this)
+            {
+                this.MainWindowViewModel.PageThumbnailListViewModel.SelectPageIndex(this, pageIndex);
+            }
         }
 
         /// <summary>

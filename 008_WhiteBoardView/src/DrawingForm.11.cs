@@ -680,17 +680,14 @@ namespace WhiteBoard.View
                         MainWindowViewModel vm = (MainWindowViewModel)_drawForm._mainWindow.DataContext;
                         if (e.Factor - _prevZoomFactor >= 0)
                         {
-                            vm.Zoom(_penInfo.Id, e.Center, Settings.Default.MagnificationStep2);
+                            vm.ZoomIn(_penInfo.Id, e.Center);
                         }
                         else
                         {
-                            vm.Zoom(_penInfo.Id, e.Center, Settings.Default.MagnificationStep2);
+                            vm.ZoomOut(_penInfo.Id, e.Center);
                         }
                     }
-                    else
-                    {
-                        _prevZoomFactor = e.Factor;
-                    }
+                    _prevZoomFactor = e.Factor;
                 }
             }
 

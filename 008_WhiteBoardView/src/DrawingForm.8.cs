@@ -125,7 +125,7 @@ namespace WhiteBoard.View {
             float ratio = (float)magnification;
             if (page.BackgroundType == BackgroundType.Template ||
                 page.BackgroundType == BackgroundType.CustomPicture ||
-                (page.BackgroundType == BackgroundType.White &&
+                (page.BackgroundType == BackgroundType.None &&
                  page.BackgroundTemplateNumber != 0)) {
 
                 SafeBitmapHandle bgImage = page.BackgroundImage;

@@ -464,7 +464,7 @@ namespace WhiteBoard.View
                         List<int> updatePages = new List<int>();
                         for (int i = 0; i < pages.Count; i++)
                         {
-                            if (pages[i].BackgroundType == BackgroundType.Resource)
+                            if (pages[i].BackgroundType == BackgroundType.None)
                             {
                                 updatePages.Add(i);
                             }

@@ -117,7 +117,7 @@ namespace WhiteBoard.View.DrawingObject
                     g.DrawImage(backImageTemp, new System.Drawing.Rectangle(0, 0, size.Width, size.Height));
                 }
             }
-            else if (page.BackgroundType == BackgroundType.Solid && page.BackgroundTemplateNumber > 0)
+            else if (page.BackgroundType == BackgroundType.None && page.BackgroundTemplateNumber > 0)
             {
                 using (var backImageTemp = (page.GetBitmapTemplateBitmap(page.BackgroundTemplateNumber)))
                 {

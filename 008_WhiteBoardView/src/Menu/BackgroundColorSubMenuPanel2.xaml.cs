@@ -25,7 +25,7 @@ namespace WhiteBoard.View.Menu
             // the visual position.
             return new MenuButtonBase[]
             {
-                BgdWhiteButton, BgdBlackButton, BgdTemplate1Button, BgdTemplate2Button, BgdTemplate3Button, BgdTransparentButton,
+                BgdWhiteButton, BgdBlackButton, BgdTemplate1Button, BgdTemplate2Button, BgdTemplate3Button, BgdTransparentButton, BgdPictureButton,
                 BgdColorButtonCud1, BgdColorButton1, BgdColorButton2, BgdColorButton3, BgdColorButton4, BgdColorButton5, BgdColorButton6,
                 BgdColorButton7, BgdColorButton8, BgdColorButton9, BgdColorButton10, BgdColorButton11, BgdColorButton12
             };

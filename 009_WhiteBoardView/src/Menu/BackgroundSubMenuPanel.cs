@@ -12,7 +12,7 @@ namespace WhiteBoard.View.Menu
 
         public MenuButtonBase[] GetMenuButtons()
         {
-            return new MenuButtonBase[] { this.BgdWhiteButton, this.BgdBlackButton, this.BgdTransparentButton, this.BgdTemplate1Button, this.BgdTemplate2Button, this.BgdTemplate3Button, this.BgdColorPaletteButton };
+            return new MenuButtonBase[] { this.BgdWhiteButton, this.BgdBlackButton, this.BgdTransparentButton, this.BgdTemplate1Button, this.BgdTemplate2Button, this.BgdTemplate3Button, this.BgdPictureButton, this.BgdColorPaletteButton };
         }
     }
 }
