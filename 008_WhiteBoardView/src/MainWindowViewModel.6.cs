@@ -62,7 +62,7 @@ namespace WhiteBoard.View
 
                             this.Messenger.Raise(
                                 new DesktopWindowCaptureMessage(fileType,
-                                    "WindowCapture"));
+                                    "WindowCapture") { PenID = penId });
                         }
                     },
                     delegate(CommandParameterCollection parameters)

@@ -10,6 +10,7 @@ namespace WhiteBoard.View.Dialog
     using System.Windows.Media.Imaging;
     using WhiteBoard.Model.Application;
     using WhiteBoard.Model.Service.Input;
+    using WpfApplicationFramework.View.Markup;
     using WpfApplicationFramework.View.Utility;
     using Rectangle = System.Drawing.Rectangle;
 
@@ -43,7 +44,10 @@ namespace WhiteBoard.View.Dialog
             this.ResizeMode = ResizeMode.NoResize;
             this.ShowInTaskbar = false;
             this.Topmost = true;
-            this.Content = new Border() { BorderBrush = Brushes.Gray, BorderThickness = new Thickness(2), Child = _image };
+            var closeButton = new ButtonBase() { Content = "×", ToolTip = new StringResourceExtension("Dialog.Close").ProvideValue(null),
+                HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Top };
+            closeButton.Click += (sender, e) => owner.CloseMagnifierDialog();
+            this.Content = new Border() { BorderBrush = Brushes.Gray, BorderThickness = new Thickness(2), Child = new Grid() { Children = { _image, closeButton } } };
         }
 
         /// <summary>
@@ -131,11 +135,11 @@ namespace WhiteBoard.View.Dialog
         }
 
         /// <summary>
-        /// スクリーン座標(ピクセル)の点が拡大鏡の上か、ペンで移動中かどうか
+        /// ペンで移動中に、スクリーン座標(ピクセル)の点が拡大鏡の外にあるかどうか
         /// </summary>
         public bool InRange2(Point pos)
         {
-            return _dragPenId != null || InRange(pos);
+            return _dragPenId != null && !InRange(pos);
         }
 
         bool IPenTouchEventListener.TouchDown(object sender, PenTouchEventArgs e)

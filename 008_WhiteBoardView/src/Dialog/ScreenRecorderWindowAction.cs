@@ -18,12 +18,12 @@ namespace WhiteBoard.View.Dialog
 			var wm = message as ScreenRecorderWindowMessage;
 			if (wm == null) return false;
 
-			if (wm.Action == WindowAction.Hide)
+			if (wm.Action == WindowAction.Minimize)
 			{
 				this.AssociatedObject.SetVisibility(Visibility.Hidden);
 				return true;
 			}
-			else if( wm.Action == WindowAction.Show )
+			else if( wm.Action == WindowAction.Normal )
 			{
 				this.AssociatedObject.SetVisibility(Visibility.Visible);
 				return true;

@@ -45,6 +45,7 @@ namespace WhiteBoard.View.Menu
 			this._buttons.Add(this.PPTModeChangeButton);
 			this._buttons.Add(this.PointerChangeButton);
 			this._buttons.Add(this.CaptureButton);
+			this._buttons.Add(this.WindowCaptureButton);
 			this._buttons.Add(this.RecordButton);
 			this._buttons.Add(this.AppExitButton);
 			this._buttons.Add(this.MenuHideButtonL);

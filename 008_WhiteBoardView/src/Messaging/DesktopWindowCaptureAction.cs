@@ -28,6 +28,7 @@ namespace WhiteBoard.View.Messaging
 			_fileFormat = msg.FileFormatType;
 
 			AssociatedObject.RegionSelectCanvas.WindowSelected += MainWindow_DesktopWindowSelected;
+			AssociatedObject.RegionSelectCanvas.PenID = msg.PenID;
 			AssociatedObject.RegionSelectCanvas.SelectionMode = DesktopSelectionMode.Window;
 
 			return true;
@@ -36,6 +37,8 @@ namespace WhiteBoard.View.Messaging
 		private void MainWindow_DesktopWindowSelected(object sender, DesktopWindowSelectedEventArgs e)
 		{
 			AssociatedObject.RegionSelectCanvas.WindowSelected -= MainWindow_DesktopWindowSelected;
+			if (e.IsCanceled)
+				return;
 
 			var vm = AssociatedObject.DataContext as MainWindowViewModel;
 			if (vm != null)

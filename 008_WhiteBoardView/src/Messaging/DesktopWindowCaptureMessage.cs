@@ -1,4 +1,5 @@
 using System.Windows;
+using WhiteBoard.Model.Service.Input;
 using WhiteBoard.Model.Settings;
 using WpfApplicationFramework.Messaging;
 
@@ -29,7 +30,7 @@ namespace WhiteBoard.View.Messaging
 
         protected override System.Windows.Freezable CreateInstanceCore()
         {
-            return new DesktopWindowCaptureMessage(this.FileFormatType, this.MessageKey);
+            return new DesktopWindowCaptureMessage(this.FileFormatType, this.MessageKey) { PenID = this.PenID };
         }
 
         /// <summary>
@@ -40,5 +41,10 @@ namespace WhiteBoard.View.Messaging
             get { return (PictureFileFormatType)GetValue(FileFormatTypeProperty); }
             set { SetValue(FileFormatTypeProperty, value); }
         }
+
+        /// <summary>
+        /// ウィンドウを選択するペンの ID を取得または設定します。
+        /// </summary>
+        public PenID PenID { get; set; }
     }
 }
