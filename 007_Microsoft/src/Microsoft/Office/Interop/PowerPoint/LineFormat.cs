@@ -5,11 +5,12 @@ using System.Runtime.InteropServices;
 namespace Microsoft.Office.Interop.PowerPoint
 {
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [Guid("91493480-5A91-11CF-8700-00AA0060263B")]
     [TypeIdentifier]
     public interface LineFormat
     {
-        MsoArrowheadStyle BeginArrowheadStyle { [DispId(103)] get; [DispId(103)] [param: In] set; }
+        MsoArrowheadStyle BeginArrowheadStyle { [DispId(102)] get; [DispId(102)] [param: In] set; }
         MsoLineDashStyle DashStyle { [DispId(104)] get; [DispId(104)] [param: In] set; }
         MsoArrowheadStyle EndArrowheadStyle { [DispId(106)] get; [DispId(106)] [param: In] set; }
         ColorFormat ForeColor { [DispId(108)] [return: MarshalAs(UnmanagedType.Interface)] get; }

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 namespace Microsoft.Office.Interop.PowerPoint
 {
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [Guid("91493462-5A91-11CF-8700-00AA0060263B")]
     [TypeIdentifier]
     public interface Presentations : Collection, System.Collections.IEnumerable

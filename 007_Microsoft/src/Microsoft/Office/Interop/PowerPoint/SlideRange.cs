@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 namespace Microsoft.Office.Interop.PowerPoint
 {
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [Guid("9149346B-5A91-11CF-8700-00AA0060263B")]
     [TypeIdentifier]
     [DefaultMember("Item")]

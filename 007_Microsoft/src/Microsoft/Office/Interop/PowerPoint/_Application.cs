@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 namespace Microsoft.Office.Interop.PowerPoint
 {
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [Guid("91493442-5A91-11CF-8700-00AA0060263B")]
     [TypeIdentifier]
     public interface _Application
@@ -18,7 +19,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         SlideShowWindows SlideShowWindows
         {
             [return: MarshalAs(UnmanagedType.Interface)]
-            [DispId(2006)]
+            [DispId(2005)]
             get;
         }
         string Version
