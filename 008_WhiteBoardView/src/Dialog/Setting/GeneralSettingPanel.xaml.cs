@@ -36,6 +36,21 @@ namespace WhiteBoard.View.Dialog.Setting
         }
 
         /// <summary>
+        /// 背景色ボタンがクリックされた時の処理です。選んだ色とテンプレートを設定画面に戻します。
+        /// </summary>
+        private void BgdColorButton_Click(object sender, RoutedEventArgs e)
+        {
+            SettingDialogViewModel vm = this.DataContext as SettingDialogViewModel;
+            var dialog = new BgdColorSelectDialog(Window.GetWindow(this));
+            dialog.IsCudEnabled = SettingModel.UserProperties.Current.IsCudEnabled;
+            if (vm != null && dialog.ShowDialog() == true)
+            {
+                vm.MasterBackgroundColor = dialog.SelectedColor;
+                vm.MasterBackgroundTemplateNumber = dialog.SelectedTemplateNumber;
+            }
+        }
+
+        /// <summary>
         /// ハイパーリンクがクリックされた時の処理です。
         /// </summary>
         private void Hyperlink_Click(object sender, RoutedEventArgs e)

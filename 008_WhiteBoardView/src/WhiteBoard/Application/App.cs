@@ -165,6 +165,15 @@ namespace WhiteBoard.Application    {
             // Initialize Application Service
             var applicationService = ServiceProvider.Default.GetService<IApplicationService>(typeof(IApplicationService));
 
+            // Set ID of the device which to need Upside-Down processing to HidDeviceID
+
+            HidDeviceID.SetPBPenAdapterDeviceIDs(WhiteBoard.Properties.Settings.Default.PBPenAdapterDeviceIDs);
+            // All four device ID lists are filled from application settings before any
+            // PenTouchMonitorUtil check runs, the touch-frame check in InitializeSettingModel first.
+            HidDeviceID.SetTouchFrameDeviceIDs(WhiteBoard.Properties.Settings.Default.TouchFrameDeviceIDs);
+            HidDeviceID.SetLFBDeviceIDs(WhiteBoard.Properties.Settings.Default.LFBDeviceIDs);
+            HidDeviceID.SetProjectorDeviceIDs(WhiteBoard.Properties.Settings.Default.ProjectorDeviceIDs);
+
             #region Initialize SettingModel
 
             // Get AppSettingModel instance
@@ -224,16 +233,6 @@ namespace WhiteBoard.Application    {
             // Both MessageBox wrappers get the same caption, so dialogs from the framework and
             // from the app look alike.
             WhiteBoard.View.MessageBox.DefaultCaption = WhiteBoard.View.Resource.String.Label.AppName;
-
-            // Set ID of the device which to need Upside-Down processing to HidDeviceID
-
-            HidDeviceID.SetPBPenAdapterDeviceIDs(WhiteBoard.Properties.Settings.Default.PBPenAdapterDeviceIDs);
-            // All four device ID lists are filled from application settings before any
-            // PenTouchMonitorUtil check below runs.
-            HidDeviceID.SetTouchFrameDeviceIDs(WhiteBoard.Properties.Settings.Default.TouchFrameDeviceIDs);
-            HidDeviceID.SetLFBDeviceIDs(WhiteBoard.Properties.Settings.Default.LFBDeviceIDs);
-            // The projector ID list is set last, just before the single-instance check.
-            HidDeviceID.SetProjectorDeviceIDs(WhiteBoard.Properties.Settings.Default.ProjectorDeviceIDs);
 
             // Check multiple start
             if (_mutex.WaitOne(0, false) == false)
