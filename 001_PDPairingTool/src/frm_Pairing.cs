@@ -31,6 +31,10 @@ namespace PDPairingTool
         /// makes each loop pass see the latest value.
         /// </summary>
         private volatile bool IsCanceled = false;
+        /// <summary>
+        /// Set on the UI thread when the form has closed, so the worker stops without invoking.
+        /// </summary>
+        private volatile bool IsClosed = false;
         private Thread workerThread;
 
         /// <summary>
@@ -82,7 +86,10 @@ namespace PDPairingTool
                 }
             }
             IsCanceled = false;
-            FendaVel.IsDataReceived = false;
+            if (m_IsFirstPen)
+            {
+                FendaVel.IsDataReceived = false;
+            }
 
             // Background thread, so a worker still polling does not keep the process alive after
             // the forms close.
@@ -108,6 +115,11 @@ namespace PDPairingTool
             sw.Start();
             while(!FendaVel.IsDataReceived)
             {
+                if (IsClosed)
+                {
+                    return;
+                }
+
                 if (true == FendaVel.IsDisConnected)
                 {
                     this.Invoke(DisConnected);
@@ -135,6 +147,10 @@ namespace PDPairingTool
                 Thread.Sleep(100);
             }
 
+            if (IsClosed)
+            {
+                return;
+            }
             this.Invoke(Completed);
 
             return;
@@ -302,6 +318,7 @@ namespace PDPairingTool
 
         private void frm_Pairing_FormClosed(object sender, FormClosedEventArgs e)
         {
+            IsClosed = true;
             frm_Main.Instance.Activate();
         }
 
