@@ -34,6 +34,7 @@ namespace WpfApplicationFramework.Messaging.Actions.IO
             
             Helper.DispatcherHelper.DoEvents();
             
+            bool handled = true;
             this.Dispatcher.Invoke(new Action(() =>
                 {
                     try
@@ -60,6 +61,7 @@ namespace WpfApplicationFramework.Messaging.Actions.IO
                     }
                     catch
                     {
+                        handled = false;
                     }
                     finally
                     {
@@ -67,7 +69,7 @@ namespace WpfApplicationFramework.Messaging.Actions.IO
                     }
                 }));
 
-            return true;
+            return handled;
         }
     }
 }
