@@ -43,6 +43,10 @@ namespace WpfApplicationFramework.Messaging.Actions
             }  
   
             Window targetWindow = Window.GetWindow(this.AssociatedObject);  
+            if (targetWindow == null)  
+            {  
+                return false;  
+            }  
             // OldCursor is captured before the assignment, so it holds the cursor that was
             // showing, which may be null if the window never had one set.
             mouseMessage.OldCursor = targetWindow.Cursor;  
