@@ -30,7 +30,14 @@ namespace WpfApplicationFramework.Messaging.Actions.Windows
             Window window = Window.GetWindow(this.AssociatedObject);
             if (window != null)
             {
-                window.DialogResult = m.DialogResult;
+                try
+                {
+                    window.DialogResult = m.DialogResult;
+                }
+                catch (System.InvalidOperationException)
+                {
+                    // The window was not shown as a dialog; it is closed below.
+                }
                 window.Close();
             }
 
