@@ -35,7 +35,7 @@ namespace WpfApplicationFramework.Messaging.Actions.Windows
                 return false;
             }
 
-            windowMessage.Bounds = new Rect(window.Left, window.Top, window.Width, window.Height);
+            windowMessage.Bounds = new Rect(window.Left, window.Top, window.ActualWidth, window.ActualHeight);
 
             return true;
         }
