@@ -61,6 +61,10 @@ namespace WpfApplicationFramework.Model
 						{
 							childs._props.TryGetValue( subName, out result );
 						}
+						else
+						{
+							result = null;
+						}
 					}
 
 					return result;
