@@ -150,7 +150,7 @@ namespace WpfApplicationFramework.Model.Settings
                     throw new InvalidOperationException("User setting file name is invalid.");
 
                 var dir = Path.GetDirectoryName(UserSettingFileName);
-                if (!Directory.Exists(dir))
+                if (!String.IsNullOrEmpty(dir) && !Directory.Exists(dir))
                     Directory.CreateDirectory(dir);
 
                 SaveSettingFile(UserSettingFileName);
@@ -699,7 +699,7 @@ namespace WpfApplicationFramework.Model.Settings
             if (cs.Length >= 3 &&
                 cs[0] == '0' &&
                 Char.ToLower(cs[1]) == 'x' &&
-                Char.IsDigit(cs[2]))
+                Uri.IsHexDigit(cs[2]))
                 return 16;
             else
                 return 10;
@@ -846,12 +846,12 @@ namespace WpfApplicationFramework.Model.Settings
             if (cs.Length != 2)
                 throw new ArgumentException(String.Format("Invalid size string. >> {0}", sizeString), "sizeString");
 
-            Int32[] vs = new Int32[2];
+            Double[] vs = new Double[2];
             try
             {
                 for (int i = 0; i < 2; i++)
                 {
-                    vs[i] = Convert.ToInt32(cs[i]);
+                    vs[i] = Convert.ToDouble(cs[i], CultureInfo.GetCultureInfo("en-US"));
                 }
             }
             catch (Exception ex)
