@@ -140,7 +140,8 @@ namespace WpfApplicationFramework
             string key = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion";
             string currentVersion = (string)Microsoft.Win32.Registry.GetValue(key, "CurrentVersion", null);
             return currentVersion != null && currentVersion.Length >= 3
-                && currentVersion[0] == '6' && currentVersion[2] == '3';
+                && currentVersion[0] == '6' && currentVersion[2] == '3'
+                && CompareRegOsVersion(6, 3) == 0;
         }
 
         /// <summary>指定したOperatingSystemインスタンスがWindows 10かどうかを確認します</summary>
@@ -296,7 +297,7 @@ namespace WpfApplicationFramework
             else if (os.Version.Major > 6)
                 return false;
             else
-                return (os.Version.Minor <= 2);
+                return (os.Version.Minor <= 2) && CompareRegOsVersion(6, 2) <= 0;
         }
 
         /// <summary>指定したOperatingSystemインスタンスがWindows 8.1か、ま	たはそれ以前のバージョンか判別します</summary>
