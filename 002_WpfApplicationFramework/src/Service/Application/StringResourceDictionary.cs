@@ -114,8 +114,11 @@ namespace WpfApplicationFramework.Service.Application
                     {
                         // Escapes are expanded in place in the document, so the cached element
                         // later returns the expanded text without expanding it again.
-                        stringElem.InnerText =
-                            ReplaceEscapeSequence( stringElem.InnerText );
+                        if ( !_elemDict.ContainsValue( stringElem ) )
+                        {
+                            stringElem.InnerText =
+                                ReplaceEscapeSequence( stringElem.InnerText );
+                        }
 
                         _elemDict.Add( key, stringElem );
                         return stringElem.InnerText;
