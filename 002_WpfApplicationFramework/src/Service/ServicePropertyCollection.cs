@@ -70,6 +70,8 @@ namespace WpfApplicationFramework.Service
 						ServicePropertyCollection col = prop.Value as ServicePropertyCollection;
 						if (col != null)
 							col._props.TryGetValue(subName, out prop);
+						else
+							prop = null;
 					}
 					return prop;
 				}
