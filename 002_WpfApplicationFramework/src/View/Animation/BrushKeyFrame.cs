@@ -44,6 +44,7 @@ namespace WpfApplicationFramework.View.Animation
             base.OnChanged();
 
             // Invalidate internal key frame for interpolation.
+            _tempValue = null;
             _scbKeyFrame = null;
             _lgbKeyFrame = null;
             _rgbKeyFrame = null;
@@ -100,7 +101,7 @@ namespace WpfApplicationFramework.View.Animation
 
             if (baseValue is SolidColorBrush && value is GradientBrush)
             {
-                if (_tempValue == null)
+                if (_tempValue == null || ((GradientBrush)_tempValue).GradientStops.Any(s => s.Color != ((SolidColorBrush)baseValue).Color))
                 {
                     Color color = ((SolidColorBrush)baseValue).Color;
                     GradientBrush newColor = ((GradientBrush)value).Clone();
