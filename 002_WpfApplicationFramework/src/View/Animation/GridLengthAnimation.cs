@@ -6,8 +6,8 @@ namespace WpfApplicationFramework.View.Animation
 {
     public class GridLengthAnimation : AnimationTimeline
     {
-        public static readonly DependencyProperty FromProperty = DependencyProperty.Register("From", typeof(GridLength), typeof(GridLengthAnimation), new UIPropertyMetadata(null));
-        public static readonly DependencyProperty ToProperty = DependencyProperty.Register("To", typeof(GridLength), typeof(GridLengthAnimation), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty FromProperty = DependencyProperty.Register("From", typeof(GridLength), typeof(GridLengthAnimation), new UIPropertyMetadata(default(GridLength)));
+        public static readonly DependencyProperty ToProperty = DependencyProperty.Register("To", typeof(GridLength), typeof(GridLengthAnimation), new UIPropertyMetadata(default(GridLength)));
 
         #region CLR Methods
         public GridLengthAnimation() : base() { }
