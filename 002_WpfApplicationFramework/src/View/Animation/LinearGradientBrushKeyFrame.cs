@@ -180,7 +180,7 @@ namespace WpfApplicationFramework.View.Animation
                 throw new ArgumentOutOfRangeException("keyFrameProgress", message);
             }
 
-            GradientStopCollection gradientStopCollection = new GradientStopCollection(baseValue.GradientStops);
+            GradientStopCollection gradientStopCollection = baseValue.GradientStops.Clone();
 
             for (int i = 0; i < gradientStopCollection.Count; i++)
             {
