@@ -79,6 +79,12 @@ namespace WpfApplicationFramework.View.Animation
 
 			if (currentTime < firstKeyFrame.KeyTime.TimeSpan)
 			{
+				if (defaultOriginValue.GradientStops.Count > firstKeyFrame.Value.GradientStops.Count)
+				{
+					// 補間用のグラデーションは各キーフレーム間で同じ方向が要求されます。
+					return null;
+				}
+
 				double unitInterval = currentTime.TotalMilliseconds / firstKeyFrame.KeyTime.TimeSpan.TotalMilliseconds;
 				animatedRadialGradientBrush = firstKeyFrame.InterpolateValue(defaultOriginValue, unitInterval);
 			}
