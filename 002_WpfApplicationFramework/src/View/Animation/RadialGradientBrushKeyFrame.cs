@@ -135,7 +135,7 @@ namespace WpfApplicationFramework.View.Animation
             }
 
             // GradientStops.
-            var newGradientStops = new GradientStopCollection(baseValue.GradientStops);
+            var newGradientStops = baseValue.GradientStops.Clone();
             // Stops are paired by index, so the base brush must have no more stops than Value, or
             // the lookup in _colorKeyFrames runs past its end.
             for (var i = 0; i < newGradientStops.Count; i++)
@@ -250,7 +250,7 @@ namespace WpfApplicationFramework.View.Animation
     {
         /// <summary>
         /// Defaults to null; the spline frames below receive whatever value it holds when they are
-        /// built.
+        /// built, or a linear spline while it is null.
         /// </summary>
         public static readonly DependencyProperty KeySplineProperty = DependencyProperty.Register(
             "KeySpline",
@@ -292,18 +292,20 @@ namespace WpfApplicationFramework.View.Animation
         /// </summary>
         protected internal override void UpdateInternalKeyFrame()
         {
+            var keySpline = this.KeySpline ?? new KeySpline();
+
             // GradientStops.
             var gradientStops = this.Value.GradientStops;
             this._colorKeyFrames = new ColorKeyFrame[gradientStops.Count];
             for (var i = 0; i < gradientStops.Count; i++)
             {
-                this._colorKeyFrames[i] = new SplineColorKeyFrame(gradientStops[i].Color, this.KeyTime, this.KeySpline);
+                this._colorKeyFrames[i] = new SplineColorKeyFrame(gradientStops[i].Color, this.KeyTime, keySpline);
             }
 
-            this._gradientOriginKeyFrame = new SplinePointKeyFrame(this.Value.GradientOrigin, this.KeyTime, this.KeySpline);
-            this._centerKeyFrame = new SplinePointKeyFrame(this.Value.Center, this.KeyTime, this.KeySpline);
-            this._radiusXKeyFrame = new SplineDoubleKeyFrame(this.Value.RadiusX, this.KeyTime, this.KeySpline);
-            this._radiusYKeyFrame = new SplineDoubleKeyFrame(this.Value.RadiusY, this.KeyTime, this.KeySpline);
+            this._gradientOriginKeyFrame = new SplinePointKeyFrame(this.Value.GradientOrigin, this.KeyTime, keySpline);
+            this._centerKeyFrame = new SplinePointKeyFrame(this.Value.Center, this.KeyTime, keySpline);
+            this._radiusXKeyFrame = new SplineDoubleKeyFrame(this.Value.RadiusX, this.KeyTime, keySpline);
+            this._radiusYKeyFrame = new SplineDoubleKeyFrame(this.Value.RadiusY, this.KeyTime, keySpline);
         }
 
         public KeySpline KeySpline
