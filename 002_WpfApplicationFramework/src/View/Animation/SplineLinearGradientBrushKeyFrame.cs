@@ -72,16 +72,17 @@ namespace WpfApplicationFramework.View.Animation
         protected internal override void UpdateInternalKeyFrame()
         {
             GradientStopCollection gradientStopCollection = this.Value.GradientStops;
+            KeySpline keySpline = this.KeySpline ?? new KeySpline();
 
             this._colorKeyFrames = new ColorKeyFrame[gradientStopCollection.Count];
 
             for (int i = 0; i < gradientStopCollection.Count; i++)
             {
-                this._colorKeyFrames[i] = new SplineColorKeyFrame(gradientStopCollection[i].Color, this.KeyTime, this.KeySpline);
+                this._colorKeyFrames[i] = new SplineColorKeyFrame(gradientStopCollection[i].Color, this.KeyTime, keySpline);
             }
 
-            this._startPointKeyFrame = new SplinePointKeyFrame(this.Value.StartPoint, this.KeyTime, this.KeySpline);
-            this._endPointKeyFrame = new SplinePointKeyFrame(this.Value.EndPoint, this.KeyTime, this.KeySpline);
+            this._startPointKeyFrame = new SplinePointKeyFrame(this.Value.StartPoint, this.KeyTime, keySpline);
+            this._endPointKeyFrame = new SplinePointKeyFrame(this.Value.EndPoint, this.KeyTime, keySpline);
         }
 
         /// <summary>
