@@ -298,6 +298,8 @@ namespace WpfApplicationFramework.View {
 						var propCollection = prop.Value as ViewModelPropertyCollection;
 						if (null != propCollection) {
 							propCollection._props.TryGetValue(subName, out prop);
+						} else {
+							prop = null;
 						}
 					}
 					return prop;
