@@ -48,9 +48,6 @@ namespace WpfApplicationFramework.View
             {
                 // handle this call...
                 this.Command.Execute(parameter);
-
-                // tell him, we have successfully handled this call...
-                this.commandExecuted(this, new CommandExecutedEventArgs());
             }
             catch (Exception ex)
             {
@@ -66,7 +63,11 @@ namespace WpfApplicationFramework.View
                     // the error was not handled by any listener, so pass it on
                     throw;
                 }
+                return;
             }
+
+            // tell him, we have successfully handled this call...
+            this.commandExecuted(this, new CommandExecutedEventArgs());
         }
 
         public bool CanExecute(object parameter)
@@ -77,8 +78,20 @@ namespace WpfApplicationFramework.View
 
         public event EventHandler CanExecuteChanged
         {
-            add { this.canExecuteChanged += value; }
-            remove { this.canExecuteChanged -= value; }
+            add
+            {
+                ICommand command = this.Command;
+                if (command != null) { command.CanExecuteChanged -= this.canExecuteChanged; }
+                this.canExecuteChanged += value;
+                if (command != null) { command.CanExecuteChanged += this.canExecuteChanged; }
+            }
+            remove
+            {
+                ICommand command = this.Command;
+                if (command != null) { command.CanExecuteChanged -= this.canExecuteChanged; }
+                this.canExecuteChanged -= value;
+                if (command != null) { command.CanExecuteChanged += this.canExecuteChanged; }
+            }
         }
         /// <summary>
         /// Holds the CanExecuteChanged subscribers; OnCommandPropertyChanged moves this delegate
