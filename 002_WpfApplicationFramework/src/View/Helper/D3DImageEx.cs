@@ -144,10 +144,15 @@ namespace WpfApplicationFramework.View.Helper
                 {
                     this.Lock();
 
-                    DrawBackBufferDelegate(BackBuffer);
-                    AddDirtyRect(DirtyRect);
-
-                    this.Unlock();
+                    try
+                    {
+                        DrawBackBufferDelegate(BackBuffer);
+                        AddDirtyRect(DirtyRect);
+                    }
+                    finally
+                    {
+                        this.Unlock();
+                    }
 
                     if (Rendering != null)
                     {
