@@ -88,6 +88,10 @@ namespace WpfApplicationFramework.View
 				if (this.RoutedEvent == null)
 				{
 					this.RoutedEvent = this.GetRoutedEvent(this.EventName);
+					if (this.AssociatedObject is UIElement)
+					{
+						return;
+					}
 				}
 				if (this.RoutedEvent != null)
 				{
@@ -194,7 +198,7 @@ namespace WpfApplicationFramework.View
 				{
 					className = this.AssociatedObject.GetType().FullName;
 				}
-				else if (2 < splits.Length)
+				else if (2 <= splits.Length)
 				{
 					for (int nIndex = 0;nIndex < splits.Length - 1;nIndex++)
 					{
@@ -222,7 +226,7 @@ namespace WpfApplicationFramework.View
 				{
 					// Routed events are looked up in the WPF field convention, the event name plus
 					// "Event" as a public static field, so "Click" looks for "ClickEvent".
-					var fieldInfo = classType.GetField(eventName + "Event", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public);
+					var fieldInfo = classType.GetField(eventName + "Event", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.FlattenHierarchy);
 					if (fieldInfo != null)
 					{
 						// The "as" cast yields null when the field holds something other than a
