@@ -86,12 +86,16 @@ namespace WpfApplicationFramework.View
                 }
                 aroundAnime.Freeze();
 
-                // The rotation center comes from the draw that created the transform. It and the
-                // host's drawing keep that center until Reset, even if the size later changes.
+                // The transform is created once; its rotation center is updated on every draw
+                // below so it follows the rectangle when the size later changes.
                 _throbberTrans = new RotateTransform(0, botCenter.X, botCenter.Y);
                 _throbberTrans.ApplyAnimationClock(RotateTransform.AngleProperty,
                     aroundAnime.CreateClock());
             }
+
+            RotateTransform rotateTrans = (RotateTransform)_throbberTrans;
+            rotateTrans.CenterX = botCenter.X;
+            rotateTrans.CenterY = botCenter.Y;
 
             // The transform applies only to the rectangle drawn before Pop.
             drawingContext.PushTransform(_throbberTrans);
