@@ -205,8 +205,8 @@ namespace WpfApplicationFramework.View
 
                             HwndSource s = PresentationSource.FromVisual(this) as HwndSource;
 
-                            if (s.CompositionTarget.RenderMode != _orgRenderMode ||
-                                !_orgRenderMode.HasValue)
+                            if (_orgRenderMode.HasValue &&
+                                s.CompositionTarget.RenderMode != _orgRenderMode.Value)
                             {
                                 s.CompositionTarget.RenderMode = _orgRenderMode.Value;
                                 _orgRenderMode = null;
@@ -352,6 +352,7 @@ namespace WpfApplicationFramework.View
             if (service != null)
             {
                 service.Views.Add(this);
+                this.Closed += (sender, e) => this.UnregisterView();
             }
 
         }
