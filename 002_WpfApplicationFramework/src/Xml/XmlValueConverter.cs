@@ -574,7 +574,7 @@ namespace WpfApplicationFramework.Xml
 		// --------------------------------------------
 		public static uint ToUInt32( string uint32String)
 		{
-			return ToUInt32( uint32String, 0);
+			return ToUInt32( uint32String, null);
 		}
 
 		// --------------------------------------------
@@ -709,7 +709,7 @@ namespace WpfApplicationFramework.Xml
 		// --------------------------------------------
 		public static int ToInt32( string int32String)
 		{
-			return ToInt32( int32String, 0);
+			return ToInt32( int32String, null);
 		}
 
 		// --------------------------------------------
@@ -941,7 +941,7 @@ namespace WpfApplicationFramework.Xml
 		/// </exception>
 		public static long ToInt64( string int64String)
 		{
-			return ToInt64( int64String, 0);
+			return ToInt64( int64String, null);
 		}
 
 		/// <summary>
@@ -1481,7 +1481,7 @@ namespace WpfApplicationFramework.Xml
 		/// </returns>
 		public static double ToDouble( string doubleString)
 		{
-			return ToDouble( doubleString, 0, null, null);
+			return ToDouble( doubleString, null, null, null);
 		}
 
 		/// <summary>
