@@ -39,6 +39,8 @@ namespace WpfApplicationFramework.Application
 		/// <see cref="System.Windows.Application.OnStartup"/>
 		protected sealed override void OnStartup(StartupEventArgs e)
 		{
+			base.OnStartup(e);
+
 			var mutexList = new List<Mutex>();
 
 			// もし、複数起動防止用のミューテックス名が指定されている時は、ミューテックスを作成する
@@ -108,6 +110,8 @@ namespace WpfApplicationFramework.Application
 		{
 			// The hook runs before disposal, and its result replaces the exit code.
 			e.ApplicationExitCode = this.OnExit(e.ApplicationExitCode);
+
+			base.OnExit(e);
 
 			// 登録されているViewModelやModelのDisposeをする
 
