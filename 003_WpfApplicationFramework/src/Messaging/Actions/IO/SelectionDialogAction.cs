@@ -75,7 +75,7 @@ namespace WpfApplicationFramework.Messaging.Actions.IO
         /// </summary>
         protected static void ReleaseHook()
         {
-            if (_hwnd != IntPtr.Zero)
+            if (_hook != IntPtr.Zero)
             {
                 _hwnd = IntPtr.Zero;
                 Win32API.UnhookWindowsHookEx(_hook);
