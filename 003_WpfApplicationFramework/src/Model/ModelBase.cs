@@ -244,8 +244,9 @@ namespace WpfApplicationFramework.Model
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Trace.TraceError("Failed to add model property '{0}' of type '{1}': {2}", property.Name, type.FullName, ex);
                 }
             }
 
