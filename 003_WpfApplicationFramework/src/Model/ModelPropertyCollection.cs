@@ -90,6 +90,7 @@ namespace WpfApplicationFramework.Model
                     if (_props.TryGetValue(name, out prop))
                     {
                         var collection = prop.Value as ModelPropertyCollection;
+                        prop = null;
                         if (collection != null)
                         {
                             collection._props.TryGetValue(subName, out prop);
