@@ -32,10 +32,10 @@ namespace WpfApplicationFramework.Service.Application
         /// </summary>
         private string _nsAttribute;
         /// <summary>
-        /// Keyed by the caller's key exactly as given, with the default case-sensitive comparer,
-        /// even though matching against ids ignores case.
+        /// Keyed by the caller's key, compared ignoring case in the same way as matching against
+        /// ids.
         /// </summary>
-        private Dictionary<string, XmlElement> _elemDict = new Dictionary<string, XmlElement>();
+        private Dictionary<string, XmlElement> _elemDict = new Dictionary<string, XmlElement>(StringComparer.CurrentCultureIgnoreCase);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="StringResourceDictionary"/> class.
