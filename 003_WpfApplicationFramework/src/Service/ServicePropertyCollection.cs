@@ -66,6 +66,7 @@ namespace WpfApplicationFramework.Service
                     if (_props.TryGetValue(name, out prop))
                     {
                         var subCollection = prop.Value as ServicePropertyCollection;
+                        prop = null;
                         if (subCollection != null)
                         {
                             subCollection._props.TryGetValue(subName, out prop);
