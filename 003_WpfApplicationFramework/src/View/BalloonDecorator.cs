@@ -87,12 +87,12 @@ namespace WpfApplicationFramework.View
             var points = new[]
                              {
                                  new Point(bounds.X, bounds.Y + arcSize),
-                                 new Point(bounds.X, bounds.Height - arcSize),
-                                 new Point(bounds.X + arcSize, bounds.Height),
-                                 new Point(bounds.Width - arcSize, bounds.Height),
-                                 new Point(bounds.Width, bounds.Height - arcSize),
-                                 new Point(bounds.Width, bounds.Y + arcSize),
-                                 new Point(bounds.Width - arcSize, bounds.Y),
+                                 new Point(bounds.X, bounds.Bottom - arcSize),
+                                 new Point(bounds.X + arcSize, bounds.Bottom),
+                                 new Point(bounds.Right - arcSize, bounds.Bottom),
+                                 new Point(bounds.Right, bounds.Bottom - arcSize),
+                                 new Point(bounds.Right, bounds.Y + arcSize),
+                                 new Point(bounds.Right - arcSize, bounds.Y),
                                  new Point(bounds.X + arcSize, bounds.Y)
                              };
             var streamGeometry = new StreamGeometry
