@@ -142,6 +142,7 @@ namespace WhiteBoard.Model.Service.Input
                     {
                         _monitorThreads.Add(new Thread(MultiTouchMonitorThread));
                         _monitorThreads.Add(new Thread(ManipulateMonitorThread));
+                        _monitorThreads.Add(new Thread(GestureMonitorThread));
                     }
 
                     foreach (var thread in _monitorThreads)
@@ -205,8 +206,11 @@ namespace WhiteBoard.Model.Service.Input
                         _hook = null;
                     }
 
-                    _mouseExcusionDeviceIds.Clear();
-                    _dongleMouseDeviceIds.Clear();
+                    lock (_mouseExcusionDeviceIds)
+                    {
+                        _mouseExcusionDeviceIds.Clear();
+                        _dongleMouseDeviceIds.Clear();
+                    }
 
                     _isMonitoring = false;
                 }
@@ -945,16 +949,19 @@ namespace WhiteBoard.Model.Service.Input
                                 var devId = CreateMouseDeviceId(
                                     (uint)evt.nDeviceID, vendorId, productId);
 
-                                // アドインテンデント除外デバイスは無視
-                                if (_mouseExcusionDeviceIds.Contains(devId))
+                                lock (_mouseExcusionDeviceIds)
                                 {
-                                    continue;
-                                }
+                                    // アドインテンデント除外デバイスは無視
+                                    if (_mouseExcusionDeviceIds.Contains(devId))
+                                    {
+                                        continue;
+                                    }
 
-                                // デバイスIDを統一
-                                if (!_dongleMouseDeviceIds.Contains(devId))
-                                {
-                                    evt.nDeviceID = DEFAULT_MOUSE_ID;
+                                    // デバイスIDを統一
+                                    if (!_dongleMouseDeviceIds.Contains(devId))
+                                    {
+                                        evt.nDeviceID = DEFAULT_MOUSE_ID;
+                                    }
                                 }
                             }
 
@@ -1261,8 +1268,11 @@ namespace WhiteBoard.Model.Service.Input
         [SuppressMessage("Microsoft.Globalization", "CA1307:SpecifyStringComparison", MessageId = "System.String.StartsWith(System.String)")]
         private void UpdateExcusionDeviceList()
         {
-            _mouseExcusionDeviceIds.Clear();
-            _dongleMouseDeviceIds.Clear();
+            lock (_mouseExcusionDeviceIds)
+            {
+                _mouseExcusionDeviceIds.Clear();
+                _dongleMouseDeviceIds.Clear();
+            }
 
             // マウスデバイスを取得する
             var devList = RawInputUtil.GetRawInputDevices(RawInputUtil.RawInputDeviceType.Mouse);
@@ -1289,19 +1299,22 @@ namespace WhiteBoard.Model.Service.Input
 
                     var devId = CreateMouseDeviceId(devInfo.mouse.dwId, vendorId, productId);
 
-                    if (_mouseExcusionDeviceIds.Contains(devId))
+                    lock (_mouseExcusionDeviceIds)
                     {
-                        continue;
-                    }
+                        if (_mouseExcusionDeviceIds.Contains(devId))
+                        {
+                            continue;
+                        }
 
-                    if (Environment.OSVersion.IsWindows7orLater())
-                    {
-                        // 除外リストに追加
-                        _mouseExcusionDeviceIds.Add(devId);
-                    }
+                        if (Environment.OSVersion.IsWindows7orLater())
+                        {
+                            // 除外リストに追加
+                            _mouseExcusionDeviceIds.Add(devId);
+                        }
 
-                    // ドングルのデバイスかどうか判別できるように記録しておく
-                    _dongleMouseDeviceIds.Add(devId);
+                        // ドングルのデバイスかどうか判別できるように記録しておく
+                        _dongleMouseDeviceIds.Add(devId);
+                    }
                 }
             }
         }
@@ -1334,13 +1347,16 @@ namespace WhiteBoard.Model.Service.Input
                     var devInfo = RawInputUtil.GetRawInputDeviceInfo(dev.hDevice);
                     var devId = CreateMouseDeviceId(devInfo.mouse.dwId, devVendorId, devProductId);
 
-                    if (_mouseExcusionDeviceIds.Contains(devId))
+                    lock (_mouseExcusionDeviceIds)
                     {
-                        continue;
-                    }
+                        if (_mouseExcusionDeviceIds.Contains(devId))
+                        {
+                            continue;
+                        }
 
-                    // 除外リストに追加
-                    _mouseExcusionDeviceIds.Add(devId);
+                        // 除外リストに追加
+                        _mouseExcusionDeviceIds.Add(devId);
+                    }
                 }
             }
             catch (Exception)
