@@ -253,6 +253,11 @@ namespace WhiteBoard.View
 		private readonly Dictionary<PenID, CursorInfo> _prevCursorDict = new Dictionary<PenID, CursorInfo>();
 
 		/// <summary>
+		/// 消去済みカーソルの画像(描画スレッドで破棄)
+		/// </summary>
+		private readonly List<Bitmap> _erasedCursorImages = new List<Bitmap>();
+
+		/// <summary>
 		/// カーソル用画像情報
 		/// </summary>
 		private Dictionary<CursorType, Bitmap> _cursorBmpDict = new Dictionary<CursorType, Bitmap>();
@@ -718,7 +723,12 @@ namespace WhiteBoard.View
 				bool showHoverIcon = penInfo.ShowHoverIcon;
 
 				//クリア情報を取得し、カーソル画像が更新必要かチェック
-				if ( _prevCursorDict.TryGetValue( penInfo.Id, out cursorInfo ) )
+				bool hasCursorInfo;
+				lock ( this._prevCursorDict )
+				{
+					hasCursorInfo = _prevCursorDict.TryGetValue( penInfo.Id, out cursorInfo );
+				}
+				if ( hasCursorInfo )
 				{
 					//遠隔操作の場合はイレーサー中もアイコンを表示
 					if ( this._lastBoardType == DrawingBoardType.Desktop )
@@ -802,8 +812,11 @@ namespace WhiteBoard.View
 					}
 
 					//古いのが存在するとき
-					cursorInfo.CursorImage.Dispose();
-					// The old bitmap was disposed on the line above, and clearing the reference
+					if ( cursorInfo.CursorImage != null )
+					{
+						cursorInfo.CursorImage.Dispose();
+					}
+					// Any old bitmap was disposed above, and clearing the reference
 					// leaves the entry with no image until the new bitmap is assigned further
 					// down.
 					cursorInfo.CursorImage = null;
@@ -1701,7 +1714,7 @@ namespace WhiteBoard.View
 										// Select the bitmap into the memory device context.
 										prevObject = PInvokeUtil.SelectObject( memoryDevice, bitmapWindowsDevice );
 										// subtraction operation.
-										uint crTransparent = (uint)(this.BackColor.R << 16 | this.BackColor.G << 8 | this.BackColor.B);
+										uint crTransparent = (uint)(this.BackColor.B << 16 | this.BackColor.G << 8 | this.BackColor.R);
 										PInvokeUtil.TransparentBlt( hdc, bounds.X, bounds.Y, bounds.Width, bounds.Height, memoryDevice, 0, 0, bounds.Width, bounds.Height, crTransparent );
 									}
 									finally
@@ -1730,10 +1743,13 @@ namespace WhiteBoard.View
 								{
 									// The original clip is restored after each cluster, so the
 									// next cluster is not limited to this one's bounds.
-									System.Drawing.Region clip = g.Clip;
-									g.Clip = new System.Drawing.Region( bounds );
-									g.DrawImage( bitmap, bounds );
-									g.Clip = clip;
+									using ( System.Drawing.Region clip = g.Clip )
+									using ( System.Drawing.Region newClip = new System.Drawing.Region( bounds ) )
+									{
+										g.Clip = newClip;
+										g.DrawImage( bitmap, bounds );
+										g.Clip = clip;
+									}
 								}
 							}
 						}
@@ -1765,8 +1781,13 @@ namespace WhiteBoard.View
 				}
 				lock ( this._prevCursorDict )
 				{
-					if ( this._prevCursorDict.ContainsKey( penId.Value ) )
+					CursorInfo removedInfo;
+					if ( this._prevCursorDict.TryGetValue( penId.Value, out removedInfo ) )
 					{
+						if ( removedInfo.CursorImage != null )
+						{
+							this._erasedCursorImages.Add( removedInfo.CursorImage );
+						}
 						this._prevCursorDict.Remove( penId.Value );
 					}
 				}
@@ -2112,6 +2133,11 @@ namespace WhiteBoard.View
 						{
 							DrawUpdate( g );
 						}
+						foreach ( Bitmap image in this._erasedCursorImages )
+						{
+							image.Dispose();
+						}
+						this._erasedCursorImages.Clear();
 					}
 				}
 			}

@@ -108,6 +108,10 @@ namespace WhiteBoard.View
 		/// </summary>
 		private readonly Dictionary<PenID, CursorInfo> _prevCursorDict = new Dictionary<PenID, CursorInfo>();
 		/// <summary>
+		/// Images of erased cursors, disposed by DrawThread under the _prevCursorDict lock.
+		/// </summary>
+		private readonly List<Bitmap> _erasedCursorImages = new List<Bitmap>();
+		/// <summary>
 		/// Fixed tool cursor bitmaps, filled once by LoadCursorBitmap from the constructor.
 		/// </summary>
 		private Dictionary<CursorType, Bitmap> _cursorBmpDict = new Dictionary<CursorType, Bitmap>();
@@ -1814,8 +1818,13 @@ namespace WhiteBoard.View
 
 				lock (_prevCursorDict)
 				{
-					if (_prevCursorDict.ContainsKey(penId.Value))
+					CursorInfo removed;
+					if (_prevCursorDict.TryGetValue(penId.Value, out removed))
 					{
+						if (removed.CursorImage != null)
+						{
+							_erasedCursorImages.Add(removed.CursorImage);
+						}
 						_prevCursorDict.Remove(penId.Value);
 					}
 				}
@@ -2163,6 +2172,11 @@ namespace WhiteBoard.View
 						{
 							DrawUpdate(g);
 						}
+						foreach (Bitmap image in _erasedCursorImages)
+						{
+							image.Dispose();
+						}
+						_erasedCursorImages.Clear();
 					}
 				}
 			}
