@@ -121,7 +121,11 @@ namespace WhiteBoard.View.Dialog
 
                     MouseOverPenType mouseOverType = MouseOverPenType.None;
                     foreach (var id in _mouseOverPens)
-                        mouseOverType |= id.IsMouse ? MouseOverPenType.Mouse : (id.IsPen ? MouseOverPenType.Pen : (id.IsTouch ? MouseOverPenType.Touch : MouseOverPenType.None));
+                    {
+                        var penType = id.IsMouse ? MouseOverPenType.Mouse : (id.IsPen ? MouseOverPenType.Pen : (id.IsTouch ? MouseOverPenType.Touch : MouseOverPenType.None));
+                        if (mouseOverType != MouseOverPenType.Touch && penType != MouseOverPenType.None)
+                            mouseOverType = penType;
+                    }
                     MyMouseOverType = mouseOverType;
 
                     if (null != _timer)
