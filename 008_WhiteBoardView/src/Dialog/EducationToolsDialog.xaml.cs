@@ -162,7 +162,7 @@ namespace WhiteBoard.View.Dialog
             }
 
             IPenTouchMonitor monitor = ServiceProvider.Default.GetService<IPenTouchMonitor>("WhiteBoard.Model.Service.PenTouchMonitor");
-            if (monitor != null)
+            if (monitor != null && !e.Cancel)
             {
                 monitor.UnregsterTouchWindow(new Win32Window(this));
             }
