@@ -165,7 +165,7 @@ namespace WhiteBoard.View.Dialog
         private void OnTouchMove(object sender, PenTouchEventArgs e)
         {
             //MainWindowのButton初期化
-            var mw = this.FindVisualAncestor<MainWindow>();
+            var mw = this.Owner as MainWindow;
             if (mw != null)
             {
                 mw.ClearMouseOver();
