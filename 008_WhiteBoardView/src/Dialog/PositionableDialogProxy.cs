@@ -134,6 +134,7 @@ namespace WhiteBoard.View.Dialog
 			{
 				ReleaseHook();
 				_ownerHandle = IntPtr.Zero;
+				_hwnd = IntPtr.Zero;
 			}
 
 			return result;
@@ -249,7 +250,7 @@ namespace WhiteBoard.View.Dialog
 
 		private System.Drawing.Rectangle GetWorkspaceBounds()
 		{
-			return System.Windows.Forms.Screen.PrimaryScreen.Bounds;
+			return System.Windows.Forms.Screen.FromHandle(_ownerHandle).WorkingArea;
 		}
 	}
 }
