@@ -181,9 +181,19 @@ namespace WhiteBoard.View.Dialog
                 Process[] recorders = Process.GetProcessesByName(Recorder.RECORDER_NAME);
                 foreach (Process p in recorders)
                 {
-                    if (String.Compare(p.MainModule.FileName, recorderPath, true) == 0)
+                    try
                     {
-                        p.Kill();
+                        if (String.Compare(p.MainModule.FileName, recorderPath, true) == 0)
+                        {
+                            p.Kill();
+                        }
+                    }
+                    catch
+                    {
+                    }
+                    finally
+                    {
+                        p.Dispose();
                     }
                 }
 
@@ -206,6 +216,11 @@ namespace WhiteBoard.View.Dialog
                 Destory();
                 AppExit();
                 DisConnectPipe();
+                if (_recorder != null)
+                {
+                    _recorder.Dispose();
+                    _recorder = null;
+                }
             }
             catch
             {
