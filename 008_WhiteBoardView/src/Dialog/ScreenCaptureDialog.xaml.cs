@@ -151,7 +151,7 @@ namespace WhiteBoard.View.Dialog
             }
 
             var monitor = ServiceProvider.Default.GetService<IPenTouchMonitor>("WhiteBoard.Model.Service.PenTouchMonitor");
-            if (monitor != null)
+            if (monitor != null && !e.Cancel)
                 monitor.UnregsterTouchWindow(new Win32Window(this));
 
             base.OnClosing(e);
@@ -612,6 +612,7 @@ namespace WhiteBoard.View.Dialog
                         {
                             SetVisibility(Visibility.Visible, true);
                         }
+                        window.RemoteCursorForm.IsNoDrawingCursor = false;
                     }));
                 }
                 else if (vm.SelectedCaptureSink == ScreenCaptureSinkType.FileBMP)
@@ -632,6 +633,7 @@ namespace WhiteBoard.View.Dialog
                         {
                             SetVisibility(Visibility.Visible, true);
                         }
+                        window.RemoteCursorForm.IsNoDrawingCursor = false;
                     }));
                 }
             }
@@ -1059,7 +1061,7 @@ namespace WhiteBoard.View.Dialog
                     if (mainWindow.RecorderDialog != null)
                     {
                         mainWindow.RecorderDialog.ClearButtonHilight();
-                        if (visibility != Visibility)
+                        if (visibility != System.Windows.Visibility.Visible)
                             mainWindow.RecorderDialog.Top -= 3000.0;
                         else
                             mainWindow.RecorderDialog.Top += 3000.0;
@@ -1067,7 +1069,7 @@ namespace WhiteBoard.View.Dialog
                     if (mainWindow.EducationToolsDialog != null)
                     {
                         mainWindow.EducationToolsDialog.ClearButtonHilight();
-                        if (visibility != Visibility)
+                        if (visibility != System.Windows.Visibility.Visible)
                             mainWindow.EducationToolsDialog.Top -= 3000.0;
                         else
                             mainWindow.EducationToolsDialog.Top += 3000.0;
