@@ -64,15 +64,16 @@ namespace WhiteBoard.View.Dialog
       }
       set
       {
-        this._selectedCaptureSinkIndex = 0;
+        int index = 0;
         for (int i = 0; i < this._captureSinks.Count; ++i)
         {
           if (this._captureSinks[i] == value)
           {
-            this.SelectedCaptureSinkIndex = i;
+            index = i;
             break;
           }
         }
+        this.SelectedCaptureSinkIndex = index;
       }
     }
 
