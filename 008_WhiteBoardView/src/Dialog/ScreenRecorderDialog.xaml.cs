@@ -148,13 +148,13 @@ namespace WhiteBoard.View.Dialog
 
         protected override void OnClosing(CancelEventArgs e)
         {
+            base.OnClosing(e);
             IPenTouchMonitor penTouchMonitor = ServiceProvider.Default.GetService<IPenTouchMonitor>("WhiteBoard.Model.Service.PenTouchMonitor");
-            if (penTouchMonitor != null)
+            if (penTouchMonitor != null && !e.Cancel)
             {
                 penTouchMonitor.UnregsterTouchWindow(
                     new Win32Window(this));
             }
-            base.OnClosing(e);
         }
 
         protected override void OnClosed(EventArgs e)
@@ -651,6 +651,7 @@ namespace WhiteBoard.View.Dialog
             if (ScreenRecorderButton.PushPenId.Type == PenIDType.Mouse) return;
             var resolution = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
             var filePath = SetRecorder(new System.Drawing.Size(resolution.Width, resolution.Height));
+            if (filePath == null) return;
             _recorder.SetRecordingScreen(1, null);
             ClearButtonHilight();
             var vm = this.DataContext as ScreenRecorderDialogViewModel;
@@ -714,6 +715,7 @@ namespace WhiteBoard.View.Dialog
                 rect.Height = screenBounds.Y + screenBounds.Height - rect.Y;
             }
             var filePath = SetRecorder(new System.Drawing.Size(rect.Width, rect.Height));
+            if (filePath == null) return;
             _recorder.SetRecordingScreen(1, new System.Drawing.Rectangle(rect.X, rect.Y, rect.Width, rect.Height));
             var vm = this.DataContext as ScreenRecorderDialogViewModel;
             if (vm != null)
@@ -784,6 +786,7 @@ namespace WhiteBoard.View.Dialog
             }
             var filePath = SetRecorder(new System.Drawing.Size((int)regionBounds.Width,
                 (int)regionBounds.Height));
+            if (filePath == null) return;
             _recorder.SetRecordingScreen(1, new System.Drawing.Rectangle((int)regionBounds.X,
                 (int)regionBounds.Y, (int)regionBounds.Width, (int)regionBounds.Height));
 
@@ -997,7 +1000,9 @@ namespace WhiteBoard.View.Dialog
                 }
                 catch (Exception)
                 {
-                    //Nop
+                    MessageBox.Show(this.Owner, Message.Error.MovieRecordingRunningError_036, null,
+                        MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    return null;
                 }
             }
             return outFilePath;
