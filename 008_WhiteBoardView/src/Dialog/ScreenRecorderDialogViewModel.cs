@@ -239,8 +239,16 @@ namespace WhiteBoard.View.Dialog
                         MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return false;
                 }
-                DriveInfo driveInfo = new DriveInfo(documentDirectoryPath[0].ToString());
-                if (!driveInfo.RootDirectory.Exists)
+                DriveInfo driveInfo;
+                try
+                {
+                    driveInfo = new DriveInfo(documentDirectoryPath[0].ToString());
+                }
+                catch (ArgumentException)
+                {
+                    driveInfo = null;
+                }
+                if (driveInfo == null || !driveInfo.RootDirectory.Exists)
                 {
                     MessageBox.Show(
                         Owner,
