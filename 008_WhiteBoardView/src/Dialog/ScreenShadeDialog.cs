@@ -257,7 +257,7 @@ namespace WhiteBoard.View.Dialog {
                 var result = WhiteBoard.Model.Utility.PInvokeUtil.DefWindowProc(hWnd, msg, wParam, lParam);
                 handled = true;
 
-                var pt = new System.Windows.Point(lParam.ToInt32() & 0xffff, (lParam.ToInt32() >> 16) & 0xffff);
+                var pt = new System.Windows.Point((short)(lParam.ToInt64() & 0xffff), (short)((lParam.ToInt64() >> 16) & 0xffff));
                 var hWnd2 = this.GetWindowHandle();
                 WhiteBoard.Model.Utility.PInvokeUtil.POINT pos;
                 WhiteBoard.Model.Utility.PInvokeUtil.ClientToScreen(hWnd2, out pos);
