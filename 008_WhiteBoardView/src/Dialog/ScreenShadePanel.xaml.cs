@@ -445,8 +445,8 @@ namespace WhiteBoard.View.Dialog
             var heightRatio = (double)newBounds.Height / (double)oldBounds.Height;
             var bounds = GetCurrentBounds();
             System.Drawing.Rectangle newTargetRange = new System.Drawing.Rectangle(
-                (int)(bounds.X * widthRatio),
-                (int)(bounds.Y * heightRatio),
+                (int)(newBounds.X + (bounds.X - oldBounds.X) * widthRatio),
+                (int)(newBounds.Y + (bounds.Y - oldBounds.Y) * heightRatio),
                 (int)(bounds.Width * widthRatio),
                 (int)(bounds.Height * heightRatio));
 
