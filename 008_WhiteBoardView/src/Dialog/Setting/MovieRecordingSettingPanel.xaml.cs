@@ -163,8 +163,8 @@ namespace WhiteBoard.View.Dialog.Setting
                 DriveInfo di = new DriveInfo((string)values[3]);
 
                 // 52428800 bytes are held back from the free space before the estimate; with less
-                // free space than that, the value passed in is negative and so is the estimate.
-                var duration = CalculateRecordableDuration(fileType, quality, isAudioRecording, di.AvailableFreeSpace - 52428800L);
+                // free space than that, the value passed in is zero and so is the estimate.
+                var duration = CalculateRecordableDuration(fileType, quality, isAudioRecording, Math.Max(0L, di.AvailableFreeSpace - 52428800L));
 
                 // Whole days are folded into the hours, so 1 day, 2 h, 5 min, 9 s prints as
                 // 26:05:09; fractional seconds are dropped.
