@@ -871,7 +871,9 @@ namespace WhiteBoard.View.Dialog {
 				encoder.Frames.Add(BitmapFrame.Create(image));
 				encoder.Save(os);
 				os.Seek(0, SeekOrigin.Begin);
-				return new System.Drawing.Bitmap(os);
+				using (var source = new System.Drawing.Bitmap(os)) {
+					return new System.Drawing.Bitmap(source);
+				}
 			}
 		}
 
