@@ -83,7 +83,7 @@ namespace WhiteBoard.View.Dialog
             textBounds.X /= pixelDensityX;
             textBounds.Y /= pixelDensityY;
             textBounds.Width /= pixelDensityX;
-            textBounds.Height /= pixelDensityY * pixelDensityY;
+            textBounds.Height /= pixelDensityY;
 
             if (textBounds.X + this.ActualWidth < screen.Width)
             {
