@@ -76,10 +76,10 @@ namespace WhiteBoard.View
             get { return _position; }
             set
             {
-                if (_position != value)
+                Point offset = new Point(value.X - _initPos.X, value.Y - _initPos.Y);
+                if (_position != offset)
                 {
-                    _position.X = value.X - _initPos.X;
-                    _position.Y = value.Y - _initPos.Y;
+                    _position = offset;
                     AdornerLayer adornerLayer = Parent as AdornerLayer;
                     if (adornerLayer != null)
                         adornerLayer.Update(base.AdornedElement);
