@@ -472,7 +472,7 @@ namespace WhiteBoard.View
 						loaded = true;
 					}
 
-					DrawObject(g, obj, null, magnification);
+					DrawObject(g, obj, offset, magnification);
 
 					if (loaded) {
 						imgObj.UnloadImage();
@@ -483,7 +483,7 @@ namespace WhiteBoard.View
 			// Draw Other DrawingObject
 			foreach (DrawingObjectViewModel obj in objs) {
 				if (!(obj is ImageDrawingObjectViewModel)) {
-					DrawObject(g, obj, null, magnification);
+					DrawObject(g, obj, offset, magnification);
 				}
 			}
 		}
