@@ -619,11 +619,11 @@ namespace WhiteBoard.View
                     if (Math.Abs(location.X - _beginPanEventArgs.Location.X) >= 50)
                     {
                         MainWindowViewModel vm = (MainWindowViewModel)_drawForm._mainWindow.DataContext;
-                        if (location.X < _beginPanEventArgs.Location.X)
+                        if (location.X > _beginPanEventArgs.Location.X)
                         {
                             vm.PageBackCommand.Execute(new CommandParameterCollection());
                         }
-                        else if (location.X > _beginPanEventArgs.Location.X)
+                        else if (location.X < _beginPanEventArgs.Location.X)
                         {
                             vm.PageNextCommand.Execute(new CommandParameterCollection { PenID.Empty,DrawingMenuPosition.None, false });
                         }
