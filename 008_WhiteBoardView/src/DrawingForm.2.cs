@@ -808,7 +808,7 @@ namespace WhiteBoard.View
 						// 新規入力
 						else
 						{
-							if (e.DrawingObjects[0].Type == DrawingObjectType.Stroke)
+							if (item.Type == DrawingObjectType.Stroke)
 							{
 								GroupingTimeoutEvent(currentId);
 								try
