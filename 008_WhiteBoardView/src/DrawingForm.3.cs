@@ -191,6 +191,7 @@ namespace WhiteBoard.View
 					oldTimer = _groupTimerDict[penId];
 					oldTimer.Elapsed -= (sender, e) => GroupingTimeoutEvent(penId);
 					oldTimer.Stop();
+					oldTimer.Dispose();
 					_groupTimerDict.Remove(penId);
 				}
 			}
@@ -774,7 +775,8 @@ namespace WhiteBoard.View
 								PasteFromClipboard(pos, penId, pasteObjs);
 							}
 						}
-						catch (Exception) { }
+						catch (System.OutOfMemoryException) { throw; }
+						catch (Exception) { return false; }
 					}
 					return true;
 				}
