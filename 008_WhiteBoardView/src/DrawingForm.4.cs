@@ -81,6 +81,7 @@ namespace WhiteBoard.View {
                     // 画像の読み込みで画像メモリ容量が足りないとき
                     if (!DrawingBoard.CheckLoadedImageDataSize(loadedImageDataSize)) {
                         overLoadedImageError = true;
+                        bitmap.Dispose();
                         break;
                     }
                     bitmapList.Add(bitmap);
@@ -95,6 +96,9 @@ namespace WhiteBoard.View {
             if (bitmapList.Count > 0) {
                 if (_drawBoard.DrawingBoard.Type == DrawingBoardType.PowerPoint) {
                     this.ShowErrorMessageBoxDrawingForm(Resource.String.Message.Error.PowerPointImagePasteProhibit_040);
+                    foreach (System.Drawing.Bitmap loadedBitmap in bitmapList) {
+                        loadedBitmap.Dispose();
+                    }
                     return;
                 }
                 EditHistory.EditHistoryGroup historyGroup = new EditHistory.EditHistoryGroup();
@@ -495,6 +499,7 @@ namespace WhiteBoard.View {
             // 画像の読み込みで画像メモリ容量が足りないとき
             if (!DrawingBoard.CheckLoadedImageDataSize(loadedImageDataSize)) {
                 this.ShowErrorMessageBoxDrawingForm(Resource.String.Message.Error.ImagePasteCapacityOver_047);
+                bitmap.Dispose();
                 return;
             }
 
