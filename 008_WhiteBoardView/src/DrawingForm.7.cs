@@ -44,7 +44,7 @@ namespace WhiteBoard.View
             List<System.Windows.Point> selectionPointList;
             try
             {
-                _selectPointsDictRWLock.AcquireReaderLock(Timeout.Infinite);
+                _selectPointsDictRWLock.AcquireWriterLock(Timeout.Infinite);
                 if (!_selectPointsDict.TryGetValue(penInfo.Id, out selectionPointList))
                 {
                     selectionPointList = new List<System.Windows.Point>();
@@ -53,7 +53,7 @@ namespace WhiteBoard.View
             }
             finally
             {
-                _selectPointsDictRWLock.ReleaseReaderLock();
+                _selectPointsDictRWLock.ReleaseWriterLock();
             }
 
             // コレクションの投入処理を行います。
