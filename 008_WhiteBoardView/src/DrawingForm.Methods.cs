@@ -513,7 +513,7 @@ namespace WhiteBoard.View {
                 DrawingObjectViewModelExtensions.SetProperty(obj, editHistories, () => obj.State, state);
             }
             var viewModel = _mainWindow.DataContext as MainWindowViewModel;
-            if (viewModel != null) {
+            if (viewModel != null && editHistory) {
                 viewModel.CurrentBoard.CurrentPage.AddEditHistory(editHistories);
             }
             _drawEvent.Set();
