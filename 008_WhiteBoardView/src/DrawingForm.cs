@@ -911,6 +911,13 @@ namespace WhiteBoard.View
             }
             _renderCompleteEvent = null;
 
+            if (_redrawCompleteEvent != null)
+            {
+                // Disposed after the joins, like the other events.
+                _redrawCompleteEvent.Dispose();
+            }
+            _redrawCompleteEvent = null;
+
             // リソースを解放
             if (_backBuffer != null)
             {
