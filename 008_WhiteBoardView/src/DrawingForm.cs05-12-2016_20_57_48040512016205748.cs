@@ -190,7 +190,7 @@ namespace WhiteBoard.View
                 var minSize = this.GetMinimumDrawingObjectSize(drawObj);
                 double height = Math.Max(drawObj.OriginalBounds.Height + drawObj.SizeDifference.Value.Y + rotatedDy, minSize.Height);
                 double width = height * drawObj.Bounds.Width / drawObj.Bounds.Height;
-                if (width < minSize.Height)
+                if (width < minSize.Width)
                 {
                     return;
                 }
