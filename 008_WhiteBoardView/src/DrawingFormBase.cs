@@ -111,7 +111,7 @@ namespace WhiteBoard.View
                 }
                 else
                 {
-                    this.TransparencyKey = System.Drawing.Color.FromArgb(0);
+                    this.TransparencyKey = System.Drawing.Color.Empty;
                 }
             }
         }
