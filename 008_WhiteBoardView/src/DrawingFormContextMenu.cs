@@ -26,6 +26,11 @@ namespace WhiteBoard.View
     {
       string iconDir = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), @"Resource\Image\Icon");
 
+      foreach (ToolStripItem oldItem in Items)
+      {
+        if (oldItem.Image != null)
+          oldItem.Image.Dispose();
+      }
       Items.Clear();
       DefaultDropDownDirection = ToolStripDropDownDirection.Left;
 
@@ -39,7 +44,10 @@ namespace WhiteBoard.View
       if (_drawForm.GetClipBoardObjectCount() == 0)
       {
         pasteItem.Enabled = false;
+        Image enabledImage = pasteItem.Image;
         pasteItem.Image = ImageUtil.LoadBitmap(Path.Combine(iconDir, "Paste_d.png"));
+        if (enabledImage != null)
+          enabledImage.Dispose();
       }
       Items.Add(pasteItem);
     }
