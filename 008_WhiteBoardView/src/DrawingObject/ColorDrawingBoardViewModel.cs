@@ -93,6 +93,10 @@ namespace WhiteBoard.View.DrawingObject
                         }
                         catch (Exception)
                         {
+                            foreach (DrawingPageViewModel pageModel in this.Pages)
+                            {
+                                pageModel.IsDirtyForProjectAutoSave = true;
+                            }
                         }
                     }
                 }
