@@ -94,8 +94,8 @@ namespace WhiteBoard.View.DrawingObject
                 graphPath.FillMode = FillMode.Winding;
                 foreach (var drawingObject in this.DrawingObjects)
                 {
-                    var margin = 0f;
-                    var margin2 = 0f;
+                    var margin = outlineMargin;
+                    var margin2 = outlineMargin2;
                     if (outlineMargin == 0)
                     {
                         if (!this.OutlineMarginDictionary.TryGetValue(drawingObject.Type, out margin))
