@@ -625,7 +625,7 @@ namespace WhiteBoard.View.DrawingObject
                 else
                 {
 
-                    if (HitTest(pos.ToDrawingPoint(), bounds.ToRectangle(), offset.Value.ToDrawingPointF(), (float)(magnification ?? 1), (float)RotationAngle, null, g))
+                    if (HitTest(pos.ToDrawingPoint(), bounds.ToRectangle(), offset.GetValueOrDefault().ToDrawingPointF(), (float)(magnification ?? 1), (float)RotationAngle, null, g))
                     {
                         selectionHandle = new SelectionHandleInfo(SelectionHandleType.Move, bounds);
                     }
@@ -645,7 +645,7 @@ namespace WhiteBoard.View.DrawingObject
                         }
                     }
 
-                    if (HitTest(pos.ToDrawingPoint(), hitTestBounds.ToRectangle(), offset.Value.ToDrawingPointF(), (float)(magnification ?? 1), (float)RotationAngle, center, g))
+                    if (HitTest(pos.ToDrawingPoint(), hitTestBounds.ToRectangle(), offset.GetValueOrDefault().ToDrawingPointF(), (float)(magnification ?? 1), (float)RotationAngle, center, g))
                     {
                         selectionHandle = h;
                         break;
