@@ -213,7 +213,7 @@ namespace WhiteBoard.View.DrawingObject
             Array.Sort(workArray, comparer);
             for (int i = 0; i < workArray.Length; i++)
             {
-                this.Items[i] = workArray[i];
+                this[i] = workArray[i];
             }
 
             _deferNotification = false;
