@@ -340,6 +340,7 @@ namespace WhiteBoard.View.DrawingObject
                 {
                     Bitmap image = bitmapImage;
                     Size originalImageSize = new Size(image.Width, image.Height);
+                    string fullcachePath = null;
                     if (size != null)
                     {
                         int width = (int)size.Value.Width, height = (int)size.Value.Height;
@@ -373,11 +374,8 @@ namespace WhiteBoard.View.DrawingObject
                         // 指定したイメージファイル名で、キャッシュディレクトリにコピーする
                         DateTime currTime = DateTime.Now;
                         string fileName = string.Format("{0:D4}{1:D2}{2:D2}{3:D2}{4:D2}{5:D2}.png", currTime.Year, currTime.Month, currTime.Day, currTime.Hour, currTime.Minute, currTime.Second);
-                        string fullcachePath = "";
+                        fullcachePath = "";
                         ImageCacheManager.Instance.CreateCacheFile(image, fileName, ref fullcachePath);
-
-                        this.ImageFileName = fullcachePath;
-                        this.ImageCacheFileName = fullcachePath;
                     }
 
                     if (_image != null)
@@ -388,6 +386,12 @@ namespace WhiteBoard.View.DrawingObject
                     _image = image;
                     _imageSize = new Size(image.Width, image.Height);
                     this.OriginalImageSize = originalImageSize;
+
+                    if (fullcachePath != null)
+                    {
+                        this.ImageFileName = fullcachePath;
+                        this.ImageCacheFileName = fullcachePath;
+                    }
                 }
                 catch (Exception)
                 {
@@ -430,7 +434,10 @@ namespace WhiteBoard.View.DrawingObject
 
                     using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
-                        bmp = new Bitmap(fs);
+                        var ms = new MemoryStream();
+                        fs.CopyTo(ms);
+                        ms.Position = 0;
+                        bmp = new Bitmap(ms);
 
                         var originalImageSize = new Size(bmp.Width, bmp.Height);
 
@@ -482,7 +489,7 @@ namespace WhiteBoard.View.DrawingObject
                         this._imageSize = new Size(bmp.Width, bmp.Height);
                         this.OriginalImageSize = originalImageSize;
 
-                        if (fileName != null)
+                        if (!string.IsNullOrEmpty(fileName))
                         {
                             // 指定したイメージファイル名で、キャッシュディレクトリにコピーする
                             string fullcachePath = "";

@@ -379,7 +379,7 @@ namespace WhiteBoard.View.DrawingObject
 
                         OriginalImageSize = originalImageSize;
 
-                        if (fileName != null)
+                        if (!String.IsNullOrEmpty(fileName))
                         {
                             //再読み込みじゃないとき
                             //キャッシュファイルを作成（上記のサイズおよび区間を考慮して作成）
