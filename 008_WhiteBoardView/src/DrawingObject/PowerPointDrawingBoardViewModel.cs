@@ -139,6 +139,11 @@ namespace WhiteBoard.View.DrawingObject
             index = _pptCtrl.ToAbsoluteSlideIndex(index);
             
             DrawingCore.Bitmap image = this.GetSlideImage2(index);
+            if (image == null)
+            {
+                return;
+            }
+
             double wScale = (double)size.Width / image.Width;
             double hScale = (double)size.Height / image.Height;
 
@@ -320,7 +325,11 @@ namespace WhiteBoard.View.DrawingObject
         public DrawingCore.Bitmap GetSlideImage2(int nIndex)
         {
             DrawingCore.Bitmap image;
-            this.PowerPointControl.GetSlideImage(nIndex, out image);
+            if (this.PowerPointControl.GetSlideImage(nIndex, out image) != 0)
+            {
+                return null;
+            }
+
             return image;
         }
     }
