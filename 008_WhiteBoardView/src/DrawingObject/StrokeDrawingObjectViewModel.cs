@@ -47,9 +47,12 @@ namespace WhiteBoard.View.DrawingObject
 			if (this.UsePenPressure == true)
 			{
 				_drawPois.Clear();
+				int index = 0;
 				foreach (Stroke stroke in this.Strokes)
 				{
-					this.CreateDrawStrokeForPenPress(stroke.StylusPoints);
+					_drawPois.Clear();
+					_prePressFact = float.NaN;
+					this.CreateDrawStrokeForPenPress(this.DrawingStrokes[index++], stroke.StylusPoints);
 				}
 			}
 		}
