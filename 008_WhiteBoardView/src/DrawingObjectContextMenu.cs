@@ -195,7 +195,13 @@ namespace WhiteBoard.View
 		private void InitializeMenuItems()
 		{
 			string _strImageDirPath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), @"Resource\Image\Icon");
+			var oldItems = new ToolStripItem[this.Items.Count];
+			this.Items.CopyTo(oldItems, 0);
 			this.Items.Clear();
+			foreach (var oldItem in oldItems) {
+				if (oldItem.Image != null) oldItem.Image.Dispose();
+				oldItem.Dispose();
+			}
 			this.DefaultDropDownDirection = ToolStripDropDownDirection.Left;
 
 			//
@@ -207,7 +213,9 @@ namespace WhiteBoard.View
 				= new ToolStripMenuItem(DrawingObjectMenu.Paste, null, new EventHandler(ContextMenu_Paste)) { Image = ImageUtil.LoadBitmap(Path.Combine(_strImageDirPath, "Paste.png")), ShowShortcutKeys = true, ShortcutKeyDisplayString = "Ctrl+V" };
 			if (_drawForm.GetClipBoardObjectCount() == 0) {
 				pasteItem.Enabled = false;
+				var oldPasteImage = pasteItem.Image;
 				pasteItem.Image = ImageUtil.LoadBitmap(Path.Combine(_strImageDirPath, "Paste_d.png"));
+				if (oldPasteImage != null) oldPasteImage.Dispose();
 			}
 			this.Items.Add(pasteItem);
 			this.Items.Add(new ToolStripMenuItem(DrawingObjectMenu.Delete, null, new EventHandler(ContextMenu_Delete)) { Image = ImageUtil.LoadBitmap(Path.Combine(_strImageDirPath, "Delete.png")), ShowShortcutKeys = true, ShortcutKeyDisplayString = "Del" });
