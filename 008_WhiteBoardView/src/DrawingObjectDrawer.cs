@@ -164,7 +164,9 @@ namespace WhiteBoard.View
                         } else {
                             pen.EndCap = System.Drawing.Drawing2D.LineCap.Round;
                         }
-                        pen.CustomEndCap = GetCustomLineCap(drawObj.EndTipStyle, presFact);
+                        using (var endCap = GetCustomLineCap(drawObj.EndTipStyle, presFact)) {
+                            pen.CustomEndCap = endCap;
+                        }
                     }
 
                     // 線の種類に応じて線の描画に使うペンオブジェクトを更新する
@@ -208,12 +210,18 @@ namespace WhiteBoard.View
                 if (drawObj.StartTipStyle != TipStyle.None)
                 {
                     pen.StartCap = System.Drawing.Drawing2D.LineCap.Custom;
-                    pen.CustomStartCap = GetCustomLineCap(drawObj.StartTipStyle, 1.0f);
+                    using (var startCap = GetCustomLineCap(drawObj.StartTipStyle, 1.0f))
+                    {
+                        pen.CustomStartCap = startCap;
+                    }
                 }
                 if (drawObj.EndTipStyle != TipStyle.None)
                 {
                     pen.EndCap = System.Drawing.Drawing2D.LineCap.Custom;
-                    pen.CustomEndCap = GetCustomLineCap(drawObj.EndTipStyle, 1.0f);
+                    using (var endCap = GetCustomLineCap(drawObj.EndTipStyle, 1.0f))
+                    {
+                        pen.CustomEndCap = endCap;
+                    }
                 }
                 
                 // 線の種類に応じて線の描画に使うペンオブジェクトを更新する
@@ -253,12 +261,18 @@ namespace WhiteBoard.View
                 if (drawObj.StartTipStyle != TipStyle.None)
                 {
                     pen.StartCap = System.Drawing.Drawing2D.LineCap.Custom;
-                    pen.CustomStartCap = GetCustomLineCap(drawObj.StartTipStyle, 1.0f);
+                    using (var startCap = GetCustomLineCap(drawObj.StartTipStyle, 1.0f))
+                    {
+                        pen.CustomStartCap = startCap;
+                    }
                 }
                 if (drawObj.EndTipStyle != TipStyle.None)
                 {
                     pen.EndCap = System.Drawing.Drawing2D.LineCap.Custom;
-                    pen.CustomEndCap = GetCustomLineCap(drawObj.EndTipStyle, 1.0f);
+                    using (var endCap = GetCustomLineCap(drawObj.EndTipStyle, 1.0f))
+                    {
+                        pen.CustomEndCap = endCap;
+                    }
                 }
                 // 線の種類に応じて線の描画に使うペンオブジェクトを更新する
                 pen.DashStyle = GetDashStyle(drawObj.PenStyle);
@@ -485,6 +499,7 @@ namespace WhiteBoard.View
             System.Drawing.Drawing2D.Matrix scaleMatrix = new System.Drawing.Drawing2D.Matrix();
             scaleMatrix.Scale(scale, scale);
             gpath.Transform(scaleMatrix);
+            scaleMatrix.Dispose();
 
             switch (style)
             {
@@ -503,6 +518,7 @@ namespace WhiteBoard.View
 
             }
 
+            gpath.Dispose();
             return customCap;
         }
 
