@@ -596,7 +596,15 @@ namespace WhiteBoard.View
                     vm.OwnerGroup.DrawingObjects.Remove(vm);
                     if (vm.OwnerGroup.DrawingObjects.Count == 0)
                     {
-                        vm.OwnerGroup.DrawingObjects.Remove(vm.OwnerGroup);
+                        try
+                        {
+                            DrawingObjectsRWLock.AcquireWriterLock(Timeout.Infinite);
+                            DrawingObjects.Remove(vm.OwnerGroup);
+                        }
+                        finally
+                        {
+                            DrawingObjectsRWLock.ReleaseWriterLock();
+                        }
                     }
                 }
                 if (editHistroy)
@@ -1483,6 +1491,10 @@ namespace WhiteBoard.View
                             groupObj.LockBounds();
                             groupObj.DrawingObjectsRWLock.AcquireWriterLock(Timeout.Infinite);
                             result |= EraseDrawingObject(groupObj.DrawingObjects, j, objs, penId, points, size, offset, magnification, partialErase, g);
+                            if (j >= groupObj.DrawingObjects.Count || groupObj.DrawingObjects[j] != obj)
+                            {
+                                --j;
+                            }
                             if (result)
                             {
                                 IsDirtyForPageThumbnail = true;
@@ -1501,6 +1513,10 @@ namespace WhiteBoard.View
                     {
                         DrawingObjectsRWLock.AcquireWriterLock(Timeout.Infinite);
                         result |= EraseDrawingObject(DrawingObjects, i, objs, penId, points, size, offset, magnification, partialErase, g);
+                        if (i >= DrawingObjects.Count || DrawingObjects[i] != vm)
+                        {
+                            --i;
+                        }
                     }
                     finally
                     {
@@ -2585,6 +2601,7 @@ namespace WhiteBoard.View
                             g.DrawImage(cutBitmap, 0, 0, bitmap.Width, bitmap.Height);
                         }
                         handle = new SafeBitmapHandle(bitmap.GetHbitmap(System.Drawing.Color.White));
+                        bitmap.Dispose();
                         _tmpImageCache[tempPathHash] = new WeakReference(handle);
                     }
                 }
@@ -2633,6 +2650,7 @@ namespace WhiteBoard.View
                             g.DrawImage(cutBitmap, x, y, drawSize.Width, drawSize.Height);
                         }
                         handle = new SafeBitmapHandle(bitmap.GetHbitmap(System.Drawing.Color.White));
+                        bitmap.Dispose();
                         _tmpImageCache[filepathHash] = new WeakReference(handle);
                     }
                 }
