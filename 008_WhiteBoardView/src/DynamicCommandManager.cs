@@ -34,6 +34,10 @@ namespace WhiteBoard.View
 				CommandSet command = null;
 				lock (_lock)
 				{
+					if (this.CommandSets.Count == 0)
+					{
+						break;
+					}
 					command = this.CommandSets.Dequeue();
 				}
 				this.Dispatcher.BeginInvoke(new Action(() =>
