@@ -3660,7 +3660,7 @@ namespace WhiteBoard.View
 			IntPtr iBeamCursor = Win32API.CopyCursor(Win32API.LoadCursor(IntPtr.Zero, 32513));
 
 			Win32API.SetSystemCursor(crossCursor, 32512);
-			Win32API.SetSystemCursor(crossCursor, 32513);
+			Win32API.SetSystemCursor(Win32API.CopyCursor(Win32API.LoadCursor(IntPtr.Zero, 32515)), 32513);
 			if (!_defaultCursorDict.ContainsKey(32512))
 			{
 				_defaultCursorDict.Add(32512, arrowCursor);
