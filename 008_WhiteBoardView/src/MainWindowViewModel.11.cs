@@ -192,7 +192,7 @@ namespace WhiteBoard.View
 				this.RaisePropertyChanged(() => this.CurrentBoard);
 
 				GC.Collect();
-				GC.WaitForFullGCComplete();
+				GC.WaitForPendingFinalizers();
 
 				//画面更新の依頼
 				this.Messenger.Raise(new MenuButtonStateUpdateMessage("PageTransition"));
@@ -204,11 +204,12 @@ namespace WhiteBoard.View
 			}
 			catch (Exception ex)
 			{
+				this.Messenger.RaiseInformationMessage(ex.Message, default(string), MessageBoxImage.Error);
 			}
 			finally
 			{
 				GC.Collect();
-				GC.WaitForFullGCComplete();
+				GC.WaitForPendingFinalizers();
 				IsShowCursor = false;
 				this._mainForm.ManipulationController.IsShowModalDialog = false;
 				this._delayIgnoreFalseTimer.Start();
@@ -320,14 +321,17 @@ namespace WhiteBoard.View
                                               loadException = ex;
                                           }
 										  
-										  System.Threading.Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - waitStopWatch.ElapsedTicks) / 10000L)));
+										  System.Threading.Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - waitStopWatch.Elapsed.Ticks) / 10000L)));
                                           waitStopWatch.Stop();
 				                      };
 
 				// 画像データを全て破棄し、現在表示しているページの破棄処理
+				System.Collections.Generic.List<DrawingPageViewModel> clearedPages = new System.Collections.Generic.List<DrawingPageViewModel>();
 				foreach (DrawingPageViewModel pageVM in colorDrawingBoardVM.Pages)
 				{
 					pageVM.UnloadAllImages();
+					if (pageVM.DrawingObjects.Count > 0)
+						clearedPages.Add(pageVM);
 					pageVM.ClearDrawingObject(true);
 				}
 				if (CurrentBoard.CurrentPage != null)
@@ -340,7 +344,8 @@ namespace WhiteBoard.View
 
 				if (loadException != null)
 				{
-					CurrentBoard.CurrentPage.Undo(true);
+					foreach (DrawingPageViewModel pageVM in clearedPages)
+						pageVM.Undo(true);
 					this.Messenger.Raise(new MenuButtonStateUpdateMessage("EditHistory"));
 					this.Messenger.Raise(new DrawingViewUpdateMessage());
 					throw loadException;
