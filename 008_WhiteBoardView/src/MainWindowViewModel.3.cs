@@ -270,7 +270,7 @@ namespace WhiteBoard.View
                                 {
                                     files = null;
                                 }
-                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - wk.ElapsedTicks) / TimeSpan.TicksPerMillisecond)));
+                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - wk.Elapsed.Ticks) / TimeSpan.TicksPerMillisecond)));
                                 wk.Stop();
                             })
                         });
@@ -416,7 +416,7 @@ namespace WhiteBoard.View
                                 {
                                     files = null;
                                 }
-                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - wk.ElapsedTicks) / TimeSpan.TicksPerMillisecond)));
+                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - wk.Elapsed.Ticks) / TimeSpan.TicksPerMillisecond)));
                                 wk.Stop();
                             }),
                             ThreadApartmentState = System.Threading.ApartmentState.STA
@@ -683,7 +683,7 @@ namespace WhiteBoard.View
                                 {
                                     files = null;
                                 }
-                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - wk.ElapsedTicks) / TimeSpan.TicksPerMillisecond)));
+                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - wk.Elapsed.Ticks) / TimeSpan.TicksPerMillisecond)));
                                 wk.Stop();
                             })
                         });
