@@ -164,7 +164,7 @@ namespace WhiteBoard.View
                                 else
                                 {
                                     if (baseLocation.Value.X > 0 &&
-                                        baseLocation.Value.X < SystemParameters.PrimaryScreenWidth ||
+                                        baseLocation.Value.X < SystemParameters.PrimaryScreenWidth &&
                                         baseLocation.Value.Y > 0 &&
                                         baseLocation.Value.Y < SystemParameters.PrimaryScreenHeight)
                                     {
@@ -296,7 +296,7 @@ namespace WhiteBoard.View
 
                             if (baseLocation != null)
                             {
-                                if (baseLocation.Value.X > 0 && baseLocation.Value.X < SystemParameters.PrimaryScreenWidth ||
+                                if (baseLocation.Value.X > 0 && baseLocation.Value.X < SystemParameters.PrimaryScreenWidth &&
                                     baseLocation.Value.Y > 0 && baseLocation.Value.Y < SystemParameters.PrimaryScreenHeight)
                                 {
                                     // 指定ポインターが画面上にある場合は、ポインターの座標を中心にズームする.
@@ -447,7 +447,7 @@ namespace WhiteBoard.View
                                     {
                                         this.PowerPointExitCommand.Execute(new CommandParameterCollection()
                                         {
-                                            parameters[0], orgMenuPos, false,
+                                            parameters != null && parameters.Count >= 1 ? parameters[0] : null, orgMenuPos, false,
                                         });
                                         return;
                                     }
