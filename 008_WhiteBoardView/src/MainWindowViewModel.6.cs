@@ -520,6 +520,10 @@ namespace WhiteBoard.View
                                 }
                                 finally
                                 {
+                                    if (_mainForm != null)
+                                    {
+                                        _mainForm.Visible = true;
+                                    }
                                     if (captureTop != null)
                                     {
                                         this._mainForm.MainWindow.CaptureDialog.Top = captureTop.Value;
