@@ -268,6 +268,8 @@ namespace WhiteBoard.View {
 					} );
 				}
 				catch ( Exception ) {
+					this.Messenger.RaiseInformationMessage( WhiteBoard.View.Resource.String.Message.Error.SlideShowStartupFailed_015 );
+					return false;
 				}
 				if ( ret != 0 ) {
 					switch ( ret ) {
@@ -445,7 +447,7 @@ namespace WhiteBoard.View {
 					catch ( Exception e ) {
 						saveException = e;
 					}
-					Thread.Sleep( (int)Math.Max( 0, ( WAITDLG_DISPLAY_DURATION - wait.ElapsedTicks ) / 10000L ) );
+					Thread.Sleep( (int)Math.Max( 0, ( WAITDLG_DISPLAY_DURATION - wait.Elapsed.Ticks ) / 10000L ) );
 					wait.Stop();
 				};
 
@@ -529,7 +531,7 @@ namespace WhiteBoard.View {
 					catch ( Exception e ) {
 						saveException = e;
 					}
-					Thread.Sleep( (int)Math.Max( 0, ( WAITDLG_DISPLAY_DURATION - wait.ElapsedTicks ) / 10000L ) );
+					Thread.Sleep( (int)Math.Max( 0, ( WAITDLG_DISPLAY_DURATION - wait.Elapsed.Ticks ) / 10000L ) );
 					wait.Stop();
 				};
 
