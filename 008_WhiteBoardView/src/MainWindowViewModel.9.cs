@@ -1053,7 +1053,7 @@ namespace WhiteBoard.View
                         System.Drawing.Size newPPTsize = new System.Drawing.Size(newSize.Width, newSize.Height);
 
                         // 1対1の図形を作成位置設定時のPPT表示サイズを求める
-                        if (oldSize.Width <= oldSize.Height)
+                        if (oldSize.Width * 3 <= oldSize.Height * 4)
                         {
                             // 縦長
                             int fitH = oldSize.Height;
@@ -1068,7 +1068,7 @@ namespace WhiteBoard.View
                             oldBoardMargin.Width = ((fitW - oldPPTsize.Width) / 2);
                         }
                         // 1対1の図形を作成位置設定時のPPT表示サイズを求める
-                        if (newSize.Width <= newSize.Height)
+                        if (newSize.Width * 3 <= newSize.Height * 4)
                         {
                             // 縦長
                             int fitH = newSize.Height;
