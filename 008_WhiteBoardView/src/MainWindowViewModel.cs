@@ -222,6 +222,10 @@ namespace WhiteBoard.View
                         }
                         catch (System.Exception)
                         {
+                            this.Dispatcher.BeginInvoke(new Action(delegate
+                            {
+                                this.Messenger.Raise(new WindowCloseMessage());
+                            }));
                         }
                         finally
                         {
