@@ -21,6 +21,8 @@ namespace WhiteBoard.View.Menu {
                 MainWindowViewModel vm = this.DataContext as MainWindowViewModel;
                 if(vm.CurrentBoardType == DrawingBoardType.PowerPoint) {
                     this.BackgroundTab.IsEnabled = false;
+                } else {
+                    this.BackgroundTab.IsEnabled = true;
                 }
 
                 TabCtrl.SelectedIndex = 1;
