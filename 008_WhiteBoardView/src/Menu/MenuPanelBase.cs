@@ -869,7 +869,7 @@ namespace WhiteBoard.View.Menu
 
 			MainWindowViewModel vm = DataContext as MainWindowViewModel;
 			// ペンIDが登録されていれば自動グルーピング対象のオブジェクトを確定する
-			if( placementTarget.Tag != null && placementTarget.Tag is PenID )
+			if( placementTarget != null && placementTarget.Tag is PenID )
 			{
 				vm.AutoGroupingObjectDecide( (PenID)placementTarget.Tag );
 			}
