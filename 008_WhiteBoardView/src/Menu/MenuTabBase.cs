@@ -88,6 +88,11 @@ namespace WhiteBoard.View.Menu
         private Dictionary<PenID, int> _clickTimeDict = new Dictionary<PenID, int>();
 
         /// <summary>
+        /// 実行中の非表示アニメーションを取得または設定します。
+        /// </summary>
+        private DoubleAnimation _hideAnimation;
+
+        /// <summary>
         /// アニメーション開始直前に停止するように設定するイベント。
         /// （このイベントに対してResetすること）
         /// </summary>
@@ -488,8 +493,9 @@ namespace WhiteBoard.View.Menu
         /// </summary>
         public void Show(bool isAnimation)
         {
-            if (IsVisible)
+            if (IsVisible && _hideAnimation == null)
                 return;
+            _hideAnimation = null;
 
             if (MenuPanel.MenuPosition == DrawingMenuPosition.Left)
                 RenderTransform.SetValue(ScaleTransform.CenterXProperty, 0.0);
@@ -537,9 +543,14 @@ namespace WhiteBoard.View.Menu
                 DoubleAnimation anime = new DoubleAnimation(maxCopyWidth, minCopyWidth, new Duration(TimeSpan.FromMilliseconds(200)));
                 anime.Completed += (sender, e) =>
                 {
-                    Visibility = Visibility.Hidden;
+                    if (_hideAnimation == anime)
+                    {
+                        Visibility = Visibility.Hidden;
+                        _hideAnimation = null;
+                    }
                     AnimateCompleteEvent.Set();
                 };
+                _hideAnimation = anime;
                 AnimateCompleteEvent.Reset();
 
                 RenderTransform.BeginAnimation(ScaleTransform.ScaleXProperty, anime);
