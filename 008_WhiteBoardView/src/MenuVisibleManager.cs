@@ -372,7 +372,7 @@ namespace WhiteBoard.View
 
                 if (mwvm.CurrentBoardType == DrawingBoardType.Desktop)
                 {
-                    dmL2.Visibility = Visibility.Hidden;
+                    dmL1.SetVisibility(Visibility.Hidden);
                 }
                 else if (isLeft)
                 {
@@ -400,7 +400,7 @@ namespace WhiteBoard.View
 
                 if (mwvm.CurrentBoardType == DrawingBoardType.Desktop)
                 {
-                    dmR2.Visibility = Visibility.Hidden;
+                    dmR1.SetVisibility(Visibility.Hidden);
                 }
                 else if (isRight)
                 {
