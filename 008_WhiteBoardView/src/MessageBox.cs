@@ -177,6 +177,7 @@ namespace WhiteBoard.View
             }
             finally
             {
+                ReleaseHook();
                 //--- ãã¼ã«ãã¡ãã¥ã¼ã¨ã­ã£ããã£ããæèªåãè¡¨ç¤ºã«ãã
                 MainWindow.EnableCapturePanel(true);
                 MainWindow.EnableRecorderPanel(true);
@@ -225,6 +226,7 @@ namespace WhiteBoard.View
             }
             finally
             {
+                ReleaseHook();
                 //--- ãã¼ã«ãã¡ãã¥ã¼ã¨ã­ã£ããã£ããæèªåãè¡¨ç¤ºã«ãã
                 MainWindow.EnableCapturePanel(true);
                 MainWindow.EnableRecorderPanel(true);
@@ -246,7 +248,7 @@ namespace WhiteBoard.View
         #region Release
         public static void ReleaseHook()
         {
-	        if (_hwnd != IntPtr.Zero)
+	        if (_hook != IntPtr.Zero)
 	        {
 		        _hwnd = IntPtr.Zero;
 
@@ -295,7 +297,7 @@ namespace WhiteBoard.View
                         if (MessageBox.Win32API.GetWindowRect(_hwnd, out rc))
                         {
                             Rectangle win = new Rectangle((int)pos.X, (int)pos.Y, rc.Width, rc.Height);
-                            Rectangle screen = Forms.Screen.PrimaryScreen.Bounds;
+                            Rectangle screen = Forms.Screen.FromHandle(_owner).Bounds;
 
                             int x = Math.Max(win.Right - screen.Right, 0);
                             int y = Math.Max(win.Bottom - screen.Bottom, 0);
@@ -318,7 +320,7 @@ namespace WhiteBoard.View
                 {
                     if (_hwnd == msg.hwnd)
                     {
-                        System.Drawing.Size displaySize = new System.Drawing.Size(lParam.ToInt32() & 0xffff, (lParam.ToInt32() >> 16) & 0xffff);
+                        System.Drawing.Size displaySize = new System.Drawing.Size((int)(msg.lParam.ToInt64() & 0xffff), (int)((msg.lParam.ToInt64() >> 16) & 0xffff));
 
                         MessageBox.Win32API.RECT rect;
                         if (MessageBox.Win32API.GetWindowRect(_hwnd, out rect))
@@ -340,6 +342,10 @@ namespace WhiteBoard.View
                             {
                                 rect.Left = displaySize.Width - rect.Width;
                             }
+
+                            MessageBox.Win32API.SetWindowPos(_hwnd, 0,
+                                rect.Left, rect.Top, 0, 0,
+                                MessageBox.Win32API.SWP_NOSIZE | MessageBox.Win32API.SWP_NOZORDER | MessageBox.Win32API.SWP_NOACTIVATE);
                         }
                     }
                 }
@@ -367,8 +373,8 @@ namespace WhiteBoard.View
             height = 0;
             foreach (Forms.Screen screen in screens)
             {
-                width += screen.WorkingArea.Width;
-                height += screen.WorkingArea.Height;
+                width = Math.Max(width, screen.WorkingArea.Right);
+                height = Math.Max(height, screen.WorkingArea.Bottom);
             }
 
             if (!dispPos.HasValue)
