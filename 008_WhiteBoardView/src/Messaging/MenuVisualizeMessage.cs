@@ -42,7 +42,8 @@ namespace WhiteBoard.View.Messaging
 			return new MenuVisualizeMessage(base.MessageKey)
 			{
 				Visualize = this.Visualize,
-				IsAnimation = this.IsAnimation
+				IsAnimation = this.IsAnimation,
+				MenuPosition = this.MenuPosition
 			};
 		}
 		public WhiteBoard.Model.Settings.DrawingMenuPosition MenuPosition
