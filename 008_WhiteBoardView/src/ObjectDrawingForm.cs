@@ -70,7 +70,7 @@ namespace WhiteBoard.View
         /// <summary>
         /// Off-screen bitmap holding the composed overlay. It is cleared and fully redrawn on every
         /// render and recreated in SetWindowPosition. It is locked on itself while being recreated,
-        /// and while rendering on XP.
+        /// and while rendering.
         /// </summary>
         private BackBuffer _backBuffer; // 描画を行うバッファ
         /// <summary>
@@ -122,7 +122,7 @@ namespace WhiteBoard.View
         private object _objRenderLock = new object();
 
         /// <summary>
-        /// Chooses the locking mode in Render. On XP the whole render also holds _objRenderLock and
+        /// Checked in Render. On XP the whole render also holds _objRenderLock and
         /// the back-buffer lock.
         /// </summary>
         private readonly bool _isWinXP = Environment.OSVersion.IsWindowsXP();
@@ -507,6 +507,7 @@ namespace WhiteBoard.View
                     // The attribute is swapped as well, so the core EndDrawing casts it to the
                     // type that matches the object.
                     ReplaceLineDrawingObject(ref drawObj, ref drawAttr);
+                    drawObjs[i] = drawObj;
                     // No end point is passed, so the object is finished from what it already
                     // holds. The current tick count is used as its end time.
                     bool result = EndDrawing(
@@ -789,6 +790,15 @@ namespace WhiteBoard.View
             if (_drawingObjDict.TryGetValue(id, out obj) == false)
                 return null;
             return obj;
+        }
+
+        private static RectangleF GetPathBounds(GraphicsPath path, Pen pen)
+        {
+            using (var matrix = new Matrix())
+            using (pen)
+            {
+                return path.GetBounds(matrix, pen);
+            }
         }
 
         #region 描画処理
@@ -1092,7 +1102,10 @@ namespace WhiteBoard.View
                     if (_pressureDrawingList != null && shape != null && shape.UsePenPressure && !isSmall)
                     {
                         // 筆圧制御用のリストに登録する
-                        _pressureDrawingList.Add(drawObj);
+                        lock (_pressureDrawingList)
+                        {
+                            _pressureDrawingList.Add(drawObj);
+                        }
                     }
                     else
                     {
@@ -1102,7 +1115,10 @@ namespace WhiteBoard.View
                 }
                 else
                 {
-                    _winXPDrawList.Add(drawObj);
+                    lock (_winXPDrawList)
+                    {
+                        _winXPDrawList.Add(drawObj);
+                    }
                 }
             }
         }
@@ -1310,7 +1326,7 @@ namespace WhiteBoard.View
                 gp.AddCurve(drawStroke.DrawingPoints.ToArray());
 
                 // 座標だけだと幅の分がないので、描画用のパスから四隅を求めて範囲を作る
-                RectangleF gpRect = gp.GetBounds(new Matrix(), DrawingObjectDrawer.CreateStrokeDrawPen(strokeObj));
+                RectangleF gpRect = GetPathBounds(gp, DrawingObjectDrawer.CreateStrokeDrawPen(strokeObj));
 
                 // An all-zero rectangle is taken to mean the path has no extent. With two or more
                 // points the last one is dropped, and a point one unit right of the first is added
@@ -1430,7 +1446,7 @@ namespace WhiteBoard.View
                     gp.AddLine(lineObj.StartPosition.ToDrawingPoint(),
                                lineObj.EndPosition.ToDrawingPoint());
                     // Bounds are measured with the line pen, so thickness and tips are included.
-                    RectangleF gpRect = gp.GetBounds(new Matrix(), DrawingObjectDrawer.CreateLineDrawPen(lineObj));
+                    RectangleF gpRect = GetPathBounds(gp, DrawingObjectDrawer.CreateLineDrawPen(lineObj));
                     // A zero-length line gets its end moved one unit right of the start, so the
                     // bounds have a size.
                     if (gpRect.X == 0 && gpRect.Y == 0 && gpRect.Height == 0 && gpRect.Width == 0)
@@ -1440,7 +1456,7 @@ namespace WhiteBoard.View
                                                                lineObj.StartPosition.Y);
                         gp.AddLine(lineObj.StartPosition.ToDrawingPoint(),
                                    lineObj.EndPosition.ToDrawingPoint());
-                        gpRect = gp.GetBounds(new Matrix(), DrawingObjectDrawer.CreateLineDrawPen(lineObj));
+                        gpRect = GetPathBounds(gp, DrawingObjectDrawer.CreateLineDrawPen(lineObj));
                     }
                     lineObj.OriginalBounds = gpRect.ToRect();
                     lineObj.Bounds = lineObj.OriginalBounds;
@@ -1749,8 +1765,8 @@ namespace WhiteBoard.View
 
                     try
                     {
-                        // Rendering happens after both locks are released. RenderInternal takes
-                        // _objRenderLock again only while it reads and draws the objects.
+                        // Rendering happens after both locks are released. Render takes
+                        // _objRenderLock again, then the back-buffer lock, for the whole render.
                         Render(null);
                     }
                     catch (Exception)
@@ -1870,8 +1886,8 @@ namespace WhiteBoard.View
         #region 描画を行う
 
         /// <summary>
-        /// On XP the whole render holds _objRenderLock and the back-buffer lock. Elsewhere only
-        /// RenderInternal's own lock on _objRenderLock is taken, and the back buffer is not locked.
+        /// The whole render holds _objRenderLock and the back-buffer lock, taken in that order, on
+        /// every system.
         /// </summary>
         private void Render(Graphics g)
         {
@@ -1883,7 +1899,9 @@ namespace WhiteBoard.View
             }
             else
             {
-                RenderInternal(g);
+                lock (_objRenderLock)
+                    lock (_backBuffer)
+                        RenderInternal(g);
             }
         }
 
