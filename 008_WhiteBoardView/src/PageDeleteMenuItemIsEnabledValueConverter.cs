@@ -28,7 +28,7 @@ namespace WhiteBoard.View
 			}
 			catch (Exception)
 			{
-				return true;
+				return false;
 			}
 		}
 	}
