@@ -407,7 +407,7 @@ namespace WhiteBoard.View
             }
             else
             {
-                if (this.ActualWidth >= (itemSize.Width * itemMargin.Left + itemMargin.Right) * 2)
+                if (this.ActualWidth >= (itemSize.Width + itemMargin.Left + itemMargin.Right) * 2)
                 {
                     UpdateDropAdornerHorizontal();
                 }
@@ -539,7 +539,7 @@ namespace WhiteBoard.View
                 var point = MouseCursorInfo.GetCurrentPosition(this);
 
                 var pos = point;
-                if (this.ActualWidth < (itemSize.Width * itemMargin.Left + itemMargin.Right) * 2)
+                if (this.ActualWidth < (itemSize.Width + itemMargin.Left + itemMargin.Right) * 2)
                 {
                     pos.X = this.ActualWidth / 2;
                 }
@@ -613,7 +613,7 @@ namespace WhiteBoard.View
                 }
                 else
                 {
-                    if (this.ActualWidth < (itemSize.Width * itemMargin.Left + itemMargin.Right) * 2)
+                    if (this.ActualWidth < (itemSize.Width + itemMargin.Left + itemMargin.Right) * 2)
                     {
                         pos.X = this.ActualWidth / 2;
                     }
@@ -646,7 +646,7 @@ namespace WhiteBoard.View
                     }
                     else
                     {
-                        if (this.ActualWidth >= (itemSize.Width * itemMargin.Left + itemMargin.Right) * 2)
+                        if (this.ActualWidth >= (itemSize.Width + itemMargin.Left + itemMargin.Right) * 2)
                         {
                             if (itemPoint.X > element.ActualWidth / 2)
                             {
