@@ -584,7 +584,7 @@ namespace WhiteBoard.View
             double beginValue = _scrollOwner.HorizontalOffset;
             double endValue = offset;
             double delta;
-            if (Math.Sign(endValue) < 0)
+            if (Math.Sign(endValue - beginValue) < 0)
             {
                 if (_scrollDirection == ScrollDirection.Right)
                 {
@@ -592,7 +592,7 @@ namespace WhiteBoard.View
                 }
                 _scrollDirection = ScrollDirection.Left;
             }
-            else if (Math.Sign(endValue) > 0)
+            else if (Math.Sign(endValue - beginValue) > 0)
             {
                 if (_scrollDirection == ScrollDirection.Left)
                 {
@@ -617,6 +617,10 @@ namespace WhiteBoard.View
                 _scrollAnimationHorz.To = endValue;
                 _scrollStoryboardHorz.Begin();
             }
+            else
+            {
+                _scrollDirection = ScrollDirection.None;
+            }
         }
 
         private void AnimateVerticalOffset(double offset)
@@ -624,7 +628,7 @@ namespace WhiteBoard.View
             double beginValue = _scrollOwner.VerticalOffset;
             double endValue = offset;
             double delta;
-            if (Math.Sign(endValue) < 0)
+            if (Math.Sign(endValue - beginValue) < 0)
             {
                 if (_scrollDirection == ScrollDirection.Down)
                 {
@@ -632,7 +636,7 @@ namespace WhiteBoard.View
                 }
                 _scrollDirection = ScrollDirection.Up;
             }
-            else if (Math.Sign(endValue) > 0)
+            else if (Math.Sign(endValue - beginValue) > 0)
             {
                 if (_scrollDirection == ScrollDirection.Up)
                 {
@@ -716,6 +720,9 @@ namespace WhiteBoard.View
 
             if (invalidateScrollInfo == true)
             {
+                this.CoerceValue(HorizontalScrollOffsetProperty);
+                this.CoerceValue(VerticalScrollOffsetProperty);
+
                 if (_scrollOwner != null)
                 {
                     _scrollOwner.InvalidateScrollInfo();
