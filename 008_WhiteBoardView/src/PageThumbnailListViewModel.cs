@@ -370,6 +370,8 @@ namespace WhiteBoard.View
 			DPIUtil.GetDPIScale(out var scaleX, out var scaleY);
 			// 更新インデックスを作成する
 			List<KeyValuePair<int, PageThumbnailItemViewModel>> thumbs = new List<KeyValuePair<int, PageThumbnailItemViewModel>>();
+			base.Dispatcher.Invoke(new Action(() =>
+			{
 			if (thumbIndexes != null)
 			{
 				foreach (int index in thumbIndexes)
@@ -387,6 +389,7 @@ namespace WhiteBoard.View
 					thumbs.Add(new KeyValuePair<int, PageThumbnailItemViewModel>(i, PageThumbnails[i]));
 				}
 			}
+			}));
 			BitmapSource backImage = null;
 			try
 			{
@@ -519,6 +522,7 @@ namespace WhiteBoard.View
 				this.SelectPageIndex(null, index + 1);
 				board.Pages.RemoveAt(index);
 				this._pageThumbnails.RemoveAt(index);
+				this.SelectPageIndex(null, index);
 			}
 			this.UpdatePageIndex();
 			return true;
