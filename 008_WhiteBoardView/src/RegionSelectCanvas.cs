@@ -622,21 +622,21 @@ namespace WhiteBoard.View
             DRectangle zone = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
             if (bounds.X < zone.X)
             {
-                bounds.Width -= zone.X - bounds.X;
+                bounds.Width = Math.Max(0, bounds.Width - (zone.X - bounds.X));
                 bounds.X = zone.X;
             }
             if (bounds.Right > zone.Right)
             {
-                bounds.Width = zone.Right - bounds.X;
+                bounds.Width = Math.Max(0, zone.Right - bounds.X);
             }
             if (bounds.Y < zone.Y)
             {
-                bounds.Height -= zone.Y - bounds.Y;
+                bounds.Height = Math.Max(0, bounds.Height - (zone.Y - bounds.Y));
                 bounds.Y = zone.Y;
             }
             if (bounds.Bottom > zone.Bottom)
             {
-                bounds.Height = zone.Bottom - bounds.Y;
+                bounds.Height = Math.Max(0, zone.Bottom - bounds.Y);
             }
             bounds.Inflate(FRAME_WIDTH, FRAME_WIDTH);
             SetBorder(bounds);
