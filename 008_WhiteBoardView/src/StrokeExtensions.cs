@@ -11,7 +11,7 @@ namespace WhiteBoard.View
 
         public static int GetStartTime(this Stroke stroke)
         {
-            var startTime = stroke.GetPropertyData(PROPID_START_TIME);
+            var startTime = stroke.ContainsPropertyData(PROPID_START_TIME) ? stroke.GetPropertyData(PROPID_START_TIME) : null;
             if (startTime == null)
             {
                 return -1;
@@ -31,7 +31,7 @@ namespace WhiteBoard.View
 
         public static int GetEndTime(this Stroke stroke)
         {
-            var endTime = stroke.GetPropertyData(PROPID_END_TIME);
+            var endTime = stroke.ContainsPropertyData(PROPID_END_TIME) ? stroke.GetPropertyData(PROPID_END_TIME) : null;
             if (endTime == null)
             {
                 return -1;
