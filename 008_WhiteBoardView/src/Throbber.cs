@@ -64,6 +64,9 @@ namespace WhiteBoard.View
                 _throbberTrans = new RotateTransform(0.0, circleCenter.X, circleCenter.Y);
                 _throbberTrans.ApplyAnimationClock(RotateTransform.AngleProperty, animation.CreateClock());
             }
+            var rotate = (RotateTransform)_throbberTrans;
+            rotate.CenterX = circleCenter.X;
+            rotate.CenterY = circleCenter.Y;
             drawingContext.PushTransform(_throbberTrans);
 
             drawingContext.DrawRectangle(_throbberBrush, null, buttonRect);
