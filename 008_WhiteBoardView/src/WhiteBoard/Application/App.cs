@@ -107,7 +107,7 @@ namespace WhiteBoard.Application    {
 
                 // A false result means start-up was refused or cancelled. Returning here still
                 // runs the finally block, so settings are saved and temporary files removed even
-                // then.
+                // then, unless another instance already owns the application mutex.
                 if (StartupProcess(isShowEULA, arguments.ToArray()) == false)
                 {
                     return;
@@ -239,6 +239,8 @@ namespace WhiteBoard.Application    {
             {
                 // Another instance already owns the application mutex. Start-up ends without a
                 // message.
+                _mutex.Close();
+                _mutex = null;
                 return false;
             }
 
@@ -395,6 +397,7 @@ namespace WhiteBoard.Application    {
                 var settingPropertyKey = SettingsPropertyHelper.GetPropertyID(() => SettingModel.AppProperties.General.IsPSNDriverInstalled);
                 // Stored as true for any positive exit code and false for 0.
                 settingModel.AppSettingsProperties.Add(settingPropertyKey, drvCheckProcess.ExitCode > 0);
+                drvCheckProcess.Dispose();
             }
             catch (Exception)
             {
@@ -456,6 +459,18 @@ namespace WhiteBoard.Application    {
         /// </summary>
         private static void CleanupProcess()
         {
+            // An instance refused by the single-instance check leaves the shared files and
+            // settings to the running instance.
+            if (_mutex == null)
+            {
+                foreach (var mutex in _mutexPSN)
+                {
+                    mutex.Close();
+                }
+                _mutexPSN = null;
+                return;
+            }
+
             #region Garbage collect
 
             // Collects first and waits for pending finalizers, so objects that are already
