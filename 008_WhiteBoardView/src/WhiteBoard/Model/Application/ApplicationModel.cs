@@ -403,9 +403,15 @@ namespace WhiteBoard.Model.Application
                 {
                     IList<System.Drawing.FontFamily> list;
 
+                    var thread = _thread;
+                    if (thread != null)
+                    {
+                        thread.Join();
+                    }
+
                     lock (_lock)
                     {
-                        list = new System.Collections.ObjectModel.ReadOnlyCollection<System.Drawing.FontFamily>(_fontFamilies);
+                        list = new System.Collections.ObjectModel.ReadOnlyCollection<System.Drawing.FontFamily>(_fontFamilies ?? new List<System.Drawing.FontFamily>());
                     }
 
                     return list;
