@@ -65,6 +65,10 @@ namespace System.Windows.Ink
         {
         }
 
+        public void RemoveStrokes(StrokeCollection strokes)
+        {
+        }
+
         public void AddStrokesToCustomRecognizer(StrokeCollection strokes, CustomRecognizerNode customRecognizer)
         {
         }

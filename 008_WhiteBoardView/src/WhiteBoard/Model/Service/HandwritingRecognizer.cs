@@ -67,6 +67,7 @@ namespace WhiteBoard.Model.Service
                         resultStrings.Add(rs);
                 }
             }
+            _analyzer.RemoveStrokes(strokes);
             return resultStrings;
         }
 
