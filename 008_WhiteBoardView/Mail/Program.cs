@@ -38,7 +38,7 @@ namespace WhiteBoard.Mail
                         mailManager.Logoff();
                         return result;
                     }
-                    // MailManager passes the path unquoted, so a path with spaces arrives split.
+                    // MailManager quotes the path; the join keeps one passed unquoted whole.
                     mailManager.AddAttachment(String.Join(" ", args));
                     return mailManager.SendMailPopup(String.Empty, String.Empty);
                 }

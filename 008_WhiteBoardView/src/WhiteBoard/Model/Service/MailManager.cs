@@ -199,7 +199,7 @@ namespace WhiteBoard.Model.Service
             // unmanaged copies of the strings, which Cleanup releases with DestroyStructure before
             // freeing the block.
             IntPtr recipientPtrs = Marshal.AllocHGlobal(this.recipientsList.Count * size);
-            int ptr = (int)recipientPtrs;
+            IntPtr ptr = recipientPtrs;
 
             foreach (MAPI.MapiRecipDesc recipient in this.recipientsList)
             {
@@ -243,7 +243,7 @@ namespace WhiteBoard.Model.Service
             // One descriptor object is reused for every entry because StructureToPtr copies its
             // current field values into the block; position -1 means no position in the body text.
             attachment.position = -1;
-            int ptr = (int)attachPtrs;
+            IntPtr ptr = attachPtrs;
 
             foreach (string str in this.attachmentsList)
             {
@@ -267,14 +267,14 @@ namespace WhiteBoard.Model.Service
         private void Cleanup(ref MAPI.MapiMessage msg)
         {
             int size = 0;
-            int ptr = 0;
+            IntPtr ptr = IntPtr.Zero;
 
             // Walks the same layout GetRecipients built and uses recipCount, so the pointer and
             // count must come from the same message.
             if (msg.recips != IntPtr.Zero)
             {
                 size = Marshal.SizeOf(typeof(MAPI.MapiRecipDesc));
-                ptr = (int)msg.recips;
+                ptr = msg.recips;
 
                 for (int i = 0; i < msg.recipCount; i++)
                 {
@@ -288,7 +288,7 @@ namespace WhiteBoard.Model.Service
             if (msg.files != IntPtr.Zero)
             {
                 size = Marshal.SizeOf(typeof(MAPI.MapiFileDesc));
-                ptr = (int)msg.files;
+                ptr = msg.files;
 
                 for (int i = 0; i < msg.fileCount; i++)
                 {
@@ -366,7 +366,7 @@ namespace WhiteBoard.Model.Service
                 string exeFile = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "WhiteBoard.Mail.exe");
                 if (File.Exists(exeFile))
                 {
-                    Process pro = Process.Start(exeFile, attachmentFilePath);
+                    Process pro = Process.Start(exeFile, "\"" + attachmentFilePath + "\"");
                     //MAPIセッションが開始するまで待つ
                     if (pro.WaitForExit(2000))
                     {
