@@ -167,9 +167,8 @@ namespace WhiteBoard.Model.Service
                 {
                     if (cbObj.GetData(System.Windows.Forms.DataFormats.Bitmap) != null)
                     {
-                        var bitmap = (System.Drawing.Bitmap)cbObj.GetData(System.Windows.Forms.DataFormats.Bitmap);
-                        var newBitmap = bitmap.Clone(new System.Drawing.Rectangle(System.Windows.Forms.Screen.PrimaryScreen.Bounds.X - pointX, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Y - pointY, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height), System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
-                        
+                        using (var bitmap = (System.Drawing.Bitmap)cbObj.GetData(System.Windows.Forms.DataFormats.Bitmap))
+                        using (var newBitmap = bitmap.Clone(new System.Drawing.Rectangle(System.Windows.Forms.Screen.PrimaryScreen.Bounds.X - pointX, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Y - pointY, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height), System.Drawing.Imaging.PixelFormat.Format32bppPArgb))
                         using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
                         {
                             //.netBitmapからBitmapSourceへ変換
