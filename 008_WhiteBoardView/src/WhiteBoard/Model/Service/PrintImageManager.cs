@@ -166,6 +166,9 @@ namespace WhiteBoard.Model.Service
             bool result = true;
             bool useDialog = _threadUseDialog;
             string jobName = _threadJobName;
+            LocalPrintServer localPrinterServer = null;
+            PrintQueueCollection printQueues = null;
+            PrintQueue printQueue = null;
 
             try
             {
@@ -248,14 +251,15 @@ namespace WhiteBoard.Model.Service
                 {
                     // 代表プリンターによる印刷
 
-                    LocalPrintServer localPrinterServer = new LocalPrintServer();
-                    if (localPrinterServer.GetPrintQueues().Count() == 0)
+                    localPrinterServer = new LocalPrintServer();
+                    printQueues = localPrinterServer.GetPrintQueues();
+                    if (printQueues.Count() == 0)
                     {
                         this._threadResult = false;
                         return;
                     }
 
-                    PrintQueue printQueue = localPrinterServer.DefaultPrintQueue;
+                    printQueue = localPrinterServer.DefaultPrintQueue;
                     if (printQueue == null)
                     {
                         this._threadResult = false;
@@ -331,7 +335,14 @@ namespace WhiteBoard.Model.Service
             }
             catch (Exception)
             {
+                dlgChkTimer.Stop();
                 result = false;
+            }
+            finally
+            {
+                if (printQueue != null) printQueue.Dispose();
+                if (printQueues != null) printQueues.Dispose();
+                if (localPrinterServer != null) localPrinterServer.Dispose();
             }
 
             this._threadResult = result;
@@ -408,6 +419,7 @@ namespace WhiteBoard.Model.Service
             catch (Exception)
             {
                 doc = null;
+                throw;
             }
 
             return (doc);
