@@ -122,11 +122,13 @@ namespace WhiteBoard.Model.Service
                 }
 
                 //画像保存処理
-                var stream = new FileStream(filePath, FileMode.Create);
-                encoder.Frames.Add(BitmapFrame.Create(bitmap));
-                encoder.Save(stream);
-                stream.Close();
-                stream.Dispose();
+                using (var stream = new FileStream(filePath, FileMode.Create))
+                {
+                    encoder.Frames.Add(BitmapFrame.Create(bitmap));
+                    encoder.Save(stream);
+                    stream.Close();
+                    stream.Dispose();
+                }
             }
             catch
             {
