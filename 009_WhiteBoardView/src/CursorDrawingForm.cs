@@ -732,7 +732,12 @@ namespace WhiteBoard.View
 
 				// For an existing cursor, the code first decides whether its image still matches
 				// the input.
-				if (_prevCursorDict.TryGetValue(penInfo.Id, out cur))
+				Boolean exists;
+				lock (_prevCursorDict)
+				{
+					exists = _prevCursorDict.TryGetValue(penInfo.Id, out cur);
+				}
+				if (exists)
 				{
 					// On the desktop board in remote hover mode, an icon ID with no bitmap is
 					// replaced. Pens 1 to 4 get (ID << 8) | 1, so pen 3 gives 0x301. Touch gets
@@ -830,7 +835,7 @@ namespace WhiteBoard.View
 					else
 					{
                         // 1フレームでも遅延なく更新するために、裏で別スレッドで更新したBitmapに置き換える方式
-                        cur.CursorImage.Dispose();
+                        if (cur.CursorImage != null) cur.CursorImage.Dispose();
                         cur.CursorImage = null;
 						// The stored state, including colour and size, is refreshed so the next
 						// comparison runs against what the new image shows.
@@ -1747,7 +1752,7 @@ namespace WhiteBoard.View
                                             DIB = drawBitmap.GetHbitmap();
                                             oldBmp = PInvokeUtil.SelectObject(cursorDC, DIB);
 
-                                            UInt32 color32 = (UInt32)(this.BackColor.R << 16 | this.BackColor.G << 8 | this.BackColor.B);
+                                            UInt32 color32 = (UInt32)(this.BackColor.B << 16 | this.BackColor.G << 8 | this.BackColor.R);
                                             PInvokeUtil.TransparentBlt(targetDC, drawBounds.X, drawBounds.Y, drawBounds.Width, drawBounds.Height, cursorDC, 0, 0,
                                                 drawBounds.Width, drawBounds.Height, color32);
                                         }
@@ -1774,9 +1779,13 @@ namespace WhiteBoard.View
                                         Region clipBack = g.Clip;
                                         // On other systems, GDI+ draws the bitmap clipped to the
                                         // group rectangle and then restores the previous clip.
-                                        g.Clip = new Region(drawBounds);
-                                        g.DrawImage(drawBitmap, drawBounds);
+                                        using (Region clipRegion = new Region(drawBounds))
+                                        {
+                                            g.Clip = clipRegion;
+                                            g.DrawImage(drawBitmap, drawBounds);
+                                        }
                                         g.Clip = clipBack;
+                                        clipBack.Dispose();
                                     }
                                 }
 
