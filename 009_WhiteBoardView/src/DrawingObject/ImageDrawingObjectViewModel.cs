@@ -241,6 +241,7 @@ namespace WhiteBoard.View.DrawingObject
                 {
                     Bitmap bmp = bitmapImage;
                     Size originalImageSize = new Size(bmp.Width, bmp.Height);
+                    string newFilePath = null;
 
                     if (size != null)
                     {
@@ -274,8 +275,7 @@ namespace WhiteBoard.View.DrawingObject
                             now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
                         string cachedFilePath = "";
                         ImageCacheManager.Instance.CreateCacheFile(bmp, cachedfilename, ref cachedFilePath);
-                        this.ImageFileName = cachedFilePath;
-                        this.ImageCacheFileName = cachedFilePath;
+                        newFilePath = cachedFilePath;
                     }
 
                     if (_image != null)
@@ -286,6 +286,12 @@ namespace WhiteBoard.View.DrawingObject
                     _imageSize = new Size(bmp.Width, bmp.Height);
 
                     OriginalImageSize = originalImageSize;
+
+                    if (newFilePath != null)
+                    {
+                        this.ImageFileName = newFilePath;
+                        this.ImageCacheFileName = newFilePath;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -341,6 +347,10 @@ namespace WhiteBoard.View.DrawingObject
                             bmp.Dispose();
                             throw new FileFormatException("Not supported image file format.");
                         }
+
+                        Bitmap loadedBmp = bmp;
+                        bmp = new Bitmap(loadedBmp);
+                        loadedBmp.Dispose();
 
                         if (size != null)
                         {
