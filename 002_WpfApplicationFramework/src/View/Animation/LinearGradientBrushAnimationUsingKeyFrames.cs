@@ -84,6 +84,11 @@ namespace WpfApplicationFramework.View.Animation
 
             if (currentTime < firstKey.KeyTime.TimeSpan)
             {
+                if (defaultOriginValue.GradientStops.Count > firstKey.Value.GradientStops.Count)
+                {
+                    return null;
+                }
+
                 TimeSpan elapsed = currentTime;
                 TimeSpan total = firstKey.KeyTime.TimeSpan;
 
