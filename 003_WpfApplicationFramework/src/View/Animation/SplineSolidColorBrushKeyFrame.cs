@@ -84,7 +84,7 @@ namespace WpfApplicationFramework.View.Animation
         protected override void OnChanged()
         {
             base.OnChanged();
-            ((SplineColorKeyFrame)_colorKeyFrame).KeySpline = KeySpline;
+            ((SplineColorKeyFrame)_colorKeyFrame).KeySpline = KeySpline ?? new KeySpline();
         }
 
         #endregion
