@@ -269,7 +269,7 @@ namespace WhiteBoard.View
                             Action<object> action = new Action<object>(param =>
                             {
                                 Stopwatch sw = Stopwatch.StartNew();
-                                System.Threading.Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - sw.ElapsedTicks) / TimeSpan.TicksPerMillisecond)));
+                                System.Threading.Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - sw.Elapsed.Ticks) / TimeSpan.TicksPerMillisecond)));
                                 sw.Stop();
 
 

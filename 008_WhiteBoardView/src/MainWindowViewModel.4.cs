@@ -93,7 +93,7 @@ namespace WhiteBoard.View
                                     saveException = ex;
                                 }
 
-                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - sw.ElapsedTicks) / 10000)));
+                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - sw.Elapsed.Ticks) / 10000)));
                                 sw.Stop();
                             };
 
@@ -223,7 +223,7 @@ namespace WhiteBoard.View
                                     saveException = ex;
                                 }
 
-                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - sw.ElapsedTicks) / 10000)));
+                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - sw.Elapsed.Ticks) / 10000)));
                                 sw.Stop();
                             };
 
@@ -332,7 +332,7 @@ namespace WhiteBoard.View
                             {
                                 var sw = Stopwatch.StartNew();
 
-                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - sw.ElapsedTicks) / 10000)));
+                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - sw.Elapsed.Ticks) / 10000)));
                                 sw.Stop();
                             };
 
@@ -518,7 +518,7 @@ namespace WhiteBoard.View
                             {
                                 var sw = Stopwatch.StartNew();
 
-                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - sw.ElapsedTicks) / 10000)));
+                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - sw.Elapsed.Ticks) / 10000)));
                                 sw.Stop();
                             };
 
@@ -667,7 +667,7 @@ namespace WhiteBoard.View
                                     files = null;
                                 }
 
-                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - sw.ElapsedTicks) / 10000)));
+                                Thread.Sleep(Math.Max(0, (int)((WAITDLG_DISPLAY_DURATION - sw.Elapsed.Ticks) / 10000)));
                                 sw.Stop();
                             };
 
