@@ -988,16 +988,19 @@ namespace WhiteBoard.Model.Service.Input
                                 }
 
                                 ulong mouseId = this.CreateMouseDeviceId((uint)evt.nDeviceID, vendorID, productID);
-                                if (_mouseExcusionDeviceIds.Contains(mouseId))
+                                lock (_mouseExcusionDeviceIds)
                                 {
-                                    continue;
-                                }
+                                    if (_mouseExcusionDeviceIds.Contains(mouseId))
+                                    {
+                                        continue;
+                                    }
 
-                                // Mouse/Wheel入力の場合のみ、ドングル自体からの入力を別のデバイス識別子に置き換える
-                                // （ドングル自体を同一ホワイトボードで複数台使用出来ないため）
-                                if (!_dongleMouseDeviceIds.Contains(mouseId))
-                                {
-                                    evt.nDeviceID = DEFAULT_MOUSE_ID;
+                                    // Mouse/Wheel入力の場合のみ、ドングル自体からの入力を別のデバイス識別子に置き換える
+                                    // （ドングル自体を同一ホワイトボードで複数台使用出来ないため）
+                                    if (!_dongleMouseDeviceIds.Contains(mouseId))
+                                    {
+                                        evt.nDeviceID = DEFAULT_MOUSE_ID;
+                                    }
                                 }
                             }
                             // Covers devices whose HID lookup was skipped or failed: a negative ID
@@ -1375,8 +1378,11 @@ namespace WhiteBoard.Model.Service.Input
             // are recorded. They always go into the dongle set, and on Windows 7 or later also
             // into the exclusion set, where their mouse input is dropped entirely. On older
             // systems that input passes through and keeps its own device ID.
-            this._mouseExcusionDeviceIds.Clear();
-            this._dongleMouseDeviceIds.Clear();
+            lock (_mouseExcusionDeviceIds)
+            {
+                this._mouseExcusionDeviceIds.Clear();
+                this._dongleMouseDeviceIds.Clear();
+            }
 
             var deviceList = RawInputUtil.GetRawInputDevices(RawInputUtil.RawInputDeviceType.Mouse);
             foreach (var device in deviceList)
@@ -1388,14 +1394,17 @@ namespace WhiteBoard.Model.Service.Input
                     // Builds the same composite key that RawInputMonitorThread looks up, from the
                     // raw input mouse ID plus vendor and product.
                     ulong mouseId = this.CreateMouseDeviceId(info.mouse.dwId, vendorId, productId);
-                    if (!_mouseExcusionDeviceIds.Contains(mouseId))
+                    lock (_mouseExcusionDeviceIds)
                     {
-                        if (OperatingSystemExtensions.IsWindows7orLater(Environment.OSVersion))
+                        if (!_mouseExcusionDeviceIds.Contains(mouseId))
                         {
-                            // Windows 7以降なら除外登録
-                            this._mouseExcusionDeviceIds.Add(mouseId);
+                            if (OperatingSystemExtensions.IsWindows7orLater(Environment.OSVersion))
+                            {
+                                // Windows 7以降なら除外登録
+                                this._mouseExcusionDeviceIds.Add(mouseId);
+                            }
+                            this._dongleMouseDeviceIds.Add(mouseId);
                         }
-                        this._dongleMouseDeviceIds.Add(mouseId);
                     }
                 }
             }
@@ -1422,9 +1431,12 @@ namespace WhiteBoard.Model.Service.Input
                         {
                             var info = RawInputUtil.GetRawInputDeviceInfo(device.hDevice);
                             ulong mouseId = this.CreateMouseDeviceId(info.mouse.dwId, vendorId, productId);
-                            if (!_mouseExcusionDeviceIds.Contains(mouseId))
+                            lock (_mouseExcusionDeviceIds)
                             {
-                                this._mouseExcusionDeviceIds.Add(mouseId);
+                                if (!_mouseExcusionDeviceIds.Contains(mouseId))
+                                {
+                                    this._mouseExcusionDeviceIds.Add(mouseId);
+                                }
                             }
                         }
                     }
