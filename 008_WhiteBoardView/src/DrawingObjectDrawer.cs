@@ -132,7 +132,7 @@ namespace WhiteBoard.View
             float  penPressureThicknessCoefficient = (float)SettingModel.AppProperties.Pen.PenPressureThicknessCoefficient;    // 筆圧太さ係数
             float  presFact;                                                                          // 筆圧となる変数
 
-            foreach (DrawingObject.DrawingPenPressurePoints penPressure in stroke.DrawingenPressurePoints) {
+            foreach (DrawingObject.DrawingPenPressurePoints penPressure in stroke.PenPressurePoints) {
                 // ストローク線の描画に使うペンオブジェクト作成
                 using (System.Drawing.Pen pen = CreateStrokeDrawPen(drawObj)) {
                     presFact = 1.0f;

@@ -2618,7 +2618,7 @@ namespace WhiteBoard.View
                             {
                                 stroke.StylusPoints.Remove(lastPoint);
                                 drawStroke.DrawingPoints.RemoveAt(drawStroke.DrawingPoints.Count - 1);
-                                strokeObj.RemoveLastDrawingenPressurePoint(drawStroke);
+                                strokeObj.RemoveLastPenPressurePoint(drawStroke);
                             }
                         }
                     }

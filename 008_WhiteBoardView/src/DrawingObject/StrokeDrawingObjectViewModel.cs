@@ -34,7 +34,7 @@ namespace WhiteBoard.View.DrawingObject
 
 		}
 
-		DrawPois _drawPois = new DrawPois();
+		DrawPoints _drawPoints = new DrawPoints();
 		float _prePressFact = float.NaN;
 	   
 		public StrokeDrawingObjectViewModel(IStrokeDrawingObject drawObj)
@@ -46,11 +46,11 @@ namespace WhiteBoard.View.DrawingObject
 
 			if (this.UsePenPressure == true)
 			{
-				_drawPois.Clear();
+				_drawPoints.Clear();
 				int index = 0;
 				foreach (Stroke stroke in this.Strokes)
 				{
-					_drawPois.Clear();
+					_drawPoints.Clear();
 					_prePressFact = float.NaN;
 					this.CreateDrawStrokeForPenPress(this.DrawingStrokes[index++], stroke.StylusPoints);
 				}
@@ -491,66 +491,66 @@ namespace WhiteBoard.View.DrawingObject
 				}
 				if (nowPressFact != this._prePressFact)
 				{
-					if (this._drawPois.IsHavingPoint)
+					if (this._drawPoints.IsHavingPoint)
 					{
-						if (this._drawPois.Count == 1)
+						if (this._drawPoints.Count == 1)
 						{
 							// 1つだけだと表示できない。
-							System.Drawing.Point? lastPoint = this._drawPois.GetLastPoint();
-							this._drawPois.AddPoint(new System.Drawing.Point(lastPoint.Value.X + 1, lastPoint.Value.Y));
+							System.Drawing.Point? lastPoint = this._drawPoints.GetLastPoint();
+							this._drawPoints.AddPoint(new System.Drawing.Point(lastPoint.Value.X + 1, lastPoint.Value.Y));
 						}
-						System.Drawing.Point? prePrePoi = this._drawPois.GetLastPoint();
+						System.Drawing.Point? prePrePoint = this._drawPoints.GetLastPoint();
 
-						drawingstroke.AddDrawingenPressurePoints(this._prePressFact, this._drawPois.Points);
-						this._drawPois.Clear();
-						if (prePrePoi.HasValue)
+						drawingstroke.AddPenPressurePoints(this._prePressFact, this._drawPoints.Points);
+						this._drawPoints.Clear();
+						if (prePrePoint.HasValue)
 						{
-							this._drawPois.AddPrePoint(new System.Drawing.Point(prePrePoi.Value.X, prePrePoi.Value.Y));
+							this._drawPoints.AddPrePoint(new System.Drawing.Point(prePrePoint.Value.X, prePrePoint.Value.Y));
 						}
 					}
 				}
-				this._drawPois.AddPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
+				this._drawPoints.AddPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
 				this._prePressFact = nowPressFact;
 				penPoint = point;
 			}
 
-			if (this._drawPois.IsHavingPoint)
+			if (this._drawPoints.IsHavingPoint)
 			{
-				if (this._drawPois.Count == 1)
+				if (this._drawPoints.Count == 1)
 				{
 					// 1つだけだと表示できない。
-					System.Drawing.Point? lastPoint = this._drawPois.GetLastPoint();
-					this._drawPois.AddPoint(new System.Drawing.Point(lastPoint.Value.X + 1, lastPoint.Value.Y));
+					System.Drawing.Point? lastPoint = this._drawPoints.GetLastPoint();
+					this._drawPoints.AddPoint(new System.Drawing.Point(lastPoint.Value.X + 1, lastPoint.Value.Y));
 				}
-				System.Drawing.Point? prePrePoi = this._drawPois.GetLastPoint();
+				System.Drawing.Point? prePrePoint = this._drawPoints.GetLastPoint();
 				float pressFact = this._prePressFact;
 				if (penPoint.HasValue == true && penPoint.HasValue && penPoint.Value.PressureFactor != pressFact)
 				{
 					pressFact = penPoint.Value.PressureFactor;
 				}
-				drawingstroke.AddDrawingenPressurePoints(pressFact, this._drawPois.Points);
-				this._drawPois.Clear();
+				drawingstroke.AddPenPressurePoints(pressFact, this._drawPoints.Points);
+				this._drawPoints.Clear();
 				this._prePressFact = pressFact;
 				if (penPoint.HasValue)
 				{
-					this._drawPois.AddPrePoint(new System.Drawing.Point(prePrePoi.Value.X, prePrePoi.Value.Y));
+					this._drawPoints.AddPrePoint(new System.Drawing.Point(prePrePoint.Value.X, prePrePoint.Value.Y));
 				}
 			}
 		}
 		public void InitDrawStrokeForPenPress(DrawingStroke drawingstroke)
 		{
 			this._prePressFact = float.NaN;
-			this._drawPois.Clear();
-			drawingstroke.CleardDrawingenPressurePoints();
+			this._drawPoints.Clear();
+			drawingstroke.ClearPenPressurePoints();
 		}
-		public bool RemoveLastDrawingenPressurePoint(DrawingStroke drawingstroke)
+		public bool RemoveLastPenPressurePoint(DrawingStroke drawingstroke)
 		{
-			int length = drawingstroke.DrawingenPressurePoints.Count;
+			int length = drawingstroke.PenPressurePoints.Count;
 			if (length < 1)
 			{
 				return false;
 			}
-			DrawingPenPressurePoints lastPenPointObj = drawingstroke.DrawingenPressurePoints[length - 1];
+			DrawingPenPressurePoints lastPenPointObj = drawingstroke.PenPressurePoints[length - 1];
 			if (lastPenPointObj.DrawingPointCollection.Count < 1)
 			{
 				return false;
@@ -573,23 +573,23 @@ namespace WhiteBoard.View.DrawingObject
 			}
 			else
 			{
-				lock (drawingstroke.DrawingenPressurePoints)
+				lock (drawingstroke.PenPressurePoints)
 				{
-					drawingstroke.DrawingenPressurePoints.Remove(lastPenPointObj);
+					drawingstroke.PenPressurePoints.Remove(lastPenPointObj);
 				}
 			}
-			StylusPoint? lastPoint = drawingstroke.GetLastDrawingenPressurePoint();
+			StylusPoint? lastPoint = drawingstroke.GetLastPenPressurePoint();
 			if (lastPoint.HasValue)
 			{
-				this._drawPois.Clear();
-				this._drawPois.AddPrePoint(new System.Drawing.Point((int)lastPoint.Value.X, (int)lastPoint.Value.Y));
+				this._drawPoints.Clear();
+				this._drawPoints.AddPrePoint(new System.Drawing.Point((int)lastPoint.Value.X, (int)lastPoint.Value.Y));
 				this._prePressFact = lastPoint.Value.PressureFactor;
 			}
 			return true;
 		}
 		public void DispDrawStrokeForPenPress(string msg)
 		{
-			foreach (DrawingPenPressurePoints drPoints in this.DrawingStrokes[0].DrawingenPressurePoints)
+			foreach (DrawingPenPressurePoints drPoints in this.DrawingStrokes[0].PenPressurePoints)
 			{
 				foreach (System.Drawing.Point drpoint in drPoints.DrawingPointCollection)
 				{
@@ -597,7 +597,7 @@ namespace WhiteBoard.View.DrawingObject
 			}
 		}
 
-		private class DrawPois
+		private class DrawPoints
 		{
 			private bool _isHavingPoint;
 
@@ -605,7 +605,7 @@ namespace WhiteBoard.View.DrawingObject
 			{
 				get
 				{
-					return this._pois;
+					return this._points;
 				}
 			}
 
@@ -621,15 +621,15 @@ namespace WhiteBoard.View.DrawingObject
 			{
 				get
 				{
-					return this._pois.Count;
+					return this._points.Count;
 				}
 			}
 
-			public bool AddPrePoint(System.Drawing.Point poi)
+			public bool AddPrePoint(System.Drawing.Point point)
 			{
 				try
 				{
-					this._pois.Add(poi);
+					this._points.Add(point);
 					return true;
 				}
 				catch (System.Exception)
@@ -637,11 +637,11 @@ namespace WhiteBoard.View.DrawingObject
 					return false;
 				}
 			}
-			public bool AddPoint(System.Drawing.Point poi)
+			public bool AddPoint(System.Drawing.Point point)
 			{
 				try
 				{
-					this._pois.Add(poi);
+					this._points.Add(point);
 					this._isHavingPoint = true;
 					return true;
 				}
@@ -654,7 +654,7 @@ namespace WhiteBoard.View.DrawingObject
 			{
 				try
 				{
-					return this._pois[this.Count - 1];
+					return this._points[this.Count - 1];
 				}
 				catch (System.Exception)
 				{
@@ -666,7 +666,7 @@ namespace WhiteBoard.View.DrawingObject
 			{
 				try
 				{
-					this._pois.Clear();
+					this._points.Clear();
 					this._isHavingPoint = false;
 
 					return true;
@@ -677,7 +677,7 @@ namespace WhiteBoard.View.DrawingObject
 				}
 			}
 
-			private System.Collections.Generic.List<System.Drawing.Point> _pois = new System.Collections.Generic.List<System.Drawing.Point>();
+			private System.Collections.Generic.List<System.Drawing.Point> _points = new System.Collections.Generic.List<System.Drawing.Point>();
 
 		}
 	}
@@ -692,7 +692,7 @@ namespace WhiteBoard.View.DrawingObject
 		{
 			foreach (var stroke in strokes)
 			{
-				this.Add(new DrawingStroke(stroke.DrawingPoints, stroke.DrawingenPressurePoints));
+				this.Add(new DrawingStroke(stroke.DrawingPoints, stroke.PenPressurePoints));
 			}
 		}
 
@@ -710,38 +710,38 @@ namespace WhiteBoard.View.DrawingObject
 		public DrawingStroke()
 		{
 			this.DrawingPoints = new DrawingPointCollection();
-			this.DrawingenPressurePoints = new System.Collections.ObjectModel.Collection<DrawingPenPressurePoints>();
+			this.PenPressurePoints = new System.Collections.ObjectModel.Collection<DrawingPenPressurePoints>();
 		}
 		public DrawingStroke(DrawingPointCollection points)
 		{
 			this.DrawingPoints = new DrawingPointCollection((IEnumerable<System.Drawing.Point>)points);
-			this.DrawingenPressurePoints = new System.Collections.ObjectModel.Collection<DrawingPenPressurePoints>();
+			this.PenPressurePoints = new System.Collections.ObjectModel.Collection<DrawingPenPressurePoints>();
 		}
 		public DrawingStroke(DrawingPointCollection points, System.Collections.ObjectModel.Collection<DrawingPenPressurePoints> penPressPoints)
 		{
 			this.DrawingPoints = new DrawingPointCollection((IEnumerable<System.Drawing.Point>)points);
-			this.DrawingenPressurePoints = new System.Collections.ObjectModel.Collection<DrawingPenPressurePoints>();
+			this.PenPressurePoints = new System.Collections.ObjectModel.Collection<DrawingPenPressurePoints>();
 			foreach (DrawingPenPressurePoints drPointsObj in penPressPoints)
 			{
-				this.AddDrawingenPressurePoints(drPointsObj.PressureFactor, drPointsObj.DrawingPointCollection.ToArray());
+				this.AddPenPressurePoints(drPointsObj.PressureFactor, drPointsObj.DrawingPointCollection.ToArray());
 			}
 		}
 		public DrawingStroke(StylusPointCollection points)
 		{
 			this.DrawingPoints = new DrawingPointCollection((IEnumerable<StylusPoint>)points);
-			this.DrawingenPressurePoints = new System.Collections.ObjectModel.Collection<DrawingPenPressurePoints>();
+			this.PenPressurePoints = new System.Collections.ObjectModel.Collection<DrawingPenPressurePoints>();
 		}
 
 
 		public DrawingPointCollection DrawingPoints { get; private set; }
-		public System.Collections.ObjectModel.Collection<DrawingPenPressurePoints> DrawingenPressurePoints { get; private set; }
-		public void AddDrawingenPressurePoints(float press, IEnumerable<System.Drawing.Point> points)
+		public System.Collections.ObjectModel.Collection<DrawingPenPressurePoints> PenPressurePoints { get; private set; }
+		public void AddPenPressurePoints(float press, IEnumerable<System.Drawing.Point> points)
 		{
-			int length = this.DrawingenPressurePoints.Count;
+			int length = this.PenPressurePoints.Count;
 			DrawingPenPressurePoints drawingPenPressurePoints = null;
 			if (length > 0)
 			{
-				drawingPenPressurePoints = this.DrawingenPressurePoints[length - 1];
+				drawingPenPressurePoints = this.PenPressurePoints[length - 1];
 			}
 			if (drawingPenPressurePoints != null && drawingPenPressurePoints.PressureFactor == press)
 			{
@@ -757,21 +757,21 @@ namespace WhiteBoard.View.DrawingObject
 				{
 					drawingPenPressurePoints.Add(p);
 				}
-				this.DrawingenPressurePoints.Add(drawingPenPressurePoints);
+				this.PenPressurePoints.Add(drawingPenPressurePoints);
 			}
 		}
-		public void CleardDrawingenPressurePoints()
+		public void ClearPenPressurePoints()
 		{
-			this.DrawingenPressurePoints.Clear();
+			this.PenPressurePoints.Clear();
 		}
-		public StylusPoint? GetLastDrawingenPressurePoint()
+		public StylusPoint? GetLastPenPressurePoint()
 		{
-			int length = this.DrawingenPressurePoints.Count;
+			int length = this.PenPressurePoints.Count;
 			if (length < 1)
 			{
 				return null;
 			}
-			DrawingPenPressurePoints lastPenPointObj = this.DrawingenPressurePoints[length - 1];
+			DrawingPenPressurePoints lastPenPointObj = this.PenPressurePoints[length - 1];
 			if (lastPenPointObj.DrawingPointCollection.Count < 1)
 			{
 				return null;
@@ -780,14 +780,14 @@ namespace WhiteBoard.View.DrawingObject
 			System.Drawing.Point lastPoint = lastPenPointObj.DrawingPointCollection[lastIndex];
 			return new StylusPoint((double)lastPoint.X, (double)lastPoint.Y, lastPenPointObj.PressureFactor);
 		}
-		public StylusPoint? GetPreLastDrawingenPressurePoint()
+		public StylusPoint? GetPreLastPenPressurePoint()
 		{
-			int length = this.DrawingenPressurePoints.Count;
+			int length = this.PenPressurePoints.Count;
 			if (length < 1)
 			{
 				return null;
 			}
-			DrawingPenPressurePoints lastPenPointObj = this.DrawingenPressurePoints[length - 1];
+			DrawingPenPressurePoints lastPenPointObj = this.PenPressurePoints[length - 1];
 			if (lastPenPointObj.DrawingPointCollection.Count < 1)
 			{
 				return null;
@@ -798,11 +798,11 @@ namespace WhiteBoard.View.DrawingObject
 				System.Drawing.Point preLastPoint = lastPenPointObj.DrawingPointCollection[lastIndex - 1];
 				return new StylusPoint((double)preLastPoint.X, (double)preLastPoint.Y, lastPenPointObj.PressureFactor);
 			}
-			if (this.DrawingenPressurePoints.Count < 2)
+			if (this.PenPressurePoints.Count < 2)
 			{
 				return null;
 			}
-			DrawingPenPressurePoints prePenPointObj = this.DrawingenPressurePoints[length - 2];
+			DrawingPenPressurePoints prePenPointObj = this.PenPressurePoints[length - 2];
 			System.Drawing.Point prePoint = prePenPointObj.DrawingPointCollection[prePenPointObj.DrawingPointCollection.Count - 1];
 			return new StylusPoint((double)prePoint.X, (double)prePoint.Y, lastPenPointObj.PressureFactor);
 		}
