@@ -1674,7 +1674,7 @@ namespace WhiteBoard.View
                 }
             }
             bool stylusMoved = false;
-            RectangleStylusShape erasins = new RectangleStylusShape(eraserBounds.Width, eraserBounds.Height);
+            RectangleStylusShape eraserShape = new RectangleStylusShape(eraserBounds.Width, eraserBounds.Height);
             for (int i = strokes.Count - 1; i >= 0; --i)
             {
                 Stroke s = strokes[i];
@@ -1683,7 +1683,7 @@ namespace WhiteBoard.View
                     s.DrawingAttributes.Width /= 3.0;
                     s.DrawingAttributes.Height /= 3.0;
                 }
-                StrokeCollection divided = s.GetEraseResult(erasePoints, erasins);
+                StrokeCollection divided = s.GetEraseResult(erasePoints, eraserShape);
                 if (divided.Count != 1 || divided[0].StylusPoints.Count != s.StylusPoints.Count)
                 {
                     //蛍光ペン系の操作

@@ -1805,7 +1805,7 @@ namespace WhiteBoard.View
                 }
                 else
                 {
-                    adjustPoints = CurtaileStylusPoint(strokeObj, points);
+                    adjustPoints = CurtailStylusPoints(strokeObj, points);
                 }
 
                 if (strokeObj.UsePenPressure)
@@ -2585,7 +2585,7 @@ namespace WhiteBoard.View
         /// <param name="strokeObj">自在線情報</param>
         /// <param name="points">今回に追加したStylusPoint情報</param>
         /// <returns>間引いた後のStylusPoint情報</returns>
-        private StylusPointCollection CurtaileStylusPoint(StrokeDrawingObjectViewModel strokeObj, StylusPointCollection points)
+        private StylusPointCollection CurtailStylusPoints(StrokeDrawingObjectViewModel strokeObj, StylusPointCollection points)
         {
             // Thins out points closer than CURTAILING_LENGTH (3.75) while zoomed. The last point
             // of each batch is always kept, so before the new batch is used, the stroke's current

@@ -29,8 +29,8 @@ namespace WhiteBoard.View
 
                 // The factor is truncated to a whole percent, so 1.0 and 1.005 both give 100 and
                 // stay collapsed, while 1.5 gives 150 and shows.
-                int ratioevalue = (int)((double)values[1] * 100);
-                return ratioevalue != 100 ? Visibility.Visible : Visibility.Collapsed;
+                int ratioValue = (int)((double)values[1] * 100);
+                return ratioValue != 100 ? Visibility.Visible : Visibility.Collapsed;
             }
             catch (Exception)
             {
