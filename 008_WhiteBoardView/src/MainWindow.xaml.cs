@@ -3655,23 +3655,23 @@ namespace WhiteBoard.View
 		public void ChangeCrossCursor()
 		{
 			// Cross Cursor
-			IntPtr crossCursor = Win32API.CopyCursor(Win32API.LoadCursor(IntPtr.Zero, 32515));
-			IntPtr arrowCursor = Win32API.CopyCursor(Win32API.LoadCursor(IntPtr.Zero, 32512));
-			IntPtr iBeamCursor = Win32API.CopyCursor(Win32API.LoadCursor(IntPtr.Zero, 32513));
+			IntPtr crossCursor = Win32API.CopyCursor(Win32API.LoadCursor(IntPtr.Zero, Win32API.IDC_CROSS));
+			IntPtr arrowCursor = Win32API.CopyCursor(Win32API.LoadCursor(IntPtr.Zero, Win32API.IDC_ARROW));
+			IntPtr iBeamCursor = Win32API.CopyCursor(Win32API.LoadCursor(IntPtr.Zero, Win32API.IDC_IBEAM));
 
-			Win32API.SetSystemCursor(crossCursor, 32512);
-			Win32API.SetSystemCursor(Win32API.CopyCursor(Win32API.LoadCursor(IntPtr.Zero, 32515)), 32513);
-			if (!_defaultCursorDict.ContainsKey(32512))
+			Win32API.SetSystemCursor(crossCursor, Win32API.OCR_NORMAL);
+			Win32API.SetSystemCursor(Win32API.CopyCursor(Win32API.LoadCursor(IntPtr.Zero, Win32API.IDC_CROSS)), Win32API.OCR_IBEAM);
+			if (!_defaultCursorDict.ContainsKey(Win32API.OCR_NORMAL))
 			{
-				_defaultCursorDict.Add(32512, arrowCursor);
+				_defaultCursorDict.Add(Win32API.OCR_NORMAL, arrowCursor);
 			}
 			else
 			{
 				Win32API.DestroyCursor(arrowCursor);
 			}
-			if (!_defaultCursorDict.ContainsKey(32513))
+			if (!_defaultCursorDict.ContainsKey(Win32API.OCR_IBEAM))
 			{
-				_defaultCursorDict.Add(32513, iBeamCursor);
+				_defaultCursorDict.Add(Win32API.OCR_IBEAM, iBeamCursor);
 			}
 			else
 			{
