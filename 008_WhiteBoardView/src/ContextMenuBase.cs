@@ -192,7 +192,7 @@ namespace WhiteBoard.View
                     }
                     else if (userTimer)
                     {
-                        // PenA検索用動作 #6020
+                        // PenA検索用動作
                         System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer( );
                         timer.Interval = 500;
                         timer.Tick += new EventHandler(

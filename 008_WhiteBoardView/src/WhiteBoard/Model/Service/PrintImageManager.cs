@@ -374,7 +374,6 @@ namespace WhiteBoard.Model.Service
 
                     foreach (string jpegFile in pageImageInfo.JpegFileList)
                     {
-                        // for 060_システム再現テスト不具合 #5948
                         BitmapImage image = new BitmapImage();
 
                         using (FileStream source = new FileStream(jpegFile, FileMode.Open, FileAccess.Read))
@@ -404,14 +403,12 @@ namespace WhiteBoard.Model.Service
                         image2.Visibility = System.Windows.Visibility.Visible;
                         image2.Source = transformBmp;
 
-                        // for 060_システム再現テスト不具合 #5958
                         FixedPage.SetTop(image2, originHeight);
                         FixedPage.SetLeft(image2, originWidth);
 
                         fixedPage.Children.Add(image2);
                         fixedPage.UpdateLayout();
                     }
-                    // for 060_システム再現テスト不具合 #5958
                     ((System.Windows.Markup.IAddChild)page).AddChild(fixedPage);
                     doc.Pages.Add(page);
                 }
