@@ -165,8 +165,7 @@ namespace WhiteBoard.View
 
 			private int CalculateDrawingObjectTime(StrokeDrawingObjectViewModel drawObj1, StrokeDrawingObjectViewModel drawObj2)
 			{
-				var diffRes1 = drawObj2.StartTime - drawObj1.EndTime;
-				return diffRes1;
+				return drawObj2.StartTime - drawObj1.EndTime;
 			}
 
 		}

@@ -685,8 +685,7 @@ namespace WhiteBoard.View
             {
                 color = Color.FromArgb(drawObj.AlphaValueForFade, color);
             }
-            System.Drawing.Pen pen = new System.Drawing.Pen(color);
-            return pen;
+            return new System.Drawing.Pen(color);
         }
         #endregion
     }

@@ -394,8 +394,7 @@ namespace WhiteBoard.View
             contentR.Offset(offset);
             contentB.Offset(offset);
 
-            var ret = (contentL.Contains(pos) || contentR.Contains(pos) || contentB.Contains(pos));
-            return ret;
+            return contentL.Contains(pos) || contentR.Contains(pos) || contentB.Contains(pos);
         }
         public void AdjustScrollOffset()
         {

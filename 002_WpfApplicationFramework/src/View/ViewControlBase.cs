@@ -57,8 +57,7 @@ namespace WpfApplicationFramework.View
 		{
 			get
 			{
-				var s = ServiceProvider.Default.GetService<IApplicationService>(typeof(IApplicationService));
-				return s;
+				return ServiceProvider.Default.GetService<IApplicationService>(typeof(IApplicationService));
 			}
 		}
 

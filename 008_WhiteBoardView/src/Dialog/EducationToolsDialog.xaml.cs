@@ -274,10 +274,10 @@ namespace WhiteBoard.View.Dialog
                 DPIUtil.GetDPIScale(out dpiScaleX, out dpiScaleY);
                 point.X /= dpiScaleX;
                 point.Y /= dpiScaleY;
-                rect.X = (int)((double)rect.X / dpiScaleX);
-                rect.Y = (int)((double)rect.Y / dpiScaleY);
-                rect.Width = (int)((double)rect.Width / dpiScaleX);
-                rect.Height = (int)((double)rect.Height / dpiScaleY);
+                rect.X = (int)(rect.X / dpiScaleX);
+                rect.Y = (int)(rect.Y / dpiScaleY);
+                rect.Width = (int)(rect.Width / dpiScaleX);
+                rect.Height = (int)(rect.Height / dpiScaleY);
 
                 // 現在表示されているメニューと重ならないようにする
                 MainWindow mw = w.Owner as MainWindow;
