@@ -150,5 +150,22 @@ namespace WhiteBoard.Tests.PDPairing
             Assert.True(outcome.DialogDisposed);
             Assert.False(outcome.PairingButtonEnabled);
         }
+
+        [Fact]
+        public void ClosingTheDialogWhileItWaitsStopsTheWait()
+        {
+            Thread worker = null;
+            Outcome outcome = Pair(hid => hid.PairingDelay = Timeout.Infinite, (dialog, hid) =>
+            {
+                worker = (Thread)typeof(frm_Pairing).GetField("workerThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                dialog.Close();
+            });
+
+            Assert.Empty(outcome.Messages);
+            Assert.True(outcome.DialogDisposed);
+            // A wait that went on would, at its 10 s timeout, call the disposed dialog from its
+            // thread: an exception there ends the tool.
+            Assert.True(worker.Join(2000), "the wait went on after the dialog closed");
+        }
     }
 }
