@@ -1,7 +1,7 @@
 /*
  * Stand-in for InputMonitor.dll, the pen adapter / touch frame driver library (a device), for
  * running the input service off Windows. It exports the 27 functions the service's wrapper
- * (005 InputMonitorWrapper.cs) imports, with the event layouts declared there. No device is
+ * (WhiteBoardModelServiceInput's InputMonitorWrapper.cs) imports, with the event layouts declared there. No device is
  * attached: events come only from InputMonitorStub_PushEvent, which a test (or any other feeder)
  * calls with an event of the wrapper's layout. Each source (raw input, multi-touch, manipulation,
  * gesture) keeps its events in a queue while it is monitoring; *_GetEvent waits up to the given

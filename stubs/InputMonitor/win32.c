@@ -1,6 +1,6 @@
 /*
  * Stand-in for the few Windows calls on the input service's path off Windows: user32.dll's raw
- * input device queries and cursor position (005 RawInputUtil.cs and PenTouchMonitor.cs), and the
+ * input device queries and cursor position (WhiteBoardModelServiceInput's RawInputUtil.cs and PenTouchMonitor.cs), and the
  * call-window hook the monitor installs through the framework's Win32HookHelper (user32 hook
  * functions, kernel32 GetCurrentThreadId). The .dll.config files beside those two assemblies map
  * just these calls to this library. No raw input device is attached: the device list is empty and

@@ -1,6 +1,6 @@
 /*
  * Stand-in for Recorder.exe, the outside program that records and encodes the screen for the whiteboard's
- * screen recorder (008 Dialog/Recorder.cs starts it beside the program and talks to it over a named pipe).
+ * screen recorder (WhiteBoardView's Dialog/Recorder.cs starts it beside the program and talks to it over a named pipe).
  * It answers that pipe protocol and keeps the recorder state (initialized, running, paused, stopped) and
  * the settings sent to it; it captures and encodes nothing. While running it holds the output file open
  * (created empty), because the program watches that file's size.
