@@ -32,6 +32,8 @@ namespace WpfApplicationFramework.Messaging.Actions
                 return false;
 
             var wnd = Window.GetWindow(this.AssociatedObject);
+            if (wnd == null)
+                return false;
             msg.OldCursor = wnd.Cursor;
             wnd.Cursor = msg.Cursor;
             
