@@ -20,11 +20,11 @@ namespace WpfApplicationFramework.Service.Application
     internal class StringResourceDictionary : ResourceDictionaryBase
     {
         /// <summary>
-        /// Cache from the exact key passed to OnGetResource to its String element; the element's
-        /// text has already had its escapes expanded when it is stored.
+        /// Cache from the key passed to OnGetResource, compared ignoring case as ids are, to its
+        /// String element; the element's text has already had its escapes expanded when it is stored.
         /// </summary>
         private Dictionary<string, XmlElement>
-            _elemDict = new Dictionary<string, XmlElement>();
+            _elemDict = new Dictionary<string, XmlElement>( StringComparer.CurrentCultureIgnoreCase );
         /// <summary>
         /// Resource document loaded on the first miss and never reloaded, so a later change of
         /// culture does not switch files. If no locale matched, it stays an empty document and
@@ -114,11 +114,8 @@ namespace WpfApplicationFramework.Service.Application
                     {
                         // Escapes are expanded in place in the document, so the cached element
                         // later returns the expanded text without expanding it again.
-                        if ( !_elemDict.ContainsValue( stringElem ) )
-                        {
-                            stringElem.InnerText =
-                                ReplaceEscapeSequence( stringElem.InnerText );
-                        }
+                        stringElem.InnerText =
+                            ReplaceEscapeSequence( stringElem.InnerText );
 
                         _elemDict.Add( key, stringElem );
                         return stringElem.InnerText;
