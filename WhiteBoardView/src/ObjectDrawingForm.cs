@@ -121,12 +121,6 @@ namespace WhiteBoard.View
         /// </summary>
         private object _objRenderLock = new object();
 
-        /// <summary>
-        /// Checked in Render. On XP the whole render also holds _objRenderLock and
-        /// the back-buffer lock.
-        /// </summary>
-        private readonly bool _isWinXP = Environment.OSVersion.IsWindowsXP();
-
 
         // Windows7以降での筆圧制御の追加
         private readonly float _pressureFactorLowerLimit; // 筆圧の下限値
@@ -716,7 +710,7 @@ namespace WhiteBoard.View
         public void SetWindowPosition(Rectangle rect)
         {
             // Moves and resizes the overlay, then recreates the back buffer at the new size. This
-            // is done under the buffer's own lock, so a render on XP cannot use the buffer while
+            // is done under the buffer's own lock, so a render cannot use the buffer while
             // it is being recreated.
             Left = rect.X;
             Top = rect.Y;
@@ -1886,23 +1880,13 @@ namespace WhiteBoard.View
         #region 描画を行う
 
         /// <summary>
-        /// The whole render holds _objRenderLock and the back-buffer lock, taken in that order, on
-        /// every system.
+        /// The whole render holds _objRenderLock and the back-buffer lock, taken in that order.
         /// </summary>
         private void Render(Graphics g)
         {
-            if (_isWinXP)
-            {
-                lock (_objRenderLock)
-                    lock (_backBuffer)
-                        RenderInternal(g);
-            }
-            else
-            {
-                lock (_objRenderLock)
-                    lock (_backBuffer)
-                        RenderInternal(g);
-            }
+            lock (_objRenderLock)
+                lock (_backBuffer)
+                    RenderInternal(g);
         }
 
         /// <summary>
