@@ -46,13 +46,12 @@ namespace WhiteBoard.View.DrawingObject
 
 			if (this.UsePenPressure == true)
 			{
-				_drawPoints.Clear();
 				int index = 0;
 				foreach (Stroke stroke in this.Strokes)
 				{
-					_drawPoints.Clear();
-					_prePressFact = float.NaN;
-					this.CreateDrawStrokeForPenPress(this.DrawingStrokes[index++], stroke.StylusPoints);
+					DrawingStroke drawingStroke = this.DrawingStrokes[index++];
+					this.InitDrawStrokeForPenPress(drawingStroke);
+					this.CreateDrawStrokeForPenPress(drawingStroke, stroke.StylusPoints);
 				}
 			}
 		}
