@@ -126,8 +126,6 @@ namespace WhiteBoard.Model.Service
                 {
                     encoder.Frames.Add(BitmapFrame.Create(bitmap));
                     encoder.Save(stream);
-                    stream.Close();
-                    stream.Dispose();
                 }
             }
             catch
