@@ -1684,7 +1684,7 @@ namespace WhiteBoard.Model.Project
 					SerializeImageDrawingObject(document, objElm, (IImageDrawingObject)obj, isWriteImageData);
 					break;
 				case DrawingObjectType.Group:
-					SerializeDrawingObjectGroup(document, objElm, (IDrawingObjectGroup)obj);
+					SerializeDrawingObjectGroup(document, objElm, (IDrawingObjectGroup)obj, isWriteImageData);
 					break;
 			}
 
@@ -1950,7 +1950,7 @@ namespace WhiteBoard.Model.Project
 			}
 		}
 
-		static void SerializeDrawingObjectGroup(XmlDocument document, XmlElement parentElement, IDrawingObjectGroup obj)
+		static void SerializeDrawingObjectGroup(XmlDocument document, XmlElement parentElement, IDrawingObjectGroup obj, bool isWriteImageData)
 		{
 			XmlElement groupElm = parentElement.AddChildElement(document, ElementNames.DrawingObjectGroup);
 
@@ -1958,7 +1958,7 @@ namespace WhiteBoard.Model.Project
 
 			foreach (IDrawingObject drawObj in obj.DrawingObjects)
 			{
-				SerializeDrawingObject(document, objsElm, drawObj);
+				SerializeDrawingObject(document, objsElm, drawObj, isWriteImageData);
 			}
 		}
 
