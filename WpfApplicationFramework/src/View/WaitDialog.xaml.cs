@@ -1,9 +1,9 @@
 /*
  * Positions itself over its owner once loaded, removes the system menu from its native window, and
  * runs the supplied Execute action with ExecuteParameter on a new background thread. When the
- * action returns, the worker goes back to the UI thread through the Dispatcher, sets _allowClosing
- * and closes the window. OnClosing cancels every close attempt until that flag is set, so the
- * window can only be dismissed by the action finishing. Execute, ExecuteParameter and
+ * action returns or throws, the worker goes back to the UI thread through the Dispatcher, sets
+ * _allowClosing and closes the window. OnClosing cancels every close attempt until that flag is
+ * set, so the window can only be dismissed by the action finishing. Execute, ExecuteParameter and
  * ThreadApartmentState are read once in OnLoaded, so they must be set before the window loads.
  */
 using System;
@@ -103,7 +103,14 @@ namespace WpfApplicationFramework.View
             {
                 if (execute != null)
                 {
-                    execute(executeParameter);
+                    try
+                    {
+                        execute(executeParameter);
+                    }
+                    catch (Exception ex)
+                    {
+                        ExecuteException = ex;
+                    }
                 }
                 // Invoke blocks the worker until the flag is set and Close has run on the UI
                 // thread.
@@ -128,6 +135,11 @@ namespace WpfApplicationFramework.View
             // Closing handler chose.
             e.Cancel = !_allowClosing;
         }
+
+        /// <summary>
+        /// What the action threw, or null. WaitDialogAction throws it again once ShowDialog returns.
+        /// </summary>
+        public Exception ExecuteException { get; private set; }
 
         public string Text
         {

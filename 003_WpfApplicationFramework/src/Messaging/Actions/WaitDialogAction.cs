@@ -1,3 +1,4 @@
+using System.Runtime.ExceptionServices;
 using System.Windows;
 using WpfApplicationFramework.Messaging.Message;
 using WpfApplicationFramework.View;
@@ -40,6 +41,8 @@ namespace WpfApplicationFramework.Messaging.Actions
                                ThreadApartmentState = msg.ThreadApartmentState
                            };
             view.ShowDialog();
+            if (view.ExecuteException != null)
+                ExceptionDispatchInfo.Capture(view.ExecuteException).Throw();
 
             return true;
         }

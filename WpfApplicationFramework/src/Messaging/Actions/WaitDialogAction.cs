@@ -1,3 +1,4 @@
+using System.Runtime.ExceptionServices;
 using System.Windows;
 using System.Windows.Interactivity;
 using System.Windows.Controls;
@@ -36,6 +37,8 @@ namespace WpfApplicationFramework.Messaging.Actions
 				ThreadApartmentState = wait.ThreadApartmentState,
 			};
 			dlg.ShowDialog();
+			if (dlg.ExecuteException != null)
+				ExceptionDispatchInfo.Capture(dlg.ExecuteException).Throw();
 			return true;
 		}
 	}
