@@ -26,7 +26,7 @@ namespace WpfApplicationFramework.View
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(WaitDialog), new UIPropertyMetadata(null));
         /// <summary>
         /// The action is invoked on the worker thread, not the UI thread, and the window stays open
-        /// until it returns.
+        /// until it returns or throws.
         /// </summary>
         public static readonly DependencyProperty ExecuteProperty = DependencyProperty.Register("Execute", typeof(Action<object>), typeof(WaitDialog), new UIPropertyMetadata(null));
         public static readonly DependencyProperty ExecuteParameterProperty = DependencyProperty.Register("ExecuteParameter", typeof(object), typeof(WaitDialog), new UIPropertyMetadata(null));
